@@ -119,7 +119,7 @@ namespace Lacrosse
         /// </summary>
         public void ReSet()
         {
-            FormationDef FD = Game.PitchRend.StandDef;
+            PitchRenderer.StandDefinition[] FD = Game.PitchRend.StandDef;
 
             for (int i = 0; i < 4; i++)
             {

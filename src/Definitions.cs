@@ -296,6 +296,24 @@ namespace Lacrosse
         }
 
         /// <summary>
+        /// Helmet textures, one a team, indexed like eHelmetStyle.
+        /// </summary>
+        public enum eHelmets
+        {
+            TEAM_BLAZERS,
+            TEAM_BANDITS,
+            TEAM_ROUGHNECKS,
+            TEAM_CUTTHROATS,
+            TEAM_RATTLERS,
+            TEAM_ORIOLES,
+            TEAM_OSPREYS,
+            TEAM_PATRIOTS,
+            TEAM_ROVERS,
+            TEAM_TITANS,
+            TEAM_WARRIORS
+        }
+
+        /// <summary>
         /// eNumShortStyles is a count, not a style.
         /// </summary>
         public enum eShortStyle

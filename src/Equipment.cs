@@ -54,6 +54,14 @@ namespace Lacrosse
         };
 
         /// <summary>
+        /// Position of an item within its category, from the cheapest up.
+        /// </summary>
+        public enum GameRanking
+        {
+            Rookie
+        };
+
+        /// <summary>
         /// One purchasable item. Stars runs 1 to 5 within each category and Cost rises with it:
         /// 500, 1000, 1250, 1500, 2000.
         /// </summary>

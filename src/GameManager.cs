@@ -83,6 +83,8 @@ namespace Lacrosse {
          AwayCelebration,
          HalfTime,
          FullTime,
+         SetPiece,
+         StartOfGame,
       };
       public eGameState GameState
          = eGameState.FaceOff;
@@ -149,6 +151,14 @@ namespace Lacrosse {
          TenShotGame,
       }
       public eGameTypes GameType;
+
+      /// <summary>
+      /// The side a controller plays for, as ControllerInfo.Team holds it; -1 is no side.
+      /// </summary>
+      public enum eTeam {
+         TEAM_HOME,
+         TEAM_AWAY,
+      }
 
       public Random SetPieceRand
          = new Random();
@@ -516,8 +526,8 @@ namespace Lacrosse {
             if (p2.CloserToOurGoalThan( p1 )) {
                p2.mPushTimer = 0.5;
 
-               if (p2.mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[ (int)PlayerRenderer.PlayerAnims.PushPullBack ]) {
-                  p2.mAnimationPlayer.StartOverlay( Game.PlayerRend.Anims[ (int)PlayerRenderer.PlayerAnims.PushPullBack ], p2.MirrorOverlay() );
+               if (p2.mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[ (int)PlayerRenderer.PlayerAnimations.ePush ]) {
+                  p2.mAnimationPlayer.StartOverlay( Game.PlayerRend.Anims[ (int)PlayerRenderer.PlayerAnimations.ePush ], p2.MirrorOverlay() );
                }
 
                // The push goes from the defender's goal toward the carrier, less a tenth of the
@@ -544,8 +554,8 @@ namespace Lacrosse {
             if (p1.CloserToOurGoalThan( p2 )) {
                p1.mPushTimer = 0.5;
 
-               if (p1.mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[ (int)PlayerRenderer.PlayerAnims.PushPullBack ]) {
-                  p1.mAnimationPlayer.StartOverlay( Game.PlayerRend.Anims[ (int)PlayerRenderer.PlayerAnims.PushPullBack ], p1.MirrorOverlay() );
+               if (p1.mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[ (int)PlayerRenderer.PlayerAnimations.ePush ]) {
+                  p1.mAnimationPlayer.StartOverlay( Game.PlayerRend.Anims[ (int)PlayerRenderer.PlayerAnimations.ePush ], p1.MirrorOverlay() );
                }
 
                Vector3 tmp = p1.GetPos() - p1.mOurTeam.mOurGoal;
@@ -692,10 +702,10 @@ namespace Lacrosse {
 
          chance *= 1f / PHolder.UpgradeFactor( Equipment.EquipmentType.eArmPads );
 
-         if (PDefender.mPlayerControlled != -1 && Game.GameMan.DifficultyLevel == Settings.Difficulty.Easy) {
+         if (PDefender.mPlayerControlled != -1 && Game.GameMan.DifficultyLevel == Settings.Difficulty.eEasy) {
             chance *= (1.5);
          }
-         if (PHolder.mPlayerControlled != -1 && Game.GameMan.DifficultyLevel == Settings.Difficulty.Easy) {
+         if (PHolder.mPlayerControlled != -1 && Game.GameMan.DifficultyLevel == Settings.Difficulty.eEasy) {
             chance *= (0.66);
          }
 
@@ -1025,7 +1035,7 @@ namespace Lacrosse {
 
          // Each file in TeamDefs\\DivName is a team. Files that fail to load are skipped. Only
          // NumKitsPerTeam kits get textures.
-         string[] files = System.IO.Directory.GetFiles( "TeamDefs\\" + DivName );
+         string[] files = System.IO.Directory.GetFiles( System.IO.Path.Combine( "TeamDefs", DivName ) );
          DivisionNames.Add( DivName );
          foreach (string name in files) {
             TeamDef T = TeamDef.Load( name );
@@ -1109,7 +1119,7 @@ namespace Lacrosse {
          float Offset = 500 * (float)Game.GameMan.SetPieceRand.NextDouble();
          TimeSpan ts = new TimeSpan( (long)(Game.CurrentGameTime.ElapsedGameTime.Ticks * Offset) );
 
-         Game.MenuMan.FEHomeBody.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[ (int)PlayerRenderer.PlayerAnims.Idle0 ], false, false );
+         Game.MenuMan.FEHomeBody.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[ (int)PlayerRenderer.PlayerAnimations.eIdle ], false, false );
          Game.MenuMan.FEHomeBody.mAnimationPlayer.UpdateTimers( ts, ts.TotalSeconds );
          Game.MenuMan.FEHomeBody.mAnimationPlayer.Update( ref CombTrans );
       }
@@ -1482,7 +1492,7 @@ namespace Lacrosse {
                0.0f, new Vector2( Game.PitchRend.IndoorCornerRadius, Game.PitchRend.IndoorCornerRadius ), false );
             mPitchCorners[1] = new Body( mWorld, mIndoorPitchCorner, float.PositiveInfinity, new Vector2( Game.PitchRend.WorldDims.X, 0.0f ),
                (float)Math.PI / 2.0f, new Vector2( Game.PitchRend.IndoorCornerRadius, Game.PitchRend.IndoorCornerRadius ), false );
-            mPitchCorners[1] = new Body( mWorld, mIndoorPitchCorner, float.PositiveInfinity, new Vector2( Game.PitchRend.WorldDims.X, Game.PitchRend.WorldDims.Y ),
+            mPitchCorners[3] = new Body( mWorld, mIndoorPitchCorner, float.PositiveInfinity, new Vector2( Game.PitchRend.WorldDims.X, Game.PitchRend.WorldDims.Y ),
                3.1415927f, new Vector2( Game.PitchRend.IndoorCornerRadius, Game.PitchRend.IndoorCornerRadius ), false );
             mPitchCorners[2] = new Body( mWorld, mIndoorPitchCorner, float.PositiveInfinity, new Vector2( 0.0f, Game.PitchRend.WorldDims.Y ),
                ( (float)Math.PI / 2.0f ) * 3.0f, new Vector2( Game.PitchRend.IndoorCornerRadius, Game.PitchRend.IndoorCornerRadius ), false );
@@ -1553,7 +1563,7 @@ namespace Lacrosse {
       }
 
       public void SetDifficultyVars() {
-         if (Game.GameMan.DifficultyLevel == Settings.Difficulty.Easy) {
+         if (Game.GameMan.DifficultyLevel == Settings.Difficulty.eEasy) {
             this.Highlight = true;
             this.AutoDefend = true;
          } else {
@@ -1603,7 +1613,7 @@ namespace Lacrosse {
          int RetVal = 0;
          Ball B = Game.GameMan.MatchBall;
 
-         Vector3 WorldDims = Game.PitchRend.WorldDims;
+         Vector2 WorldDims = Game.PitchRend.WorldDims;
 
          Vector3 SegA = B.mPrevPos - PostPos;
          Vector3 SegB = B.mPos - PostPos;
@@ -2983,7 +2993,7 @@ namespace Lacrosse {
       }
 
       private bool CanIGiveAStraightRed(Player Fouler) {
-         if (Game.GameMan.DifficultyLevel == Settings.Difficulty.Easy && Fouler.mPlayerControlled != -1) {
+         if (Game.GameMan.DifficultyLevel == Settings.Difficulty.eEasy && Fouler.mPlayerControlled != -1) {
             return false;
          }
          return true;
@@ -3001,7 +3011,7 @@ namespace Lacrosse {
             extra += 0.2f;
          }
 
-         if (Game.GameMan.DifficultyLevel == Settings.Difficulty.Easy && Fouler.mPlayerControlled != -1) {
+         if (Game.GameMan.DifficultyLevel == Settings.Difficulty.eEasy && Fouler.mPlayerControlled != -1) {
             if (Fouler.mHome) {
                return mOfficials.mRefSeverity - mOfficials.mRefHomeBias - 0.1f + extra;
             } else {

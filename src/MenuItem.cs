@@ -19,7 +19,7 @@ namespace Lacrosse
         public Boolean IsSelected;
         public bool Render;
 
-        public MenuItem(String Desc, UpdateMenuFunc UpdateFunc, String Value)
+        public MenuItem(String Desc, UpdateMenuFunc UpdateFunc, String Value = null)
         {
             SetDefaultValues(Desc, UpdateFunc, Value);
         }

@@ -30,7 +30,7 @@ namespace Lacrosse
             int WeekNo = (Game.MenuMan.CurrLeagueCompInfo.WeekNo - Game.MenuMan.CurrLeagueCompInfo.NumRegularSeasonGames);
             for (int i = 0; i < NumGames; i++)
             {
-                GameResult Curr = new GameResult();
+                CompetitionResultsInfo Curr = new CompetitionResultsInfo();
 
                 // Bracket positions are paired as adjacent entries. The even slot hosts and the
                 // odd slot visits.
@@ -89,7 +89,7 @@ namespace Lacrosse
 
                 for (i = 0; i < (CurrLeagueCompInfo.NumTeams / 2); i++)
                 {
-                    GameResult Curr = new GameResult();
+                    CompetitionResultsInfo Curr = new CompetitionResultsInfo();
 
                     if (i == 0)
                     {
@@ -137,7 +137,7 @@ namespace Lacrosse
 
                 for (i = 0; i < (CurrLeagueCompInfo.NumTeams / 2); i++)
                 {
-                    GameResult Curr = new GameResult();
+                    CompetitionResultsInfo Curr = new CompetitionResultsInfo();
 
                     if (i == 0)
                     {

@@ -85,6 +85,7 @@ namespace Lacrosse
             MenuText   = Game.content.Load<SpriteFont>("Gfx/Fonts/MenuText");
             // Both fonts refer to the same loaded SpriteFont.
             BigDirtyEgo  = DirtyEgo   = Game.content.Load<SpriteFont>("Gfx/Fonts/DirtyEgo");
+            BigGaldaTro  = GaldaTro   = Game.content.Load<SpriteFont>("Gfx/Fonts/GaldaTro");
             ScrollBar = Game.content.Load<Texture2D>("Gfx/FE/ScrollBar");
 
             RantTex = Game.content.Load<Texture2D>("Gfx/FE/Rant");

@@ -351,7 +351,7 @@ namespace Lacrosse
                     // index is connected.
                     if (Game.CurrentPadState[i].IsConnected || Game.GameMan.NetworkGame)
                     {
-                        if (Game.GameMan.Controllers[i].Team == CharController.Home)
+                        if (Game.GameMan.Controllers[i].Team == (int)GameManager.eTeam.TEAM_HOME)
                         {
                             // Home controllers are drawn 150 to the left of centre and away ones
                             // 150 to the right; unassigned pads stay centred. Any assigned pad
@@ -359,7 +359,7 @@ namespace Lacrosse
                             pickthisRect.X = pickthisRect.X - 150;
                             rendertitle = true;
                         }
-                        else if (Game.GameMan.Controllers[i].Team == CharController.Away)
+                        else if (Game.GameMan.Controllers[i].Team == (int)GameManager.eTeam.TEAM_AWAY)
                         {
                             pickthisRect.X = pickthisRect.X + 150;
                             rendertitle = true;
@@ -375,13 +375,13 @@ namespace Lacrosse
                         Padpos.Y = pickthisRect.Y + pickthisRect.Width / 2 - Padpos.Height / 2;
                         // A left arrow appears only when the pad could still move toward home: not
                         // already home, home choice allowed, and the home team not full.
-                        if (Game.GameMan.Controllers[i].Team != CharController.Home && Game.MenuMan.TeamSelectAllowHomeTeamChoice &&
+                        if (Game.GameMan.Controllers[i].Team != (int)GameManager.eTeam.TEAM_HOME && Game.MenuMan.TeamSelectAllowHomeTeamChoice &&
                             Game.MenuMan.NumPlayersOnHomeTeam() < Game.MenuMan.TeamSelectMaxHomeTeamControllers)
                         {
                             Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.mLeftArrow, Padpos, Outcol);
                         }
                         Padpos.X = (int)(pickthisRect.X + pickthisRect.Width + arrowgap);
-                        if (Game.GameMan.Controllers[i].Team != CharController.Away && Game.MenuMan.TeamSelectAllowAwayTeamChoice &&
+                        if (Game.GameMan.Controllers[i].Team != (int)GameManager.eTeam.TEAM_AWAY && Game.MenuMan.TeamSelectAllowAwayTeamChoice &&
                             Game.MenuMan.NumPlayersOnAwayTeam() < Game.MenuMan.TeamSelectMaxAwayTeamControllers)
                         {
                             Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.mRightArrow, Padpos, Outcol);

@@ -6,7 +6,6 @@ using System.IO.IsolatedStorage;
 
 using SkinnedModel;
 
-using LacrosseBall;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -85,7 +84,7 @@ namespace Lacrosse
                                             {
                                                 if (ng.Gamertag == lg.Gamertag)
                                                 {
-                                                    if (Game.GameMan.Controllers[j].Team == (int)GameManager.Team.HomeTeam)
+                                                    if (Game.GameMan.Controllers[j].Team == (int)GameManager.eTeam.TEAM_HOME)
                                                     {
                                                         Game.MenuMan.HomeController = true;
                                                     }
@@ -102,7 +101,7 @@ namespace Lacrosse
                             }
                             else
                             {
-                                if (Game.GameMan.Controllers[i].Team == (int)GameManager.Team.HomeTeam)
+                                if (Game.GameMan.Controllers[i].Team == (int)GameManager.eTeam.TEAM_HOME)
                                 {
                                     Game.MenuMan.HomeController = true;
                                 }
@@ -120,7 +119,7 @@ namespace Lacrosse
                 if (Game.CurrentKeyboardState.IsKeyDown(Keys.Escape) && !Game.LastKeyboardState.IsKeyDown(Keys.Escape))
                 {
                             // The keyboard has no pad index, so controller 0's team is used.
-                            if (Game.GameMan.Controllers[0].Team == (int)GameManager.Team.HomeTeam)
+                            if (Game.GameMan.Controllers[0].Team == (int)GameManager.eTeam.TEAM_HOME)
                             {
                                 Game.MenuMan.HomeController = true;
                             }
@@ -195,7 +194,7 @@ namespace Lacrosse
             {
                 if (Game.MenuMan.CurrentScreen.IsHidden)
                 {
-                    if (Game.GameMan.Controllers[0].Team == (int)GameManager.Team.HomeTeam)
+                    if (Game.GameMan.Controllers[0].Team == (int)GameManager.eTeam.TEAM_HOME)
                     {
                         Game.MenuMan.HomeController = true;
                     }

@@ -10,6 +10,7 @@ namespace Lacrosse
 {
     public partial class MenuScreen
     {
+#if UNUSED_TWIN // a twin of the copy in MenuManager.7.cs, which the callers use
         /// <summary>
         /// One button prompt. IconTex1 must be set for the prompt to be drawn; IconTex2 is optional
         /// and, when set, is drawn right after the first icon.
@@ -20,6 +21,7 @@ namespace Lacrosse
             public Texture2D IconTex2;
             public String Desc;
         }
+#endif
 
         /// <summary>
         /// Draws the equipment used by each team in two columns of boxes that grow outward from the

@@ -310,7 +310,7 @@ namespace Lacrosse
                 drawPos.X += playerSpace;
                 this.RenderStatColumn(drawPos, scaleSize, menuFont, deSelColour, SignedInControllers[statsIndex - 1].LifeStats,true,false,true);
             }
-            this.RenderPrompts(PromptButtons.Accept | PromptButtons.Back | PromptButtons.ClearStats, false, Game.MenuMan.FontSpriteBatch, 0);
+            this.RenderPrompts((int)(ePromptFlags.eSelectFlags | ePromptFlags.eBackFlags | ePromptFlags.eResetStatsFlags), false, Game.MenuMan.FontSpriteBatch, 0);
 
             Game.MenuMan.FontSpriteBatch.End();
         }
@@ -581,7 +581,7 @@ namespace Lacrosse
                 this.RenderStatColumn(drawPos, scaleSize, menuFont, deSelColour, Game.GameMan.AwayTeam.TeamStats,false,false,true);
 
             }
-            this.RenderPrompts(PromptButtons.Back | PromptButtons.Accept | PromptButtons.NextPage, false, Game.MenuMan.FontSpriteBatch, 0);
+            this.RenderPrompts((int)(ePromptFlags.eBackFlags | ePromptFlags.eSelectFlags | ePromptFlags.eProceedFlags), false, Game.MenuMan.FontSpriteBatch, 0);
 
             Game.MenuMan.FontSpriteBatch.End();
         }

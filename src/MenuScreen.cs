@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 
-using GameStateManagement;
 
 namespace Lacrosse
 {
@@ -28,11 +27,13 @@ namespace Lacrosse
 			mRenderFunc = DefaultRender;
 		}
 
+#if UNUSED_TWIN // a twin of the copy in MenuManager.7.cs, which the callers use
 		public enum Justification
 		{
 			Left,
 			Centered
 		}
+#endif
 		public Justification							mJust;
 		public Vector2									mFrameScale = new Vector2(1, 1);
 		public Vector2									mFrameOffset = new Vector2(0, 0);
@@ -48,6 +49,7 @@ namespace Lacrosse
 		public bool										ClearScreen = true;
 		public UpdateScreenFunc							mUpdateFunc;
 		public RenderScreenFunc							mRenderFunc;
+#if UNUSED_TWIN // a twin of the copy in MenuManager.7.cs, which the callers use
 		private struct Prompt
 		{
 			public Prompt(string sText, Texture2D buttonA, Texture2D buttonB)
@@ -62,6 +64,7 @@ namespace Lacrosse
 			public Texture2D ButtonA, ButtonB;
 			public int Width;
 		}
+#endif
 
 		/// <summary>
 		/// The array index of each prompt is how it is chosen, so new entries go on the end to keep
@@ -154,7 +157,7 @@ namespace Lacrosse
 				Game.MenuMan.ChangeToScreen(Game.MenuMan.PostGamePlayerStats);
 			}
 
-			if (Game.GameMan.GameType == GameManager.eGameTypes.ExhibitionGame || Game.GameMan.IsTrainingMatch())
+			if (Game.GameMan.GameType == GameManager.eGameTypes.Friendly || Game.GameMan.IsTrainingMatch())
 			{
 				Game.MenuMan.PostGameStats.mScreenToReturnTo = Game.MenuMan.TeamSelect;
 			}

@@ -483,7 +483,7 @@ namespace Lacrosse
                 }
             }
 
-            RenderPrompts(Prompts.ScrollList | Prompts.B_Retire, false, Game.MenuMan.FontSpriteBatch, 0);
+            RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eBackFlags), false, Game.MenuMan.FontSpriteBatch, 0);
             Game.MenuMan.FontSpriteBatch.End();
         }
 

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using FitbaProject;
 
 namespace Lacrosse
 {
@@ -293,14 +292,14 @@ namespace Lacrosse
             if (Mi.IsSelected)
             {
                 // Only EasyComputer shows "Easy"; every other difficulty value is shown as "Hard".
-                if (Game.GameSettings.DifficultyLevel == Difficulties.EasyComputer)
+                if (Game.GameSettings.DifficultyLevel == Settings.Difficulty.eEasy)
                     Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.MenuText, "Easy", InfoPos, Game.MenuMan.HeadColour);
                 else
                     Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.MenuText, "Hard", InfoPos, Game.MenuMan.HeadColour);
             }
             else
             {
-                if (Game.GameSettings.DifficultyLevel == Difficulties.EasyComputer)
+                if (Game.GameSettings.DifficultyLevel == Settings.Difficulty.eEasy)
                     Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.MenuText, "Easy", InfoPos, Game.MenuMan.DeSelColour);
                 else
                     Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.MenuText, "Hard", InfoPos, Game.MenuMan.DeSelColour);

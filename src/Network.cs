@@ -526,7 +526,7 @@ namespace Lacrosse
 
         void RemoveNetworkPlayer(int plindex)
         {
-            Controller C = Game.GameMan.Controllers[plindex];
+            GameManager.ControllerInfo C = Game.GameMan.Controllers[plindex];
             if (C.Team == 0)
             {
                 foreach (Player P in Game.GameMan.HomeTeam.mPlayers)
@@ -1605,7 +1605,7 @@ namespace Lacrosse
             if (Game.GameMan.MatchBall.mHeldBy != null)
             {
                 humint =GetIndexFromPlayer(Game.GameMan.MatchBall.mHeldBy);
-                if ((Game.GameMan.MatchBall.mHeldBy.Actions & (int)Player.Action.ShotRelease) > 0)
+                if ((Game.GameMan.MatchBall.mHeldBy.Actions & (int)Player.ActionBits.eMakePass) > 0)
                 {
                     humint += 64;
                 }
@@ -1730,7 +1730,7 @@ namespace Lacrosse
             if (Game.GameMan.MatchBall.mHeldBy != null)
             {
                 humint = GetIndexFromPlayer(Game.GameMan.MatchBall.mHeldBy);
-                if ((Game.GameMan.MatchBall.mHeldBy.Actions & (int)Player.Action.ShotRelease) > 0)
+                if ((Game.GameMan.MatchBall.mHeldBy.Actions & (int)Player.ActionBits.eMakePass) > 0)
                 {
                     humint+=64;
                 }
@@ -1993,7 +1993,7 @@ namespace Lacrosse
                 if (CurrentClip != action)
                 {
                     //make sure an action is started if something weird is going on
-                    if (((Game.PlayerRend.Anims[action].Flags & AnimationPlayer.EAnimationFlags.SpecialAction) > 0))
+                    if (((Game.PlayerRend.Anims[action].Flags & SkinnedModel.AnimationClip.AnimClipFlags.Loops) > 0))
                     {
                         P.mAnimationPlayer.StartClip(Game.PlayerRend.Anims[action], true, true);
                     }
@@ -2299,7 +2299,7 @@ namespace Lacrosse
                                             
                                             if ((TempHumanIndInt & 64) > 0)
                                             {
-                                                P.Actions |= (int)Player.Action.ShotRelease;        
+                                                P.Actions |= (int)Player.ActionBits.eMakePass;        
                                             }
                                             else
                                             {
@@ -2391,7 +2391,7 @@ namespace Lacrosse
                                             Game.GameMan.MatchBall.mHeldBy = P;
                                             if ((TempHumanIndInt & 64) > 0)
                                             {
-                                                P.Actions |= (int)Player.Action.ShotRelease;
+                                                P.Actions |= (int)Player.ActionBits.eMakePass;
                                             }
                                             else
                                             {

@@ -290,7 +290,7 @@ namespace Lacrosse
 					Game.GameMan.PlayStartOfQCommentary();
 				}
 				
-				for (int I = 0; I < Game.GameMan.Controllers.Count; I++)
+				for (int I = 0; I < Game.GameMan.Controllers.Length; I++)
 				{
                     // Bit 0 is tested on a rising edge (down now, up last frame), so holding the
                     // button from an earlier screen does not skip the stats.
@@ -865,7 +865,7 @@ namespace Lacrosse
 			}
 			
 			
-			Game.MenuMan.CurrentScreen.RenderPrompts(MenuScreen.ePromptTypes.OK,false,Game.MenuMan.FontSpriteBatch,-200.0f);
+			Game.MenuMan.CurrentScreen.RenderPrompts((int)MenuScreen.ePromptFlags.eProceedFlags,false,Game.MenuMan.FontSpriteBatch,-200.0f);
 			
 			Game.MenuMan.FontSpriteBatch.End();
 		}

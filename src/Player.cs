@@ -58,6 +58,15 @@ namespace Lacrosse
             eStickFake = 65536
         };
 
+        /// <summary>
+        /// Bones of the 38-bone player skeleton that the renderer attaches kit to.
+        /// </summary>
+        public enum PlayerBones
+        {
+            ebnHead = 6,
+            ebnHand_R = 19
+        };
+
         #endregion
 
         #region statics
@@ -109,7 +118,7 @@ namespace Lacrosse
         public bool mNextPassGamePassTarget = false;
         public bool HasEstablished = false;    // for set pieces
 
-        public Strip S = null;                  // Team Colour strip for this player
+        public Strip S;                         // Team Colour strip for this player
         public Player ClosestOpponent = null;
         public float  ClosestOpponentDistSquared = 0.0f;
         bool      AIThroughOnGoal     = false;
@@ -3368,7 +3377,7 @@ namespace Lacrosse
             mMoveVec = CI.PadState.MoveVec;
             mKickVec = CI.PadState.ThrowVec;
 
-            if (Game.GameMan.DifficultyLevel == GameManager.eDifficulty.Vegetable)
+            if (Game.GameMan.DifficultyLevel == Settings.Difficulty.eEasy)
                 mMoveVec *= 1.1f;
 
             // Button bit 32768 is the pass button. A fresh press also asks for a player change,
@@ -3682,7 +3691,7 @@ namespace Lacrosse
               
                 float TimeReq = 0.25f + 
                     Game.GameMan.NumFaceOffPressesReq * Game.GameMan.AITimeRandFac * 0.2f;
-                if (Game.GameMan.DifficultyLevel != GameManager.eDifficulty.Vegetable)
+                if (Game.GameMan.DifficultyLevel != Settings.Difficulty.eEasy)
                     DeltaMS *= 1.5f;
 
                 if (mPlayerControlled == -1 && mRole != Formation.ePlayerRoles.GoalKeeper)
@@ -5265,6 +5274,7 @@ namespace Lacrosse
                                 if (PlayOverlaid)
                                 {
                                     mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[ShotAnim], CurrentlyMirrored());
+                                    mAnimationPlayer.Overlay.ProceedPastHold = true;
                                 }
                                 else
                                 {

@@ -1364,7 +1364,7 @@ namespace Lacrosse
                     {
                         kickinew = true;
                     }
-                    else if ((Game.GameMan.MatchBall.mRenderHeldBy.Actions & (int)Player.ePlayerActions.ePass) > 0)
+                    else if ((Game.GameMan.MatchBall.mRenderHeldBy.Actions & (int)Player.ActionBits.eChargePass) > 0)
                     {
                         kickinew = true;
                     }

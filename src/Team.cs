@@ -29,12 +29,12 @@ namespace Lacrosse
 
         public class Upgrades
         {
-            public int[] UpgradeLevel = new int[(int)Equipment.EquipmentType.NumTypes];
-            public Equipment.EquipmentInfo[] UsedEquipment = new Equipment.EquipmentInfo[(int)Equipment.EquipmentType.NumTypes];
+            public int[] UpgradeLevel = new int[(int)Equipment.EquipmentType.eNumEquipmentTypes];
+            public Equipment.EquipmentInfo[] UsedEquipment = new Equipment.EquipmentInfo[(int)Equipment.EquipmentType.eNumEquipmentTypes];
 
             public void ClearUsed()
             {
-                for (int i = 0; i < (int)Equipment.EquipmentType.NumTypes; i++)
+                for (int i = 0; i < (int)Equipment.EquipmentType.eNumEquipmentTypes; i++)
                 {
                     UsedEquipment[i] = null;
                 }
@@ -42,7 +42,7 @@ namespace Lacrosse
 
             public void SetAllTo(int Level)
             {
-                for (int i = 0; i < (int)Equipment.EquipmentType.NumTypes; i++)
+                for (int i = 0; i < (int)Equipment.EquipmentType.eNumEquipmentTypes; i++)
                 {
                     UpgradeLevel[i] = Level;
                 }
@@ -241,10 +241,10 @@ namespace Lacrosse
             {
                 OurUpgrades.ClearUsed();
 
-                if (Game.GameMan.DifficultyLevel == GameManager.AIDifficultyLevel.Easy)
+                if (Game.GameMan.DifficultyLevel == Settings.Difficulty.eEasy)
                 {
                     OurUpgrades.SetAllTo(2);
-                    OurUpgrades.UpgradeLevel[(int)Equipment.EquipmentType.Footwork] = 3;
+                    OurUpgrades.UpgradeLevel[(int)Equipment.EquipmentType.eShoes] = 3;
                 }
                 else
                 {
@@ -3975,9 +3975,9 @@ namespace Lacrosse
             {
                 foreach (Player P in mPlayers)
                 {
-                    // A player who dashes without the ball forces their controller onto another
-                    // player.
-                    if ((P.Actions & Player.ActionMask.PowerBaseDash) > 0)
+                    // A player who asks for a change without the ball hands their controller to
+                    // another player.
+                    if ((P.Actions & (int)Player.ActionBits.eChangePlayer) > 0)
                     {
                         if ( ( Game.GameMan.MatchBall.mHeldBy != P || Game.GameMan.MatchBall.mState != Ball.BallStates.BallStateHeld ))
                         {
@@ -4138,7 +4138,7 @@ namespace Lacrosse
             /// </summary>
             public void GiveBaseEquipment()
             {
-                for (int i = 0; i < (int)Equipment.EquipmentType.NumTypes; i++)
+                for (int i = 0; i < (int)Equipment.EquipmentType.eNumEquipmentTypes; i++)
                 {
                     int Item = Game.GameMan.mEquipment.GetIndexOfType((int)Equipment.GameRanking.Rookie,(Equipment.EquipmentType)i );
                     EquipmentOwned[Item] = true;

@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Microsoft.Xna.Framework.GamerServices;
+
+namespace Lacrosse.Tests
+{
+    /// <summary>
+    /// Runs the game as Program does (new Game, Run) in an AppDomain of its own, so that its
+    /// statics start afresh, with standard input fed one pad line per logic step by the test and
+    /// standard output (the screen text) kept for it.
+    /// </summary>
+    public class GameRun : MarshalByRefObject, IDisposable
+    {
+        private AppDomain mDomain;
+        private GameRun mRemote;
+
+        // Inside the game's domain
+        private readonly Queue<string> mLines = new Queue<string>();
+        private readonly StringWriter mOut = new StringWriter();
+        private Lacrosse.Game mGame;
+        private Thread mThread;
+        private Exception mCrash;
+
+        /// <summary>
+        /// Starts the game. Saves go to a new folder; fullGame ends the trial as a test may.
+        /// </summary>
+        public static GameRun Start(bool fullGame, string saves = null)
+        {
+            GameRun run = new GameRun();
+            run.Saves = saves ?? Path.Combine(Path.GetTempPath(), "lacrosse-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(run.Saves);
+            AppDomainSetup setup = new AppDomainSetup();
+            setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
+            run.mDomain = AppDomain.CreateDomain("game", null, setup);
+            run.mRemote = (GameRun)run.mDomain.CreateInstanceAndUnwrap(typeof(GameRun).Assembly.FullName, typeof(GameRun).FullName);
+            run.mRemote.Begin(fullGame, run.Saves);
+            return run;
+        }
+
+        public string Saves { get; private set; }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        private void Begin(bool fullGame, string saves)
+        {
+            Environment.SetEnvironmentVariable("LACROSSE_SAVES", saves);
+            if (fullGame)
+            {
+                Guide.SimulateTrialMode = false;
+            }
+            Console.SetIn(new LineFeed(this));
+            Console.SetOut(TextWriter.Synchronized(mOut));
+            mThread = new Thread(() =>
+            {
+                try
+                {
+                    using (Lacrosse.Game game = new Lacrosse.Game())
+                    {
+                        mGame = game;
+                        game.Run();
+                    }
+                }
+                catch (ThreadAbortException)
+                {
+                }
+                catch (Exception e)
+                {
+                    mCrash = e;
+                }
+                lock (mLines)
+                {
+                    Monitor.PulseAll(mLines);
+                }
+            });
+            mThread.Start();
+        }
+
+        /// <summary>
+        /// Hands the game one pad line (one logic step) and waits until it has been read.
+        /// </summary>
+        public void Send(string line)
+        {
+            mRemote.Enqueue(line);
+        }
+
+        /// <summary>
+        /// Feeds empty lines until the latest screen holds the text; fails after maxSteps.
+        /// </summary>
+        public void WaitFor(string text, int maxSteps = 20000)
+        {
+            for (int i = 0; i < maxSteps; i++)
+            {
+                if (Screen.Contains(text))
+                {
+                    return;
+                }
+                Send("");
+            }
+            throw new Exception("\"" + text + "\" not shown; last screen:\n" + Screen);
+        }
+
+        /// <summary>
+        /// Feeds the lines, each followed by one empty line so a press is released again.
+        /// </summary>
+        public void Press(params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                Send(line);
+                Send("");
+            }
+        }
+
+        /// <summary>
+        /// The text of the last frame printed.
+        /// </summary>
+        public string Screen
+        {
+            get
+            {
+                string all = Output;
+                int at = all.LastIndexOf("--- frame ", StringComparison.Ordinal);
+                return at < 0 ? "" : all.Substring(at);
+            }
+        }
+
+        public string Output
+        {
+            get { return mRemote.ReadOutput(); }
+        }
+
+        /// <summary>
+        /// Runs a function on the game's own state, inside its domain.
+        /// </summary>
+        public T Get<T>(Func<T> read)
+        {
+            return (T)mRemote.Call(read);
+        }
+
+        public bool Ended
+        {
+            get { return mRemote.HasEnded(); }
+        }
+
+        private object Call(Delegate read)
+        {
+            return read.DynamicInvoke();
+        }
+
+        private string ReadOutput()
+        {
+            if (mCrash != null)
+            {
+                throw new Exception("The game crashed: " + mCrash);
+            }
+            return mOut.ToString();
+        }
+
+        private bool HasEnded()
+        {
+            return !mThread.IsAlive;
+        }
+
+        private void Enqueue(string line)
+        {
+            lock (mLines)
+            {
+                mLines.Enqueue(line);
+                Monitor.PulseAll(mLines);
+                while (mLines.Count > 0 && mThread.IsAlive)
+                {
+                    Monitor.Wait(mLines, 100);
+                }
+            }
+            if (mCrash != null)
+            {
+                throw new Exception("The game crashed: " + mCrash);
+            }
+        }
+
+        private string Dequeue()
+        {
+            lock (mLines)
+            {
+                while (mLines.Count == 0)
+                {
+                    Monitor.Wait(mLines);
+                }
+                string line = mLines.Dequeue();
+                Monitor.PulseAll(mLines);
+                return line;
+            }
+        }
+
+        private void Stop()
+        {
+            if (mThread.IsAlive && mGame != null)
+            {
+                mGame.Exit();
+                lock (mLines)
+                {
+                    mLines.Enqueue("");
+                    mLines.Enqueue("");
+                    Monitor.PulseAll(mLines);
+                }
+                mThread.Join(5000);
+            }
+        }
+
+        public void Dispose()
+        {
+            if (mRemote != null)
+            {
+                mRemote.Stop();
+                try
+                {
+                    AppDomain.Unload(mDomain);
+                }
+                catch (CannotUnloadAppDomainException)
+                {
+                }
+                mRemote = null;
+            }
+        }
+
+        /// <summary>
+        /// Standard input of the game: each line is handed over by the test.
+        /// </summary>
+        private class LineFeed : TextReader
+        {
+            private readonly GameRun mRun;
+
+            public LineFeed(GameRun run)
+            {
+                mRun = run;
+            }
+
+            public override string ReadLine()
+            {
+                return mRun.Dequeue();
+            }
+        }
+    }
+}
