@@ -1309,7 +1309,7 @@ namespace Lacrosse
 
 
 
-            if (Game.GameMan.GameType == GameManager.eGameTypes.PassingGame)
+            if (Game.GameMan.GameType == GameManager.eGameTypes.PassingGame && mHome)
             {
                 NumPlayers = 1;
             }
