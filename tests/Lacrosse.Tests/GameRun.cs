@@ -19,6 +19,7 @@ namespace Lacrosse.Tests
         // Inside the game's domain
         private readonly Queue<string> mLines = new Queue<string>();
         private readonly StringWriter mOut = new StringWriter();
+        private TextWriter mSyncOut;
         private Lacrosse.Game mGame;
         private Thread mThread;
         private Exception mCrash;
@@ -54,7 +55,8 @@ namespace Lacrosse.Tests
                 Guide.SimulateTrialMode = false;
             }
             Console.SetIn(new LineFeed(this));
-            Console.SetOut(TextWriter.Synchronized(mOut));
+            mSyncOut = TextWriter.Synchronized(mOut);
+            Console.SetOut(mSyncOut);
             mThread = new Thread(() =>
             {
                 try
@@ -158,7 +160,10 @@ namespace Lacrosse.Tests
             {
                 throw new Exception("The game crashed: " + mCrash);
             }
-            return mOut.ToString();
+            lock (mSyncOut)
+            {
+                return mOut.ToString();
+            }
         }
 
         private bool HasEnded()
