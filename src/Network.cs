@@ -1014,9 +1014,13 @@ namespace Lacrosse
                 if (!gamer.IsReady)
                     return false;
             }
-            if (NetSession.SessionState == NetworkSessionState.Lobby && IAmServer)
+            // The update and draw threads both get here; the lock lets only one of them start the game.
+            lock (NetSession)
             {
-                NetSession.StartGame();
+                if (NetSession.SessionState == NetworkSessionState.Lobby && IAmServer)
+                {
+                    NetSession.StartGame();
+                }
             }
             return true;
         }

@@ -1,6 +1,7 @@
 // Stand-in for XNA Game Studio 3.1: Microsoft.Xna.Framework.Net.NetworkSession (sessions over UDP on 127.0.0.1 only).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -809,8 +810,12 @@ namespace Microsoft.Xna.Framework.Net
                 g.mReady = m.Ready;
                 ordered.Add(g);
             }
-            mAll.Clear();
-            mAll.AddRange(ordered);
+            // As in XNA, the list changes only when gamers join, leave or move, so other threads may enumerate it meanwhile.
+            if (!ordered.SequenceEqual(mAll))
+            {
+                mAll.Clear();
+                mAll.AddRange(ordered);
+            }
 
             // The host gamer is the first gamer of the host machine.
             mHost = mAll.Find(x => x.mMachine == HostMachine);
