@@ -777,6 +777,8 @@ namespace Lacrosse
                 // must be usable as a file name.
                 def.FileName = Game.GameMan.DivisionNames[Game.MenuMan.CompTeamCurrentDivisionSelectIndex] + "\\" + def.TeamName + ".xml";
                 def.LeagueName = Game.GameMan.DivisionNames[Game.MenuMan.CompTeamCurrentDivisionSelectIndex];
+                // A made team has no logo files: the team select screen draws the pad icon for it.
+                def.LogoTex = def.IconTex = Game.MenuMan.mPadTex;
 
 
                 // The team is added to the list only if the save succeeds, and it becomes the

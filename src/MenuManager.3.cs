@@ -913,7 +913,7 @@ namespace Lacrosse
       TeamsInComp.Clear();
       ClearPlayoffTeams();
       TeamsInComp.Add(Game.GameMan.TeamDefinitions[CompTeamSelectIndex]);
-      LeagueProceedToInfo();
+      ChangeToScreen(LeagueOptionsScreen);
     }
 
     private void ProceedToEdit()
@@ -943,7 +943,7 @@ namespace Lacrosse
     private void LeagueProceedToOpponentSelect()
     {
       SetDefaultGameType();
-      ChangeToScreen(LeagueTeamSelect);
+      ChangeToScreen(LeagueAITeamSelect);
       
     }
 

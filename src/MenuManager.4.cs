@@ -1009,8 +1009,8 @@ namespace Lacrosse
             else
             {
                 // With no saves, the choice screen is skipped and a new season starts in slot 0.
-                Game.MenuMan.CurrentSaveSlot = 0;
                 StartNewLeague();
+                Game.MenuMan.CurrentSaveSlot = 0;
             }
 
             LeagueInfoScreen.mScreenToReturnTo = LeagueChoiceScreen;

@@ -50,6 +50,7 @@ namespace Lacrosse
             SPMenu.Items.Add(new MenuItem("Play Friendly", new UpdateMenuFunc(StartFriendlyFunc), "Choose any two teams and play with up to 4 players on this console"));
             SPMenu.Items.Add(new MenuItem("Season Mode", new UpdateMenuFunc(StartLeague), "Full League Season"));
             SPMenu.Items.Add(new MenuItem("Training", new UpdateMenuFunc(StartTrainingMatch), null));
+            SPMenu.Items.Add(new MenuItem("Edit Teams", new UpdateMenuFunc(EditMenuFunc), null));
 
 
             SPMenu.mTextOffset.X = -200;

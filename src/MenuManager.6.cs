@@ -251,7 +251,7 @@ namespace Lacrosse
 
         public int NumOfficialDivisions()
         {
-            return 2;
+            return 1;
         }
 
 
