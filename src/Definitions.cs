@@ -464,7 +464,7 @@ namespace Lacrosse
                 {
                     StorageContainer container = Game.SaveDevice.OpenContainer(Game.MenuMan.GetContainerName());
                     // Files go in the TeamDefs folder inside the game's storage container.
-                    string filename = Path.Combine(container.Path, "TeamDefs\\" + FileName);
+                    string filename = Path.Combine(container.Path, "TeamDefs", FileName);
 
                     if (NoOverwrite)
                         if (File.Exists(filename))

@@ -991,11 +991,11 @@ namespace Lacrosse {
       }
 
       /// <summary>
-      /// Keeps only the first two division names and drops teams from non-reserved leagues. The
+      /// Keeps only the official division names and drops teams from non-reserved leagues. The
       /// index only advances when nothing is removed, so no entry is skipped.
       /// </summary>
       private void RemoveUserTeams() {
-         DivisionNames.RemoveRange( 2, DivisionNames.Count - 2 );
+         DivisionNames.RemoveRange( Game.MenuMan.NumOfficialDivisions(), DivisionNames.Count - Game.MenuMan.NumOfficialDivisions() );
 
          int i = 0;
          while (i < TeamDefinitions.Count) {
@@ -1005,6 +1005,29 @@ namespace Lacrosse {
                i++;
             }
          }
+      }
+      /// <summary>
+      /// Loads the conferences and teams made in Edit Teams from TeamDefs in the storage
+      /// container, after dropping those of the device chosen before.
+      /// </summary>
+      public void LoadUserDivisions() {
+         RemoveUserTeams();
+         StorageContainer container = Game.SaveDevice.OpenContainer( Game.MenuMan.GetContainerName() );
+         string root = Path.Combine( container.Path, "TeamDefs" );
+         if (Directory.Exists( root )) {
+            foreach (string dir in Directory.GetDirectories( root )) {
+               DivisionNames.Add( Path.GetFileName( dir ) );
+               foreach (string name in Directory.GetFiles( dir )) {
+                  TeamDef T = TeamDef.Load( name );
+                  if (T != null) {
+                     T.LeagueName = Path.GetFileName( dir );
+                     T.LogoTex = T.IconTex = Game.MenuMan.mPadTex;
+                     TeamDefinitions.Add( T );
+                  }
+               }
+            }
+         }
+         container.Dispose();
       }
       public List<TeamDef> TeamDefinitions = new List<TeamDef>();
       public List<string> DivisionNames = new List<string>();

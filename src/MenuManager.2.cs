@@ -104,7 +104,7 @@ namespace Lacrosse
                 // The container is opened only to resolve its root path; custom conference folders
                 // live under TeamDefs beneath it, so the folder name is appended directly to this
                 // path.
-                string totalPath = Path.Combine(container.Path, "TeamDefs\\");
+                string totalPath = Path.Combine(container.Path, "TeamDefs") + Path.DirectorySeparatorChar;
 
                 // see if we have it?
                 if (!Directory.Exists(totalPath + DirName))
@@ -153,7 +153,7 @@ namespace Lacrosse
                 // Open a storage container.
                 StorageContainer container =
                     Game.SaveDevice.OpenContainer(Game.MenuMan.GetContainerName());
-                string totalPath = Path.Combine(container.Path, "TeamDefs\\");
+                string totalPath = Path.Combine(container.Path, "TeamDefs") + Path.DirectorySeparatorChar;
 
                 // truncate conference name
                 if (mDialogString.Length > 32)
@@ -257,7 +257,7 @@ namespace Lacrosse
                 // Open a storage container.
                 StorageContainer container =
                     Game.SaveDevice.OpenContainer(Game.MenuMan.GetContainerName());
-                string totalPath = Path.Combine(container.Path, "TeamDefs\\");
+                string totalPath = Path.Combine(container.Path, "TeamDefs") + Path.DirectorySeparatorChar;
 
                 // Directory.Delete without the recursive flag throws if the conference folder
                 // still holds team files, so only an empty conference is removed; the catch then
@@ -356,7 +356,7 @@ namespace Lacrosse
 
                 // TeamDef.FileName already includes its conference subfolder, so it is combined
                 // with TeamDefs to reach the file.
-                string teamPath = Path.Combine(container.Path, "TeamDefs\\" + Game.GameMan.TeamDefinitions[CompTeamSelectIndex].FileName);
+                string teamPath = Path.Combine(container.Path, "TeamDefs", Game.GameMan.TeamDefinitions[CompTeamSelectIndex].FileName);
 
                 // The file is deleted before the in-memory list is changed, so if the delete
                 // throws the list still matches disk.
@@ -760,7 +760,7 @@ namespace Lacrosse
                 // Open a storage container.
                 StorageContainer container =
                     Game.SaveDevice.OpenContainer(Game.MenuMan.GetContainerName());
-                string totalPath = Path.Combine(container.Path, "TeamDefs\\");
+                string totalPath = Path.Combine(container.Path, "TeamDefs") + Path.DirectorySeparatorChar;
                 // The container is closed right after reading its path; TeamDef.Save opens storage
                 // itself.
                 container.Dispose();
@@ -775,7 +775,7 @@ namespace Lacrosse
 
                 // The file path is conference folder plus team name plus .xml, so the team name
                 // must be usable as a file name.
-                def.FileName = Game.GameMan.DivisionNames[Game.MenuMan.CompTeamCurrentDivisionSelectIndex] + "\\" + def.TeamName + ".xml";
+                def.FileName = Path.Combine(Game.GameMan.DivisionNames[Game.MenuMan.CompTeamCurrentDivisionSelectIndex], def.TeamName + ".xml");
                 def.LeagueName = Game.GameMan.DivisionNames[Game.MenuMan.CompTeamCurrentDivisionSelectIndex];
                 // A made team has no logo files: the team select screen draws the pad icon for it.
                 def.LogoTex = def.IconTex = Game.MenuMan.mPadTex;

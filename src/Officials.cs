@@ -154,7 +154,9 @@ namespace Lacrosse
         }
 
         /// <summary>
-        /// True in a face-off when both teams' takers are crouched at the centre.
+        /// True in a face-off when both teams' takers are crouched at the centre. A goalkeeper
+        /// taker (a drill side of a lone keeper) keeps to his goal and counts as set: he never
+        /// draws, so the other taker wins with his presses.
         /// </summary>
         public bool ReadyForFaceoff()
         {
@@ -167,8 +169,8 @@ namespace Lacrosse
             if (Home == null || Away == null)
                 return false;
 
-            return Home.mState == Player.PlayerState.eFacingOff &&
-                Away.mState == Player.PlayerState.eFacingOff;
+            return (Home.mState == Player.PlayerState.eFacingOff || Home.mRole == Formation.ePlayerRoles.GoalKeeper) &&
+                (Away.mState == Player.PlayerState.eFacingOff || Away.mRole == Formation.ePlayerRoles.GoalKeeper);
         }
 
         /// <summary>
