@@ -18,6 +18,7 @@ namespace Lacrosse.Tests
 
         // Inside the game's domain
         private readonly Queue<string> mLines = new Queue<string>();
+        private bool mReaderWaiting;
         private readonly StringWriter mOut = new StringWriter();
         private TextWriter mSyncOut;
         private Lacrosse.Game mGame;
@@ -83,11 +84,13 @@ namespace Lacrosse.Tests
         }
 
         /// <summary>
-        /// Hands the game one pad line (one logic step) and waits until it has been read.
+        /// Hands the game one pad line (one logic step) and waits until that step has ended and
+        /// the game asks for the next line.
         /// </summary>
         public void Send(string line)
         {
             mRemote.Enqueue(line);
+            mRemote.WaitForReader();
         }
 
         /// <summary>
@@ -144,6 +147,14 @@ namespace Lacrosse.Tests
             return (T)mRemote.Call(read);
         }
 
+        /// <summary>
+        /// Waits until the game asks for its next line, so the step last handed over has ended.
+        /// </summary>
+        public void Sync()
+        {
+            mRemote.WaitForReader();
+        }
+
         public bool Ended
         {
             get { return mRemote.HasEnded(); }
@@ -194,11 +205,25 @@ namespace Lacrosse.Tests
             {
                 while (mLines.Count == 0)
                 {
+                    mReaderWaiting = true;
+                    Monitor.PulseAll(mLines);
                     Monitor.Wait(mLines);
                 }
+                mReaderWaiting = false;
                 string line = mLines.Dequeue();
                 Monitor.PulseAll(mLines);
                 return line;
+            }
+        }
+
+        private void WaitForReader()
+        {
+            lock (mLines)
+            {
+                while (!mReaderWaiting && mThread.IsAlive)
+                {
+                    Monitor.Wait(mLines, 100);
+                }
             }
         }
 

@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Lacrosse.Tests
+{
+    public class MatchResultTests
+    {
+        // Options: Quarter Length down to its shortest (60), back to the main menu, then Local
+        // Game > Play Friendly with pad one on the home side, through equipment to the face-off.
+        private static void StartShortFriendly(GameRun run)
+        {
+            run.WaitFor("start");
+            run.Press("Start");
+            run.WaitFor("exit game");
+            run.Press("DPadDown", "DPadDown", "DPadDown", "DPadDown", "A");
+            run.WaitFor("OPTIONS MENU");
+            run.Press("DPadDown", "DPadDown", "DPadLeft", "B");
+            run.WaitFor("exit game");
+            Assert.Equal(60, run.Get(() => Game.GameSettings.QuarterLength));
+            run.Press("A");
+            run.WaitFor("play friendly");
+            run.Press("A");
+            run.WaitFor("Not Signed In");
+            run.Press("DPadLeft");
+            run.WaitFor("Change Team");
+            run.Press("A");
+            run.WaitFor("Helmet 1");
+            run.Press("A");
+            run.WaitFor("Ball");
+            run.Press("A");
+            run.WaitFor("15:00");
+        }
+
+        // Pad one runs its player to a loose ball (its side's throws wait for it) and presses A
+        // now and then (picking up, passing) until full time.
+        private static void PlayToFullTime(GameRun run)
+        {
+            for (int i = 0; i < 60000; i++)
+            {
+                string move = run.Get(() => PadOneMove());
+                if (move == null)
+                {
+                    return;
+                }
+                run.Send(i % 20 == 0 ? "A" : move);
+            }
+            throw new Exception("full time not reached; " + run.Get(() => Game.GameMan.GameState.ToString()) + " last screen:\n" + run.Screen);
+        }
+
+        // Null at full time, else the stick push that takes pad one's player towards a loose ball.
+        private static string PadOneMove()
+        {
+            if (Game.GameMan.GameState == GameManager.eGameState.FullTime)
+            {
+                return null;
+            }
+            foreach (Player p in Game.GameMan.HomeTeam.mPlayers)
+            {
+                if (p.mPlayerControlled == 0 && Game.GameMan.MatchBall.mHeldBy == null)
+                {
+                    Microsoft.Xna.Framework.Vector3 to = Game.GameMan.MatchBall.mPos - p.GetPos();
+                    if (Math.Abs(to.X) > Math.Abs(to.Y))
+                    {
+                        return to.X > 0 ? "LeftThumbstickRight" : "LeftThumbstickLeft";
+                    }
+                    return to.Y > 0 ? "LeftThumbstickUp" : "LeftThumbstickDown";
+                }
+            }
+            return "";
+        }
+
+        // "W", "L" or "D" for a side's result.
+        private static string Result(int ours, int theirs)
+        {
+            return ours > theirs ? "W" : ours < theirs ? "L" : "D";
+        }
+
+        [Fact]
+        public void AFriendlyPlayedToFullTimeHasGoalsAndShowsThePostGameScreens()
+        {
+            using (GameRun run = GameRun.Start(false))
+            {
+                StartShortFriendly(run);
+                PlayToFullTime(run);
+                int home = run.Get(() => Game.GameMan.HomeTeam.TeamScore);
+                int away = run.Get(() => Game.GameMan.AwayTeam.TeamScore);
+                int homeShots = run.Get(() => Game.GameMan.HomeTeam.TeamStats.NumShots);
+                int awayShots = run.Get(() => Game.GameMan.AwayTeam.TeamStats.NumShots);
+                Assert.True(home + away > 0);
+                run.WaitFor("Proceed", 300);
+                string[] score = run.Screen.Replace("\r", "").Split('\n');
+                Assert.Equal(home.ToString(), score[1]);
+                Assert.Equal(away.ToString(), score[2]);
+
+                run.Press("A");
+                run.WaitFor("STAR PLAYERS", 300);
+                Assert.Contains("G.A.: " + away + "\n", run.Screen.Replace("\r", ""));
+                Assert.Contains("G.A.: " + home + "\n", run.Screen.Replace("\r", ""));
+                run.WaitFor("Buy the full game now?");
+                run.Press("B");
+
+                run.Press("A");
+                run.WaitFor("TEAM STATS");
+                string team = run.Screen.Replace("\r", "");
+                Assert.Contains(Result(home, away) + "\n" + home + "\n", team);
+                Assert.Contains(Result(away, home) + "\n" + away + "\n", team);
+                Assert.True(team.IndexOf("\n" + homeShots + "\n") > 0 && team.IndexOf("\n" + awayShots + "\n") > 0);
+
+                run.Press("A");
+                run.WaitFor("USER STATS");
+                Assert.Contains(Result(home, away) + "  ($", run.Screen);
+                int goals = run.Get(() => Game.GameMan.Controllers[0].ContStats.NumGoalsScored);
+                Assert.Contains("\n" + goals + "  ($", run.Screen.Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void TheGamersCareerStatsGrowAfterAMatch()
+        {
+            string saves;
+            int home, away;
+            using (GameRun run = GameRun.Start(true))
+            {
+                saves = run.Saves;
+                StartShortFriendly(run);
+                PlayToFullTime(run);
+                home = run.Get(() => Game.GameMan.HomeTeam.TeamScore);
+                away = run.Get(() => Game.GameMan.AwayTeam.TeamScore);
+                run.WaitFor("Proceed", 300);
+                run.Press("A");
+                run.WaitFor("STAR PLAYERS", 300);
+            }
+            using (GameRun run = GameRun.Start(true, saves))
+            {
+                run.WaitFor("start");
+                run.Press("Start");
+                run.WaitFor("exit game");
+                run.Press("DPadDown", "DPadDown", "A");
+                run.WaitFor("CAREER STATS");
+                string wld = home > away ? "1/0/0" : home < away ? "0/1/0" : "0/0/1";
+                Assert.Contains(wld + "\n", run.Screen.Replace("\r", ""));
+                Assert.Equal(1, run.Get(() => Game.GameMan.Controllers[0].LifeStats.NumWins + Game.GameMan.Controllers[0].LifeStats.NumLosses));
+            }
+        }
+    }
+}
