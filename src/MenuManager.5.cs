@@ -523,6 +523,7 @@ namespace Lacrosse
             InGameMenu.Items.Add(new MenuItem("Continue Game", new UpdateMenuFunc(ContinueGame), null));
             InGameMenu.Items.Add(new MenuItem("Show Replay", new UpdateMenuFunc(ShowReplay), null));
             InGameMenu.Items.Add(new MenuItem("Controls", new UpdateMenuFunc(ShowInGameControls), null));
+            InGameMenu.Items.Add(new MenuItem("Manage Lineup", new UpdateMenuFunc(SubstitutePlayer), null));
             InGameMenu.Items.Add(new MenuItem("Options", new UpdateMenuFunc(OptionsMenuFunc), null));
             InGameMenu.Items.Add(new MenuItem("Restart Game", new UpdateMenuFunc(ReSetGame), null));
             InGameMenu.Items.Add(new MenuItem("Abandon Game", new UpdateMenuFunc(ReturnToFrontEnd), null));

@@ -101,11 +101,11 @@ namespace Lacrosse.Tests
                 StartMatch(run);
                 run.Press("Start");
                 run.WaitFor("abandon game");
-                foreach (string item in new[] { "continue game", "show replay", "controls", "options", "restart game" })
+                foreach (string item in new[] { "continue game", "show replay", "controls", "manage lineup", "options", "restart game" })
                 {
                     Assert.Contains(item, run.Screen);
                 }
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < 6; i++)
                 {
                     run.Press("DPadDown");
                 }

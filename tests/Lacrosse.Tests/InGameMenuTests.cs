@@ -1,0 +1,210 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace Lacrosse.Tests
+{
+    public class InGameMenuTests
+    {
+        // Main menu -> Local Game -> Play Friendly; pad one takes the home side and the match starts.
+        private static void StartMatch(GameRun run)
+        {
+            run.WaitFor("start");
+            run.Press("Start");
+            run.WaitFor("exit game");
+            run.Press("A");
+            run.WaitFor("play friendly");
+            run.Press("A");
+            run.WaitFor("Not Signed In");
+            run.Press("DPadLeft");
+            run.WaitFor("Change Team");
+            run.Press("A");
+            run.WaitFor("Helmet 1");
+            run.Press("A");
+            run.WaitFor("Ball");
+            run.Press("A");
+            run.WaitFor("15:00");
+        }
+
+        // Plays on until the first face-off is won, then opens the in-game menu.
+        private static void PlayThenOpenMenu(GameRun run, int steps)
+        {
+            StartMatch(run);
+            Until(run, () => Game.GameMan.HomeTeam.TeamStats.NumFaceOffsWon + Game.GameMan.AwayTeam.TeamStats.NumFaceOffsWon == 1, 3000);
+            Steps(run, steps);
+            run.Press("Start");
+            run.WaitFor("abandon game");
+        }
+
+        private static void Steps(GameRun run, int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                run.Send("");
+            }
+        }
+
+        private static int Until(GameRun run, Func<bool> check, int maxSteps)
+        {
+            for (int i = 0; i < maxSteps; i++)
+            {
+                if (run.Get(check))
+                {
+                    return i;
+                }
+                run.Send("");
+            }
+            throw new Exception("not reached; last screen:\n" + run.Screen);
+        }
+
+        // The ball positions the replay buffer holds, as x, y, z triples.
+        private static float[] RecordedBall()
+        {
+            Vector3[] all = (Vector3[])typeof(ReplayManager).GetField("BallPosArray", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.ReplayMan);
+            return all.SelectMany(v => new[] { v.X, v.Y, v.Z }).ToArray();
+        }
+
+        // The drawn ball, or nothing when it is the live one.
+        private static float[] DrawnBall()
+        {
+            Vector3 v = Game.GameMan.MatchBall.mRenderPos;
+            return v == Game.GameMan.MatchBall.mPos ? new float[0] : new[] { v.X, v.Y, v.Z };
+        }
+
+        private static float[] DrawnPlayer()
+        {
+            Vector3 v = Game.GameMan.HomeTeam.mPlayers[1].PI.PRILocation.Translation;
+            return new[] { v.X, v.Y };
+        }
+
+        [Fact]
+        public void ShowReplayPlaysTheRecordedFramesAndYEndsIt()
+        {
+            using (GameRun run = GameRun.Start(false))
+            {
+                // 460 steps fill the 450-frame buffer with play after the face-off.
+                PlayThenOpenMenu(run, 460);
+                double clock = run.Get(() => Game.GameMan.GameClockMS);
+                run.Press("DPadDown", "A");
+                Until(run, () => Game.GameMan.ReplayActive, 10);
+                Steps(run, 2);
+                Assert.DoesNotContain("continue game", run.Screen);
+                Assert.DoesNotContain(" 1ST", run.Screen);
+                float[] recorded = run.Get(() => RecordedBall());
+                System.Collections.Generic.List<string> balls = new System.Collections.Generic.List<string>();
+                System.Collections.Generic.List<string> players = new System.Collections.Generic.List<string>();
+                // Right after each frame the live position is copied for drawing and then replaced by
+                // the replay's; a read in between sees the live ball and is taken again.
+                for (int i = 0; balls.Count < 5 && i < 50; i++)
+                {
+                    Steps(run, 10);
+                    float[] ball = run.Get(() => DrawnBall());
+                    if (ball.Length == 0)
+                    {
+                        continue;
+                    }
+                    bool found = false;
+                    for (int k = 0; k + 2 < recorded.Length; k += 3)
+                    {
+                        found |= recorded[k] == ball[0] && recorded[k + 1] == ball[1] && recorded[k + 2] == ball[2];
+                    }
+                    Assert.True(found, "ball drawn off the recorded path: " + string.Join(",", ball));
+                    balls.Add(string.Join(",", ball));
+                    players.Add(string.Join(",", run.Get(() => DrawnPlayer())));
+                }
+                Assert.True(balls.Distinct().Count() > 1, "ball: " + string.Join(" ", balls));
+                Assert.True(players.Distinct().Count() > 1, "player: " + string.Join(" ", players));
+                Assert.Equal(clock, run.Get(() => Game.GameMan.GameClockMS));
+                Assert.True(run.Get(() => Game.GameMan.ReplayActive));
+
+                run.Press("Y");
+                run.WaitFor("continue game");
+                Assert.False(run.Get(() => Game.GameMan.ReplayActive));
+            }
+        }
+
+        [Fact]
+        public void ContinueGameResumesTheClock()
+        {
+            using (GameRun run = GameRun.Start(false))
+            {
+                PlayThenOpenMenu(run, 10);
+                double clock = run.Get(() => Game.GameMan.GameClockMS);
+                Steps(run, 30);
+                Assert.Equal(clock, run.Get(() => Game.GameMan.GameClockMS));
+                run.Press("A");
+                Steps(run, 30);
+                Assert.True(run.Get(() => Game.GameMan.GameClockMS) > clock);
+                Assert.Contains(" 1ST", run.Screen);
+                Assert.DoesNotContain("continue game", run.Screen);
+            }
+        }
+
+        [Fact]
+        public void ControlsAndOptionsOpenFromTheInGameMenuAndReturnToIt()
+        {
+            using (GameRun run = GameRun.Start(false))
+            {
+                PlayThenOpenMenu(run, 10);
+                run.Press("DPadDown", "DPadDown", "A");
+                run.WaitFor("Show With");
+                Assert.Contains("Proceed", run.Screen);
+                run.Press("A");
+                run.WaitFor("continue game");
+
+                int camera = run.Get(() => Game.GameSettings.CameraMode);
+                run.Press("DPadDown", "DPadDown", "DPadDown", "DPadDown", "A");
+                run.WaitFor("OPTIONS MENU");
+                Assert.Contains("Overhead", run.Screen);
+                run.Press("DPadDown", "DPadDown", "DPadDown", "DPadDown", "DPadRight");
+                run.WaitFor("Classic");
+                Assert.NotEqual(camera, run.Get(() => Game.GameSettings.CameraMode));
+                run.Press("B");
+                run.WaitFor("continue game");
+            }
+        }
+
+        [Fact]
+        public void RestartGameStartsTheMatchAgain()
+        {
+            using (GameRun run = GameRun.Start(false))
+            {
+                PlayThenOpenMenu(run, 60);
+                Assert.True(run.Get(() => Game.GameMan.GameClockMS) > 0);
+                run.Press("DPadDown", "DPadDown", "DPadDown", "DPadDown", "DPadDown", "A");
+                run.WaitFor("15:00");
+                Assert.Equal(0.0, run.Get(() => Game.GameMan.GameClockMS));
+                Assert.Equal(GameManager.eGameState.FaceOff, run.Get(() => Game.GameMan.GameState));
+                Assert.Equal(0, run.Get(() => Game.GameMan.HomeTeam.TeamScore + Game.GameMan.AwayTeam.TeamScore));
+                Assert.DoesNotContain("continue game", run.Screen);
+            }
+        }
+
+        [Fact]
+        public void ManageLineupCallsTheNextAttackLineOn()
+        {
+            using (GameRun run = GameRun.Start(false))
+            {
+                PlayThenOpenMenu(run, 10);
+                run.Press("DPadDown", "DPadDown", "DPadDown", "A");
+                run.WaitFor("MANAGE LINEUP");
+                int line = run.Get(() => Game.GameMan.HomeTeam.CurOLine);
+                int[] next = run.Get(() => NextAttackLineOffThePitch());
+                run.Press("DPadRight");
+                Assert.Equal((line + 1) % run.Get(() => Game.GameMan.HomeTeam.mOLines.Length), run.Get(() => Game.GameMan.HomeTeam.CurOLine));
+                Assert.Equal(next, run.Get(() => Game.GameMan.HomeTeam.mPlayersToComeOn.Select(p => Game.GameMan.HomeTeam.mSquad.IndexOf(p)).ToArray()));
+                run.Press("B");
+                run.WaitFor("continue game");
+            }
+        }
+
+        // Squad places of the home team's next attack line players who are not on the pitch.
+        private static int[] NextAttackLineOffThePitch()
+        {
+            Team t = Game.GameMan.HomeTeam;
+            return t.mOLines[(t.CurOLine + 1) % t.mOLines.Length].Where(p => !t.mPlayers.Contains(p)).Select(p => t.mSquad.IndexOf(p)).ToArray();
+        }
+    }
+}
