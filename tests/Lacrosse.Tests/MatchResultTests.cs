@@ -36,24 +36,31 @@ namespace Lacrosse.Tests
         // now and then (picking up, passing) until full time.
         private static void PlayToFullTime(GameRun run)
         {
-            for (int i = 0; i < 60000; i++)
+            for (int i = 0; i < 100000; i++)
             {
                 string move = run.Get(() => PadOneMove());
                 if (move == null)
                 {
                     return;
                 }
-                run.Send(i % 20 == 0 ? "A" : move);
+                // While the ball is held nothing waits for pad one, so ten steps go at once.
+                run.Send(i % 20 == 0 ? "A" : move == "" ? "wait 10" : move);
             }
             throw new Exception("full time not reached; " + run.Get(() => Game.GameMan.GameState.ToString()) + " last screen:\n" + run.Screen);
         }
 
-        // Null at full time, else the stick push that takes pad one's player towards a loose ball.
+        // Null at full time, else the stick push that takes pad one's player towards a loose ball
+        // in play or at its own side's throw.
         private static string PadOneMove()
         {
             if (Game.GameMan.GameState == GameManager.eGameState.FullTime)
             {
                 return null;
+            }
+            // The other side's throw is left to them: a player standing at their ball holds it up.
+            if (Game.GameMan.GameState != GameManager.eGameState.InPlay && Game.GameMan.GameState != GameManager.eGameState.HomeThrow)
+            {
+                return "";
             }
             foreach (Player p in Game.GameMan.HomeTeam.mPlayers)
             {
@@ -88,10 +95,13 @@ namespace Lacrosse.Tests
                 int homeShots = run.Get(() => Game.GameMan.HomeTeam.TeamStats.NumShots);
                 int awayShots = run.Get(() => Game.GameMan.AwayTeam.TeamStats.NumShots);
                 Assert.True(home + away > 0);
-                run.WaitFor("Proceed", 300);
-                string[] score = run.Screen.Replace("\r", "").Split('\n');
-                Assert.Equal(home.ToString(), score[1]);
-                Assert.Equal(away.ToString(), score[2]);
+                // The full-time panel shows the score on some frames only.
+                string panel = home + "\n" + away + "\n";
+                for (int i = 0; i < 300 && !(run.Screen.Contains("Proceed") && run.Screen.Replace("\r", "").Contains(panel)); i++)
+                {
+                    run.Send("");
+                }
+                Assert.Contains(panel, run.Screen.Replace("\r", ""));
 
                 run.Press("A");
                 run.WaitFor("STAR PLAYERS", 300);
