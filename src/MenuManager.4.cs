@@ -414,6 +414,8 @@ namespace Lacrosse
             TeamSelect.mScreenToReturnTo = ScheduleScreen;
             TeamSelectForceAChoice = true;
             TeamSelectAllowTeamChange = false;
+            TeamSelectMaxAwayTeamControllers = 4;
+            TeamSelectMaxHomeTeamControllers = 4;
             ChangeToScreen(TeamSelect);
         }
 
