@@ -420,6 +420,9 @@ namespace Lacrosse {
 
          LoadAndCreateOfficialDivision( "NLL" );
          LoadLogoTexs();
+         if (Game.SaveDevice != null) {
+            LoadUserDivisions();
+         }
 
          LoadingCompleted = true;
          Game.MenuMan.LoadStatusString = "Ending";

@@ -394,11 +394,10 @@ namespace Lacrosse
             {
                 if (Game.SaveDeviceChosen == Game.SaveDeviceStates.eSaveDeviceChosen)
                 {
-                    // Polls the async result each frame once loading has finished, so the
-                    // teams made on the device follow the official ones. SaveDevice stays null until
+                    // Polls the async result each frame. SaveDevice stays null until
                     // EndShowStorageDeviceSelector has been called, so the check on it makes sure
                     // End is only called once for this result.
-                    if (Game.SaveResult.IsCompleted && Game.GameMan.LoadingCompleted)
+                    if (Game.SaveResult.IsCompleted)
                     {
                         if (Game.SaveDevice == null)
                         {
@@ -412,7 +411,10 @@ namespace Lacrosse
                                     // connected. A null device moves the state to
                                     // eSaveDeviceChosenNull, which stops any further polling.
                                     Settings.Load("UserSettings.xml", ref Game.GameSettings);
-                                    Game.GameMan.LoadUserDivisions();
+                                    // Made teams follow the official ones: before loading is
+                                    // done, the load thread reads them.
+                                    if (Game.GameMan.LoadingCompleted)
+                                        Game.GameMan.LoadUserDivisions();
                                 }
                             }
                             else

@@ -4,6 +4,10 @@ using System.IO;
 using System.Threading;
 using Microsoft.Xna.Framework.GamerServices;
 
+// One game at a time: the storage folder and the network port are named by process-wide
+// environment variables.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Lacrosse.Tests
 {
     /// <summary>
@@ -119,6 +123,53 @@ namespace Lacrosse.Tests
                 Send(line);
                 Send("");
             }
+        }
+
+        /// <summary>
+        /// Pad one runs its player to a loose ball (its side's throws wait for it) and presses A
+        /// now and then (picking up, passing) until full time.
+        /// </summary>
+        public void PlayToFullTime()
+        {
+            for (int i = 0; i < 100000; i++)
+            {
+                string move = Get(() => PadOneMove());
+                if (move == null)
+                {
+                    return;
+                }
+                // While the ball is held nothing waits for pad one, so ten steps go at once.
+                Send(i % 20 == 0 ? "A" : move == "" ? "wait 10" : move);
+            }
+            throw new Exception("full time not reached; " + Get(() => Game.GameMan.GameState.ToString()) + " last screen:\n" + Screen);
+        }
+
+        // Null at full time, else the stick push that takes pad one's player towards a loose ball
+        // in play or at its own side's throw.
+        private static string PadOneMove()
+        {
+            if (Game.GameMan.GameState == GameManager.eGameState.FullTime)
+            {
+                return null;
+            }
+            // The other side's throw is left to them: a player standing at their ball holds it up.
+            if (Game.GameMan.GameState != GameManager.eGameState.InPlay && Game.GameMan.GameState != GameManager.eGameState.HomeThrow)
+            {
+                return "";
+            }
+            foreach (Player p in Game.GameMan.HomeTeam.mPlayers)
+            {
+                if (p.mPlayerControlled == 0 && Game.GameMan.MatchBall.mHeldBy == null)
+                {
+                    Microsoft.Xna.Framework.Vector3 to = Game.GameMan.MatchBall.mPos - p.GetPos();
+                    if (Math.Abs(to.X) > Math.Abs(to.Y))
+                    {
+                        return to.X > 0 ? "LeftThumbstickRight" : "LeftThumbstickLeft";
+                    }
+                    return to.Y > 0 ? "LeftThumbstickUp" : "LeftThumbstickDown";
+                }
+            }
+            return "";
         }
 
         /// <summary>

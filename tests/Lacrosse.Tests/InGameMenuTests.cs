@@ -191,20 +191,21 @@ namespace Lacrosse.Tests
                 run.Press("DPadDown", "DPadDown", "DPadDown", "A");
                 run.WaitFor("MANAGE LINEUP");
                 int line = run.Get(() => Game.GameMan.HomeTeam.CurOLine);
-                int[] next = run.Get(() => NextAttackLineOffThePitch());
                 run.Press("DPadRight");
                 Assert.Equal((line + 1) % run.Get(() => Game.GameMan.HomeTeam.mOLines.Length), run.Get(() => Game.GameMan.HomeTeam.CurOLine));
-                Assert.Equal(next, run.Get(() => Game.GameMan.HomeTeam.mPlayersToComeOn.Select(p => Game.GameMan.HomeTeam.mSquad.IndexOf(p)).ToArray()));
+                string[] called = run.Get(() => new[] { string.Join(",", AttackLineOffThePitch()),
+                    string.Join(",", Game.GameMan.HomeTeam.mPlayersToComeOn.Select(p => Game.GameMan.HomeTeam.mSquad.IndexOf(p))) });
+                Assert.Equal(called[0], called[1]);
                 run.Press("B");
                 run.WaitFor("continue game");
             }
         }
 
-        // Squad places of the home team's next attack line players who are not on the pitch.
-        private static int[] NextAttackLineOffThePitch()
+        // Squad places of the home team's current attack line players who are not on the pitch.
+        private static int[] AttackLineOffThePitch()
         {
             Team t = Game.GameMan.HomeTeam;
-            return t.mOLines[(t.CurOLine + 1) % t.mOLines.Length].Where(p => !t.mPlayers.Contains(p)).Select(p => t.mSquad.IndexOf(p)).ToArray();
+            return t.mOLines[t.CurOLine].Where(p => !t.mPlayers.Contains(p)).Select(p => t.mSquad.IndexOf(p)).ToArray();
         }
     }
 }

@@ -32,51 +32,6 @@ namespace Lacrosse.Tests
             run.WaitFor("15:00");
         }
 
-        // Pad one runs its player to a loose ball (its side's throws wait for it) and presses A
-        // now and then (picking up, passing) until full time.
-        private static void PlayToFullTime(GameRun run)
-        {
-            for (int i = 0; i < 100000; i++)
-            {
-                string move = run.Get(() => PadOneMove());
-                if (move == null)
-                {
-                    return;
-                }
-                // While the ball is held nothing waits for pad one, so ten steps go at once.
-                run.Send(i % 20 == 0 ? "A" : move == "" ? "wait 10" : move);
-            }
-            throw new Exception("full time not reached; " + run.Get(() => Game.GameMan.GameState.ToString()) + " last screen:\n" + run.Screen);
-        }
-
-        // Null at full time, else the stick push that takes pad one's player towards a loose ball
-        // in play or at its own side's throw.
-        private static string PadOneMove()
-        {
-            if (Game.GameMan.GameState == GameManager.eGameState.FullTime)
-            {
-                return null;
-            }
-            // The other side's throw is left to them: a player standing at their ball holds it up.
-            if (Game.GameMan.GameState != GameManager.eGameState.InPlay && Game.GameMan.GameState != GameManager.eGameState.HomeThrow)
-            {
-                return "";
-            }
-            foreach (Player p in Game.GameMan.HomeTeam.mPlayers)
-            {
-                if (p.mPlayerControlled == 0 && Game.GameMan.MatchBall.mHeldBy == null)
-                {
-                    Microsoft.Xna.Framework.Vector3 to = Game.GameMan.MatchBall.mPos - p.GetPos();
-                    if (Math.Abs(to.X) > Math.Abs(to.Y))
-                    {
-                        return to.X > 0 ? "LeftThumbstickRight" : "LeftThumbstickLeft";
-                    }
-                    return to.Y > 0 ? "LeftThumbstickUp" : "LeftThumbstickDown";
-                }
-            }
-            return "";
-        }
-
         // "W", "L" or "D" for a side's result.
         private static string Result(int ours, int theirs)
         {
@@ -89,7 +44,7 @@ namespace Lacrosse.Tests
             using (GameRun run = GameRun.Start(false))
             {
                 StartShortFriendly(run);
-                PlayToFullTime(run);
+                run.PlayToFullTime();
                 int home = run.Get(() => Game.GameMan.HomeTeam.TeamScore);
                 int away = run.Get(() => Game.GameMan.AwayTeam.TeamScore);
                 int homeShots = run.Get(() => Game.GameMan.HomeTeam.TeamStats.NumShots);
@@ -134,7 +89,7 @@ namespace Lacrosse.Tests
             {
                 saves = run.Saves;
                 StartShortFriendly(run);
-                PlayToFullTime(run);
+                run.PlayToFullTime();
                 home = run.Get(() => Game.GameMan.HomeTeam.TeamScore);
                 away = run.Get(() => Game.GameMan.AwayTeam.TeamScore);
                 run.WaitFor("Proceed", 300);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace Lacrosse.Tests
@@ -48,7 +49,8 @@ namespace Lacrosse.Tests
 
         // Both runs go to Network Game > System Link; the host starts a server and the client
         // joins it from the server list. Returns when both lobbies show both gamertags.
-        private static void MeetInTheLobby(GameRun host, GameRun client, string name)
+        // shortQuarters: the host first sets Options > Quarter Length to its shortest (60).
+        private static void MeetInTheLobby(GameRun host, GameRun client, string name, bool shortQuarters = false)
         {
             foreach (GameRun run in new[] { host, client })
             {
@@ -56,6 +58,13 @@ namespace Lacrosse.Tests
                 WaitBoth(run, other, "start");
                 PressBoth(run, other, "Start");
                 WaitBoth(run, other, "network game");
+                if (shortQuarters && run == host)
+                {
+                    PressBoth(run, other, "DPadDown", "DPadDown", "DPadDown", "DPadDown", "A");
+                    WaitBoth(run, other, "OPTIONS MENU");
+                    PressBoth(run, other, "DPadDown", "DPadDown", "DPadLeft", "B");
+                    WaitBoth(run, other, "network game");
+                }
                 PressBoth(run, other, "DPadDown", "A");
                 WaitBoth(run, other, "system link (lan) game");
                 PressBoth(run, other, "A");
@@ -80,7 +89,7 @@ namespace Lacrosse.Tests
             using (GameRun host = GameRun.Start(true))
             using (GameRun client = GameRun.Start(true))
             {
-                MeetInTheLobby(host, client, name);
+                MeetInTheLobby(host, client, name, true);
                 PressBoth(host, client, "DPadLeft");
                 PressBoth(client, host, "DPadRight");
                 PressBoth(host, client, "A");
@@ -113,7 +122,62 @@ namespace Lacrosse.Tests
                 Assert.InRange(cb[1], hb[1] - 1, hb[1] + 1);
                 Assert.Contains(" 1ST", host.Screen);
                 Assert.Contains(" 1ST", client.Screen);
+                Assert.Equal(60f, client.Get(() => Game.GameMan.mQuarterLength));
+
+                // Each pad runs its own player to a loose ball and shoots (A now and then for set pieces), until both reach full time.
+                for (int i = 0; i < 30000; i++)
+                {
+                    string[] moves = { host.Get(() => LocalMove()), client.Get(() => LocalMove()) };
+                    if (moves[0] == null && moves[1] == null)
+                    {
+                        break;
+                    }
+                    host.Send(moves[0] == null ? "" : i % 20 == 0 && moves[0].StartsWith("Left") ? "A" : moves[0]);
+                    client.Send(moves[1] == null ? "" : i % 20 == 0 && moves[1].StartsWith("Left") ? "A" : moves[1]);
+                }
+                // Only the host offers Proceed; both show the same final score, and the host's A takes both to the post-game screens.
+                WaitBoth(host, client, "Proceed", 300);
+                Assert.Equal(host.Get(match), client.Get(match));
+                string[] hs = host.Screen.Replace("\r", "").Split('\n'), cs = client.Screen.Replace("\r", "").Split('\n');
+                Assert.EndsWith(" " + hs[1] + "-" + hs[2], host.Get(match));
+                Assert.Equal(hs[1] + "-" + hs[2], cs[1] + "-" + cs[2]);
+                Assert.DoesNotContain("Proceed", client.Screen);
+                PressBoth(host, client, "A");
+                WaitBoth(host, client, "STAR PLAYERS", 300);
+                WaitBoth(client, host, "STAR PLAYERS", 300);
             }
+        }
+
+        // Null at full time, else this instance's own pad: its player runs to the ball, and with the
+        // ball runs at the other goal and shoots (right stick) from near it.
+        private static string LocalMove()
+        {
+            if (Game.GameMan.GameState == GameManager.eGameState.FullTime)
+            {
+                return null;
+            }
+            foreach (Player p in Game.GameMan.HomeTeam.mPlayers.Concat(Game.GameMan.AwayTeam.mPlayers))
+            {
+                if (Game.GameMan.GameNet.IsLocalGamer(p.mPlayerControlled))
+                {
+                    if (Game.GameMan.MatchBall.mHeldBy != p)
+                    {
+                        return Push("LeftThumbstick", Game.GameMan.MatchBall.mPos - p.GetPos());
+                    }
+                    Microsoft.Xna.Framework.Vector3 to = p.mOpposition.mOurGoal - p.GetPos();
+                    return Push(to.Length() < 10 ? "RightThumbstick" : "LeftThumbstick", to);
+                }
+            }
+            return "";
+        }
+
+        private static string Push(string stick, Microsoft.Xna.Framework.Vector3 to)
+        {
+            if (Math.Abs(to.X) > Math.Abs(to.Y))
+            {
+                return stick + (to.X > 0 ? "Right" : "Left");
+            }
+            return stick + (to.Y > 0 ? "Up" : "Down");
         }
 
         [Fact]

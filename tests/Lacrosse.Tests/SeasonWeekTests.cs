@@ -32,42 +32,6 @@ namespace Lacrosse.Tests
             run.WaitFor("WEEK 1");
         }
 
-        // Pad one runs its player to a loose ball and presses A now and then until full time.
-        private static void PlayToFullTime(GameRun run)
-        {
-            for (int i = 0; i < 60000; i++)
-            {
-                string move = run.Get(() => PadOneMove());
-                if (move == null)
-                {
-                    return;
-                }
-                run.Send(i % 20 == 0 ? "A" : move);
-            }
-            throw new Exception("full time not reached; last screen:\n" + run.Screen);
-        }
-
-        private static string PadOneMove()
-        {
-            if (Game.GameMan.GameState == GameManager.eGameState.FullTime)
-            {
-                return null;
-            }
-            foreach (Player p in Game.GameMan.HomeTeam.mPlayers)
-            {
-                if (p.mPlayerControlled == 0 && Game.GameMan.MatchBall.mHeldBy == null)
-                {
-                    Microsoft.Xna.Framework.Vector3 to = Game.GameMan.MatchBall.mPos - p.GetPos();
-                    if (Math.Abs(to.X) > Math.Abs(to.Y))
-                    {
-                        return to.X > 0 ? "LeftThumbstickRight" : "LeftThumbstickLeft";
-                    }
-                    return to.Y > 0 ? "LeftThumbstickUp" : "LeftThumbstickDown";
-                }
-            }
-            return "";
-        }
-
         // Each fixture of the week as the results screen shows it: home name, "h-a", away name.
         private static string[] WeekFixtures()
         {
@@ -102,7 +66,7 @@ namespace Lacrosse.Tests
                 run.Press("A");
                 run.WaitFor("15:00");
                 Assert.Equal("Rovers", run.Get(() => Game.GameMan.HomeTeam.TeamDefinition.TeamName));
-                PlayToFullTime(run);
+                run.PlayToFullTime();
                 int home = run.Get(() => Game.GameMan.HomeTeam.TeamScore);
                 int away = run.Get(() => Game.GameMan.AwayTeam.TeamScore);
 
