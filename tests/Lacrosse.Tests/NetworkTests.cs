@@ -222,7 +222,6 @@ namespace Lacrosse.Tests
                 Assert.Equal(3, host.Get(() => Game.GameMan.GameNet.NetSession.PrivateGamerSlots));
                 host.Press("2:A");
                 host.WaitFor("only be joined by invitation", 50);
-                Console.WriteLine(host.Screen);
                 Assert.Equal(1, Gamers(host));
             }
         }
