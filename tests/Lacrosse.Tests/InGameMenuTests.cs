@@ -193,9 +193,11 @@ namespace Lacrosse.Tests
                 int line = run.Get(() => Game.GameMan.HomeTeam.CurOLine);
                 run.Press("DPadRight");
                 Assert.Equal((line + 1) % run.Get(() => Game.GameMan.HomeTeam.mOLines.Length), run.Get(() => Game.GameMan.HomeTeam.CurOLine));
-                string[] called = run.Get(() => new[] { string.Join(",", AttackLineOffThePitch()),
-                    string.Join(",", Game.GameMan.HomeTeam.mPlayersToComeOn.Select(p => Game.GameMan.HomeTeam.mSquad.IndexOf(p))) });
-                Assert.Equal(called[0], called[1]);
+                // Each player called on is one of the new line's players off the pitch (one is called
+                // only while a free field player of his kind can make way for him).
+                int[][] called = run.Get(() => new[] { AttackLineOffThePitch(),
+                    Game.GameMan.HomeTeam.mPlayersToComeOn.Select(p => Game.GameMan.HomeTeam.mSquad.IndexOf(p)).ToArray() });
+                Assert.Subset(new System.Collections.Generic.HashSet<int>(called[0]), new System.Collections.Generic.HashSet<int>(called[1]));
                 run.Press("B");
                 run.WaitFor("continue game");
             }
