@@ -30,27 +30,13 @@ namespace Lacrosse.Tests
             run.WaitFor("15:00");
         }
 
-        // Feeds empty lines until the game's state satisfies the check; fails after maxSteps.
-        private static int Until(GameRun run, System.Func<bool> check, int maxSteps)
-        {
-            for (int i = 0; i < maxSteps; i++)
-            {
-                if (run.Get(check))
-                {
-                    return i;
-                }
-                run.Send("");
-            }
-            throw new System.Exception("not reached; last screen:\n" + run.Screen);
-        }
-
         [Fact]
         public void FriendlyReachesTheFirstFaceOffWonAndTheClockRuns()
         {
             using (GameRun run = GameRun.Start(false))
             {
                 StartMatch(run);
-                Until(run, () => Game.GameMan.HomeTeam.TeamStats.NumFaceOffsWon + Game.GameMan.AwayTeam.TeamStats.NumFaceOffsWon == 1, 3000);
+                run.Until(() => Game.GameMan.HomeTeam.TeamStats.NumFaceOffsWon + Game.GameMan.AwayTeam.TeamStats.NumFaceOffsWon == 1, 3000);
                 Assert.NotEqual(GameManager.eGameState.FaceOff, run.Get(() => Game.GameMan.GameState));
                 double clock = run.Get(() => Game.GameMan.GameClockMS);
                 for (int i = 0; i < 30; i++)

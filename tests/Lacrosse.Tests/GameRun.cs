@@ -126,6 +126,54 @@ namespace Lacrosse.Tests
         }
 
         /// <summary>
+        /// From the start to the main menu, then Local Game > Play Friendly with pad one on the
+        /// home side, through equipment and controls to the first face-off.
+        /// </summary>
+        public void StartFriendly()
+        {
+            WaitFor("start");
+            Press("Start");
+            WaitFor("exit game");
+            PlayFriendly();
+        }
+
+        /// <summary>
+        /// From the main menu: Local Game > Play Friendly, pad one on the home side, to the match.
+        /// </summary>
+        public void PlayFriendly()
+        {
+            Press("A");
+            WaitFor("play friendly");
+            Press("A");
+            WaitFor("Not Signed In");
+            Press("DPadLeft");
+            WaitFor("Change Team");
+            Press("A");
+            WaitFor("Helmet 1");
+            Press("A");
+            WaitFor("Ball");
+            Press("A");
+            WaitFor("15:00");
+        }
+
+        /// <summary>
+        /// Feeds the line until the game's state satisfies the check; fails after maxSteps.
+        /// </summary>
+        public int Until(Func<bool> check, int maxSteps, string line = "")
+        {
+            for (int i = 0; i < maxSteps; i++)
+            {
+                Sync();
+                if (Get(check))
+                {
+                    return i;
+                }
+                Send(line);
+            }
+            throw new Exception("not reached; last screen:\n" + Screen);
+        }
+
+        /// <summary>
         /// Pad one runs its player to a loose ball (its side's throws wait for it) and presses A
         /// now and then (picking up, passing) until full time.
         /// </summary>

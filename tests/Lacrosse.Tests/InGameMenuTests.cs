@@ -8,31 +8,12 @@ namespace Lacrosse.Tests
 {
     public class InGameMenuTests
     {
-        // Main menu -> Local Game -> Play Friendly; pad one takes the home side and the match starts.
-        private static void StartMatch(GameRun run)
-        {
-            run.WaitFor("start");
-            run.Press("Start");
-            run.WaitFor("exit game");
-            run.Press("A");
-            run.WaitFor("play friendly");
-            run.Press("A");
-            run.WaitFor("Not Signed In");
-            run.Press("DPadLeft");
-            run.WaitFor("Change Team");
-            run.Press("A");
-            run.WaitFor("Helmet 1");
-            run.Press("A");
-            run.WaitFor("Ball");
-            run.Press("A");
-            run.WaitFor("15:00");
-        }
 
         // Plays on until the first face-off is won, then opens the in-game menu.
         private static void PlayThenOpenMenu(GameRun run, int steps)
         {
-            StartMatch(run);
-            Until(run, () => Game.GameMan.HomeTeam.TeamStats.NumFaceOffsWon + Game.GameMan.AwayTeam.TeamStats.NumFaceOffsWon == 1, 3000);
+            run.StartFriendly();
+            run.Until(() => Game.GameMan.HomeTeam.TeamStats.NumFaceOffsWon + Game.GameMan.AwayTeam.TeamStats.NumFaceOffsWon == 1, 3000);
             Steps(run, steps);
             run.Press("Start");
             run.WaitFor("abandon game");
@@ -44,19 +25,6 @@ namespace Lacrosse.Tests
             {
                 run.Send("");
             }
-        }
-
-        private static int Until(GameRun run, Func<bool> check, int maxSteps)
-        {
-            for (int i = 0; i < maxSteps; i++)
-            {
-                if (run.Get(check))
-                {
-                    return i;
-                }
-                run.Send("");
-            }
-            throw new Exception("not reached; last screen:\n" + run.Screen);
         }
 
         // The ball positions the replay buffer holds, as x, y, z triples.
@@ -88,7 +56,7 @@ namespace Lacrosse.Tests
                 PlayThenOpenMenu(run, 460);
                 double clock = run.Get(() => Game.GameMan.GameClockMS);
                 run.Press("DPadDown", "A");
-                Until(run, () => Game.GameMan.ReplayActive, 10);
+                run.Until(() => Game.GameMan.ReplayActive, 10);
                 Steps(run, 2);
                 Assert.DoesNotContain("continue game", run.Screen);
                 Assert.DoesNotContain(" 1ST", run.Screen);

@@ -18,18 +18,7 @@ namespace Lacrosse.Tests
             run.Press("DPadDown", "DPadDown", "DPadLeft", "B");
             run.WaitFor("exit game");
             Assert.Equal(60, run.Get(() => Game.GameSettings.QuarterLength));
-            run.Press("A");
-            run.WaitFor("play friendly");
-            run.Press("A");
-            run.WaitFor("Not Signed In");
-            run.Press("DPadLeft");
-            run.WaitFor("Change Team");
-            run.Press("A");
-            run.WaitFor("Helmet 1");
-            run.Press("A");
-            run.WaitFor("Ball");
-            run.Press("A");
-            run.WaitFor("15:00");
+            run.PlayFriendly();
         }
 
         // "W", "L" or "D" for a side's result.

@@ -8,40 +8,6 @@ namespace Lacrosse.Tests
     // animation events (SkinnedModel) and the pad.
     public class RulesPlayTests
     {
-        // Main menu -> Local Game -> Play Friendly; pad one takes the home side; the match starts.
-        private static void StartMatch(GameRun run)
-        {
-            run.WaitFor("start");
-            run.Press("Start");
-            run.WaitFor("exit game");
-            run.Press("A");
-            run.WaitFor("play friendly");
-            run.Press("A");
-            run.WaitFor("Not Signed In");
-            run.Press("DPadLeft");
-            run.WaitFor("Change Team");
-            run.Press("A");
-            run.WaitFor("Helmet 1");
-            run.Press("A");
-            run.WaitFor("Ball");
-            run.Press("A");
-            run.WaitFor("15:00");
-        }
-
-        // Feeds the line until the game's state satisfies the check; fails after maxSteps.
-        private static int Until(GameRun run, System.Func<bool> check, int maxSteps, string line = "")
-        {
-            for (int i = 0; i < maxSteps; i++)
-            {
-                run.Sync();
-                if (run.Get(check))
-                {
-                    return i;
-                }
-                run.Send(line);
-            }
-            throw new System.Exception("not reached; last screen:\n" + run.Screen);
-        }
 
         // Index in the home team of the forward pad one is given, in the game's domain.
         private static int sCarrier = -1;
@@ -75,8 +41,8 @@ namespace Lacrosse.Tests
         // centre between the goals with nobody near; the game's draws are seeded.
         private static void ToPadOneCarrying(GameRun run)
         {
-            StartMatch(run);
-            Until(run, () => Game.GameMan.GameState == GameManager.eGameState.InPlay, 3000);
+            run.StartFriendly();
+            run.Until(() => Game.GameMan.GameState == GameManager.eGameState.InPlay, 3000);
             run.Get(() =>
             {
                 Game.GameMan.SetPieceRand = new System.Random(1);
