@@ -157,6 +157,26 @@ namespace Lacrosse.Tests
         }
 
         /// <summary>
+        /// From the main menu (full game): Local Game > Season Mode, the first team, Num Teams down
+        /// to four (bracket of two), the next team as opposition and two drawn by the game, to the
+        /// first week's fixtures.
+        /// </summary>
+        public void StartFourTeamSeason()
+        {
+            Press("A");
+            WaitFor("season mode");
+            Press("DPadDown", "A");
+            WaitFor("CHOOSE YOUR TEAM");
+            Press("A");
+            WaitFor("SEASON OPTIONS");
+            Press("DPadLeft", "DPadLeft", "DPadLeft", "DPadLeft", "DPadLeft");
+            Press("DPadDown", "DPadDown", "DPadDown", "A");
+            WaitFor("CHOOSE OPPOSITION");
+            Press("DPadDown", "A", "Start");
+            WaitFor("WEEK 1");
+        }
+
+        /// <summary>
         /// Feeds the line until the game's state satisfies the check; fails after maxSteps.
         /// </summary>
         public int Until(Func<bool> check, int maxSteps, string line = "")

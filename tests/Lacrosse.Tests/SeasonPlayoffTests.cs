@@ -12,17 +12,7 @@ namespace Lacrosse.Tests
             run.WaitFor("start");
             run.Press("Start");
             run.WaitFor("exit game");
-            run.Press("A");
-            run.WaitFor("season mode");
-            run.Press("DPadDown", "A");
-            run.WaitFor("CHOOSE YOUR TEAM");
-            run.Press("A");
-            run.WaitFor("SEASON OPTIONS");
-            run.Press("DPadLeft", "DPadLeft", "DPadLeft", "DPadLeft", "DPadLeft");
-            run.Press("DPadDown", "DPadDown", "DPadDown", "A");
-            run.WaitFor("CHOOSE OPPOSITION");
-            run.Press("DPadDown", "A", "Start");
-            run.WaitFor("WEEK 1");
+            run.StartFourTeamSeason();
         }
 
         // The regular season over: each team (in TeamsInComp order) won the given number of its

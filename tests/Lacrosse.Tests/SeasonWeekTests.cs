@@ -19,17 +19,7 @@ namespace Lacrosse.Tests
             run.WaitFor("OPTIONS MENU");
             run.Press("DPadDown", "DPadDown", "DPadLeft", "B");
             run.WaitFor("exit game");
-            run.Press("A");
-            run.WaitFor("season mode");
-            run.Press("DPadDown", "A");
-            run.WaitFor("CHOOSE YOUR TEAM");
-            run.Press("A");
-            run.WaitFor("SEASON OPTIONS");
-            run.Press("DPadLeft", "DPadLeft", "DPadLeft", "DPadLeft", "DPadLeft");
-            run.Press("DPadDown", "DPadDown", "DPadDown", "A");
-            run.WaitFor("CHOOSE OPPOSITION");
-            run.Press("DPadDown", "A", "Start");
-            run.WaitFor("WEEK 1");
+            run.StartFourTeamSeason();
         }
 
         // Each fixture of the week as the results screen shows it: home name, "h-a", away name.
