@@ -527,6 +527,7 @@ namespace Lacrosse
             InGameMenu.Items.Add(new MenuItem("Options", new UpdateMenuFunc(OptionsMenuFunc), null));
             InGameMenu.Items.Add(new MenuItem("Restart Game", new UpdateMenuFunc(ReSetGame), null));
             InGameMenu.Items.Add(new MenuItem("Abandon Game", new UpdateMenuFunc(ReturnToFrontEnd), null));
+            InGameMenu.Items.Add(new MenuItem("Debug Menu", new UpdateMenuFunc(ShowDebugMenu), null));
             InGameMenu.mFrameScale.X = 1.5f;
             InGameMenu.mFrameScale.Y = 1.9f;
             InGameMenu.mTextOffset.X = -200;
@@ -542,7 +543,7 @@ namespace Lacrosse
             SubstitutesMenu.mFrameScale.X = 2.5f;
             SubstitutesMenu.mFrameScale.Y = 1.9f;
             
-            // DebugMenu is a child of InGameMenu, yet no item in the in-game menu opens it.
+            // DebugMenu is a child of InGameMenu, opened by its last item.
             DebugMenu = new MenuScreen("", mBackScreen[3], MenuScreen.Justification.eLeft, InGameMenu, false, false);
             DebugMenu.Items.Add(new MenuItem("Toggle Debug Camera", new UpdateMenuFunc(DebugCamera), null));
             DebugMenu.Items.Add(new MenuItem("Show FPS", new UpdateMenuFunc(ShowFPS), null));

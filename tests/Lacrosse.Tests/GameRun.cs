@@ -220,16 +220,18 @@ namespace Lacrosse.Tests
             {
                 return null;
             }
-            // The other side's throw is left to them: a player standing at their ball holds it up.
-            if (Game.GameMan.GameState != GameManager.eGameState.InPlay && Game.GameMan.GameState != GameManager.eGameState.HomeThrow)
+            bool awayThrow = Game.GameMan.GameState == GameManager.eGameState.AwayThrow;
+            if (!awayThrow && Game.GameMan.GameState != GameManager.eGameState.InPlay && Game.GameMan.GameState != GameManager.eGameState.HomeThrow)
             {
                 return "";
             }
             foreach (Player p in Game.GameMan.HomeTeam.mPlayers)
             {
-                if (p.mPlayerControlled == 0 && Game.GameMan.MatchBall.mHeldBy == null)
+                // The other side's throw is left to them, but pad one's player must leave the spot
+                // (5 units) or it is never taken.
+                Microsoft.Xna.Framework.Vector3 to = awayThrow ? p.GetPos() - Game.GameMan.mSetPiecePosn : Game.GameMan.MatchBall.mPos - p.GetPos();
+                if (p.mPlayerControlled == 0 && Game.GameMan.MatchBall.mHeldBy == null && (!awayThrow || to.LengthSquared() < 6 * 6))
                 {
-                    Microsoft.Xna.Framework.Vector3 to = Game.GameMan.MatchBall.mPos - p.GetPos();
                     if (Math.Abs(to.X) > Math.Abs(to.Y))
                     {
                         return to.X > 0 ? "LeftThumbstickRight" : "LeftThumbstickLeft";

@@ -143,13 +143,10 @@ namespace Lacrosse.Tests
         {
             using (GameRun run = GameRun.Start(false))
             {
-                ToMainMenu(run);
-                // No item or button of the game opens the debug menu; its own opener is called.
-                run.Get(() =>
-                {
-                    typeof(MenuManager).GetMethod("ShowDebugMenu", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Game.MenuMan, null);
-                    return true;
-                });
+                run.StartFriendly();
+                run.Press("Start");
+                run.WaitFor("debug menu");
+                run.Press("DPadDown", "DPadDown", "DPadDown", "DPadDown", "DPadDown", "DPadDown", "DPadDown", "A");
                 run.WaitFor("roboref", 20);
                 // The debug camera hides the menu, so it is chosen last.
                 run.Press("DPadDown", "A", "DPadDown", "A", "DPadDown", "A", "DPadDown", "A");

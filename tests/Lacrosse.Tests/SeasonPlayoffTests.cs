@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -82,6 +84,59 @@ namespace Lacrosse.Tests
                 run.Press("A");
                 run.WaitFor("exit game");
             }
+        }
+
+        [Fact]
+        public void WinningTheFinalShowsTheWonScreenAndSavesTheSeason()
+        {
+            using (GameRun run = GameRun.Start(true))
+            {
+                StartFourTeamSeason(run);
+                run.Get(() => EndRegularSeason(new[] { 6, 3, 2, 1 }));
+                run.Press("X");
+                run.WaitFor("STANDINGS");
+                run.Press("A");
+                run.WaitFor("NATIONAL CHAMPIONSHIP");
+                run.Press("A");
+                run.WaitFor("Not Signed In");
+                run.Press("DPadLeft", "A");
+                run.WaitFor("Helmet 1");
+                run.Press("A");
+                run.WaitFor("Ball");
+                run.Press("A");
+                run.WaitFor("15:00");
+                // Each quarter's clock, once in play after the stats, is moved to its last tenth of a
+                // second; Rovers lead the last.
+                for (int i = 0; i < 20000 && run.Get(() => Game.GameMan.GameState) != GameManager.eGameState.FullTime; i++)
+                {
+                    run.Get(() => EndQuarterSoon());
+                    run.Send(i % 20 == 0 ? "A" : "wait 10");
+                }
+                run.WaitFor("Proceed", 300);
+                run.Press("A");
+                run.WaitFor("STAR PLAYERS", 300);
+                run.Press("A", "A", "A");
+                run.Until(() => Game.MenuMan.CurrentScreen == Game.MenuMan.LeagueWonScreen, 100);
+                string saved = File.ReadAllText(Directory.GetFiles(run.Saves, "LeagueProgress0.dat", SearchOption.AllDirectories).Single());
+                Assert.Contains("<WeekNo>" + run.Get(() => Game.MenuMan.CurrLeagueCompInfo.WeekNo) + "</WeekNo>", saved);
+                run.Press("A");
+                run.WaitFor("exit game");
+            }
+        }
+
+        private static bool EndQuarterSoon()
+        {
+            GameManager gm = Game.GameMan;
+            if (gm.GameState == GameManager.eGameState.InPlay && !Game.OSDRend.IsStatDisplayActive())
+            {
+                gm.GameClockMS = Math.Max(gm.GameClockMS, gm.mQuarterLength * (gm.QuartersPlayed + 1) * 1000.0 - 100.0);
+                if (gm.QuartersPlayed == 3)
+                {
+                    gm.HomeTeam.TeamScore = gm.AwayTeam.TeamScore + 1;
+                    gm.HomeTeam.UpdateScoreStrings();
+                }
+            }
+            return true;
         }
     }
 }
