@@ -213,7 +213,7 @@ namespace Lacrosse.Tests
         }
 
         // Null at full time, else the stick push that takes pad one's player towards a loose ball
-        // in play or at its own side's throw.
+        // in play or at its own side's throw, or off the spot at the other side's throw.
         private static string PadOneMove()
         {
             if (Game.GameMan.GameState == GameManager.eGameState.FullTime)
@@ -227,8 +227,7 @@ namespace Lacrosse.Tests
             }
             foreach (Player p in Game.GameMan.HomeTeam.mPlayers)
             {
-                // The other side's throw is left to them, but pad one's player must leave the spot
-                // (5 units) or it is never taken.
+                // The other side's throw waits while a home player stands within 5 units of the spot.
                 Microsoft.Xna.Framework.Vector3 to = awayThrow ? p.GetPos() - Game.GameMan.mSetPiecePosn : Game.GameMan.MatchBall.mPos - p.GetPos();
                 if (p.mPlayerControlled == 0 && Game.GameMan.MatchBall.mHeldBy == null && (!awayThrow || to.LengthSquared() < 6 * 6))
                 {
