@@ -460,9 +460,11 @@ namespace Lacrosse
             SanityCheck();
             if (Game.SaveDevice != null && Game.SaveDevice.IsConnected && !string.IsNullOrEmpty(FileName))
             {
+                StorageContainer container = null;
+                Stream stream = null;
                 try
                 {
-                    StorageContainer container = Game.SaveDevice.OpenContainer(Game.MenuMan.GetContainerName());
+                    container = Game.SaveDevice.OpenContainer(Game.MenuMan.GetContainerName());
                     // Files go in the TeamDefs folder inside the game's storage container.
                     string filename = Path.Combine(container.Path, "TeamDefs", FileName);
 
@@ -474,16 +476,21 @@ namespace Lacrosse
                             return false;
                         }
 
-                    Stream stream = File.Create(filename);
+                    stream = File.Create(filename);
                     XmlSerializer corridorSerializer = new XmlSerializer(typeof(TeamDef));
                     corridorSerializer.Serialize(stream, this);
                     stream.Close();
                     container.Dispose();
+                    container = null;
 
                     Game.MenuMan.PopInfoDialog("Save Successful");
                 }
                 catch (Exception)
                 {
+                    if (stream != null)
+                        stream.Close();
+                    if (container != null)
+                        container.Dispose();
                     Game.MenuMan.PopInfoDialog("Save Device Error");
                     // A bad file name is the likely cause of the exception, so the dialog gets a
                     // hint when the name has other characters.
