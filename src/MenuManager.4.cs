@@ -898,7 +898,7 @@ namespace Lacrosse
 
                         // The home team advances only with a strictly higher score, so a tie sends
                         // the away team through.
-                        if (HomeTeam.HomeScores[Game.MenuMan.CurrLeagueCompInfo.WeekNo - 1] > AwayTeam.AwayScores[Game.MenuMan.CurrLeagueCompInfo.WeekNo - 1])
+                        if (HomeTeam.HomeScores[Game.MenuMan.CurrLeagueCompInfo.NumRegularSeasonGames + i] > AwayTeam.AwayScores[Game.MenuMan.CurrLeagueCompInfo.NumRegularSeasonGames + i])
                         {
                             Game.MenuMan.TeamsInCompPlayoffs[Index].Add(HomeTeam.TeamDefinition);
                         }
