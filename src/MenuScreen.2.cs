@@ -129,6 +129,7 @@ namespace Lacrosse
                             }
                     Game.MenuMan.CurrentScreen.IsHidden = false;
                     Game.GameMan.StopRumble();
+                    return;
                 }
 
 

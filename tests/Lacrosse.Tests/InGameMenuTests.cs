@@ -109,6 +109,19 @@ namespace Lacrosse.Tests
         }
 
         [Fact]
+        public void EscapeOpensTheInGameMenuAndItStaysOpen()
+        {
+            using (GameRun run = GameRun.Start(false))
+            {
+                run.StartFriendly();
+                run.Press("Key.Escape");
+                Steps(run, 10);
+                Assert.False(run.Get(() => Game.MenuMan.CurrentScreen.IsHidden));
+                Assert.Contains("continue game", run.Screen);
+            }
+        }
+
+        [Fact]
         public void ControlsAndOptionsOpenFromTheInGameMenuAndReturnToIt()
         {
             using (GameRun run = GameRun.Start(false))
