@@ -468,7 +468,10 @@ namespace Lacrosse
                 this.SearchingForServers = true;
                 SignedInGamer myLocalGamer = CurrentSignedInGamerForMenuController();
                 if (myLocalGamer == null)
+                {
+                    this.SearchingForServers = false;
                     return false;
+                }
                 SignedInGamer[] LocalGamers = { myLocalGamer };
                 
                 NetworkSessionProperties searchProperties = new NetworkSessionProperties();
@@ -492,10 +495,12 @@ namespace Lacrosse
             catch (NetworkException ex)
             {
                 Console.WriteLine("icc " + ex.ToString());
+                this.SearchingForServers = false;
             }
             catch (GamerPrivilegeException ex)
             {
                 Console.WriteLine("icc2 " + ex.ToString());
+                this.SearchingForServers = false;
             }
 
             return true;
@@ -1508,7 +1513,7 @@ namespace Lacrosse
                     {
                         if (LocalGamer.Gamertag == NetSession.AllGamers[i].Gamertag)
                         {
-                            index = (int)LocalGamer.SignedInGamer.PlayerIndex;
+                            index = i;
                         }
                     }
                     if (index != -1)
