@@ -131,6 +131,11 @@ namespace Lacrosse
             {
                 Game.MenuMan.CurrentScreen.IsHidden = false;
             }
+            else
+            {
+                Game.GameMan.HomeTeam.AutoSwapMiddie();
+                Game.GameMan.AwayTeam.AutoSwapMiddie();
+            }
 
             // Only a skip made on this machine is sent, so a skip received from the other side is
             // not echoed back.
