@@ -2221,15 +2221,18 @@ namespace Lacrosse {
             }
 
             if (Name != null) {
+               StorageContainer container = null;
+               Stream stream = null;
+               Stream streamX = null;
                try {
 
-                  StorageContainer container = Game.SaveDevice.OpenContainer( Game.MenuMan.GetContainerName() );
+                  container = Game.SaveDevice.OpenContainer( Game.MenuMan.GetContainerName() );
                   string FileName = Path.Combine(container.Path, Name + ".Stats");
 
                   Controllers[i].LifeStats.Reset();
                   if (File.Exists(FileName)) {
                      // Open the file.
-                     Stream stream = File.OpenRead(FileName);
+                     stream = File.OpenRead(FileName);
 
                      // Read the data from the file.
                      XmlSerializer serializer = new XmlSerializer(typeof(Team.Stats));
@@ -2243,7 +2246,7 @@ namespace Lacrosse {
                   Controllers[i].LifeStats.Add( Controllers[i].ContStats );
 
                   // Create the file.
-                  Stream streamX = File.Create( FileName );
+                  streamX = File.Create( FileName );
 
                   // Convert the object to XML data and put it in the stream.
                   XmlSerializer serializerX = new XmlSerializer( typeof( Team.Stats ) );
@@ -2255,6 +2258,15 @@ namespace Lacrosse {
                   container.Dispose();
 
                } catch (Exception) {
+                  if (stream != null) {
+                     stream.Close();
+                  }
+                  if (streamX != null) {
+                     streamX.Close();
+                  }
+                  if (container != null) {
+                     container.Dispose();
+                  }
                   Game.MenuMan.PopInfoDialog( "Error Saving Stats" );
                }
             }

@@ -964,6 +964,8 @@ namespace Lacrosse
 
       string s = "LeagueProgress" + Index.ToString() + ".dat";
 
+      StorageContainer c = null;
+      System.IO.Stream file = null;
       try
       {
         // A missing or disconnected storage device shows an error dialog instead of throwing.
@@ -973,11 +975,11 @@ namespace Lacrosse
           return;
         }
 
-        StorageContainer c = Game.SaveDevice.OpenContainer(Game.MenuMan.GetContainerName());
+        c = Game.SaveDevice.OpenContainer(Game.MenuMan.GetContainerName());
         string Filename = System.IO.Path.Combine(c.Path, s);
-        // An exception from Create or Serialize skips the Close and Dispose calls. The catch then
-        // only shows the error dialog.
-        System.IO.Stream file = System.IO.File.Create(Filename);
+        // An exception from Create or Serialize skips the Close and Dispose calls; the catch
+        // makes them before it shows the error dialog.
+        file = System.IO.File.Create(Filename);
 
         // The extra types are passed to XmlSerializer so that it can handle these types inside
         // LeagueCompInfo.
@@ -989,6 +991,10 @@ namespace Lacrosse
       }
       catch (System.Exception)
       {
+        if (file != null)
+          file.Close();
+        if (c != null)
+          c.Dispose();
         Game.MenuMan.PopInfoDialog("Save Device Error");
       }
      }

@@ -62,12 +62,14 @@ namespace Lacrosse
             if (Game.SaveDevice == null || !Game.SaveDevice.IsConnected)
                 return;
 
+            StorageContainer container = null;
+            Stream stream = null;
             try
             {
-                StorageContainer container = Game.SaveDevice.OpenContainer(Game.MenuMan.GetContainerName());
+                container = Game.SaveDevice.OpenContainer(Game.MenuMan.GetContainerName());
                 string filename = Path.Combine(container.Path, mFileName);
 
-                Stream stream = File.Create(filename);
+                stream = File.Create(filename);
                 XmlSerializer serializer = new XmlSerializer(typeof(Settings));
                 serializer.Serialize(stream, this);
                 stream.Close();
@@ -75,6 +77,10 @@ namespace Lacrosse
             }
             catch (Exception)
             {
+                if (stream != null)
+                    stream.Close();
+                if (container != null)
+                    container.Dispose();
                 Game.MenuMan.PopInfoDialog("Error Saving Settings");
             }
         }
