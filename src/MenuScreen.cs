@@ -27,7 +27,7 @@ namespace Lacrosse
 			mRenderFunc = DefaultRender;
 		}
 
-#if UNUSED_TWIN // a twin of the copy in MenuManager.7.cs, which the callers use
+#if UNUSED_TWIN // a twin of the copy in MenuScreenDefaultRender.cs, which the callers use
 		public enum Justification
 		{
 			Left,
@@ -49,7 +49,7 @@ namespace Lacrosse
 		public bool										ClearScreen = true;
 		public UpdateScreenFunc							mUpdateFunc;
 		public RenderScreenFunc							mRenderFunc;
-#if UNUSED_TWIN // a twin of the copy in MenuManager.7.cs, which the callers use
+#if UNUSED_TWIN // a twin of the copy in MenuScreenDefaultRender.cs, which the callers use
 		private struct Prompt
 		{
 			public Prompt(string sText, Texture2D buttonA, Texture2D buttonB)

@@ -10,7 +10,7 @@ namespace Lacrosse
 {
     public partial class MenuScreen
     {
-#if UNUSED_TWIN // a twin of the copy in MenuManager.7.cs, which the callers use
+#if UNUSED_TWIN // a twin of the copy in MenuScreenDefaultRender.cs, which the callers use
         /// <summary>
         /// One button prompt. IconTex1 must be set for the prompt to be drawn; IconTex2 is optional
         /// and, when set, is drawn right after the first icon.
