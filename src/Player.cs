@@ -522,7 +522,7 @@ namespace Lacrosse
                         mAnimationPlayer.CurrentClip.Duration.TotalSeconds - 0.1f)
                     {
                         SetPos(GetPos().X+1.3f, GetPos().Y);
-                        mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)Player.PlayerState.eNormal], false, false);
+                        mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eIdle], false, false);
                     }
                 }
             }
@@ -592,7 +592,7 @@ namespace Lacrosse
             // Model scale is 8 * weight across and 8 * height / 1.8 tall, then turned half a
             // circle to match the model's facing.
             Matrix SR = Matrix.CreateScale(8 * Info.mWeight, 8 * Info.mWeight,
-                8 * Info.mHeight / LongStickLength);
+                8 * Info.mHeight / 1.8f);
 
             Matrix.Multiply(ref SR, ref mLocation, out WorldTransform);
 
@@ -788,7 +788,7 @@ namespace Lacrosse
 
             Matrix WorldTransform = new Matrix();
             Matrix SR = Matrix.CreateScale(8 * Info.mWeight, 8 * Info.mWeight,
-                8 * Info.mHeight / LongStickLength);
+                8 * Info.mHeight / 1.8f);
             Matrix.Multiply(ref SR, ref mLocation, out WorldTransform);
 
             Matrix RotZ = Matrix.CreateRotationZ(MathHelper.Pi);
@@ -1593,7 +1593,7 @@ namespace Lacrosse
             if (mState == PlayerState.eFacingOff && this != mOurTeam.SetPieceTaker)
             {
                 mState = PlayerState.eNormal;
-                mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)Player.PlayerState.eNormal], true, false);
+                mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eIdle], true, false);
             }
 
             if (Game.GameMan.GameState == GameManager.eGameState.FaceOff)
@@ -3133,7 +3133,7 @@ namespace Lacrosse
                 if (XAdjust < -1.0f) XAdjust = -1.0f;
             if (mPlayerControlled != -1)
             {
-                if (Math.Abs(XAdjust) < StickWidth)
+                if (Math.Abs(XAdjust) < 0.3f)
                 {
                     float Range = 4.0f;
                     XAdjust = (float)Game.GameMan.SetPieceRand.NextDouble() * Range;
@@ -3720,7 +3720,7 @@ namespace Lacrosse
 
                 if (Game.GameMan.mOfficials.CanITakeSetPiece(true))
                 {
-                    if (Game.GameMan.CanIPlayCommentary(StickWidth) &&
+                    if (Game.GameMan.CanIPlayCommentary(0.3f) &&
                         Game.GameMan.PlayedFaceOffCommentary == false)
                     {
                         Game.GameMan.PlayedFaceOffCommentary = true;
@@ -3872,12 +3872,12 @@ namespace Lacrosse
                 Game.GameMan.IsTrainingMatch() == false)
                 mSinBinTimer = 1000.0f;
 
-            mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)Player.PlayerState.eNormal], true, false);
+            mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eIdle], true, false);
             mState = PlayerState.eNormal;
 
             if (mOpposition.SetPieceTaker != null)
             {
-                mOpposition.SetPieceTaker.mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)Player.PlayerState.eNormal], true, false);
+                mOpposition.SetPieceTaker.mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eIdle], true, false);
                 mOpposition.SetPieceTaker.mState = PlayerState.eNormal;
             }
 
@@ -3908,7 +3908,7 @@ namespace Lacrosse
             if (mPlayerControlled != -1)
                 Game.GameMan.Controllers[mPlayerControlled].ContStats.NumFaceOffsWon++;
 
-                mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)Player.PlayerState.eNormal], true, false);
+                mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eIdle], true, false);
                 mState = PlayerState.eNormal;
 
             if (mOpposition.SetPieceTaker != null)
@@ -3920,7 +3920,7 @@ namespace Lacrosse
                 {
                     mOpposition.SetPieceTaker.FallOver(GetPos());
                 }
-                else if (Rand < StickWidth)
+                else if (Rand < 0.3f)
                 {
                     Vector3 Dir = mOpposition.SetPieceTaker.GetPos() - GetPos();
                     Dir += mOpposition.SetPieceTaker.GetPos();
@@ -3928,7 +3928,7 @@ namespace Lacrosse
                 }
                 else
                 {
-                    mOpposition.SetPieceTaker.mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)Player.PlayerState.eNormal], true, false);
+                    mOpposition.SetPieceTaker.mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eIdle], true, false);
                     mOpposition.SetPieceTaker.mAnimationPlayer.FadeOverTime = 0.6f;
                 }
 
@@ -3974,7 +3974,7 @@ namespace Lacrosse
             else
                 mHoldBallTimer = 500 + Game.GameMan.SetPieceRand.NextDouble() * 1500.0f;
 
-            if (Game.GameMan.CanIPlayCommentary(StickWidth))
+            if (Game.GameMan.CanIPlayCommentary(0.3f))
             {
                 if (mOurTeam.NumHumanPlayers > 0)
                 {
@@ -4184,7 +4184,7 @@ namespace Lacrosse
             if (mRole == Formation.ePlayerRoles.GoalKeeper)
             {
                 mAnimationPlayer.StopOverlay();
-                if (Game.GameMan.MatchBall.mPos.Z > LongStickLength) 
+                if (Game.GameMan.MatchBall.mPos.Z > 1.8f) 
                     return (30);
                 if (Game.GameMan.MatchBall.mPos.Z > 0.9f)
                     return (19);
@@ -4304,7 +4304,7 @@ namespace Lacrosse
 
                                 // check for comment
                                 if (Game.GameMan.MatchBall.LastTouchedBy.mHome != mHome &&
-                                    Game.GameMan.CanIPlayCommentary(StickWidth) &&
+                                    Game.GameMan.CanIPlayCommentary(0.3f) &&
                                     Game.GameMan.PostFaceOffPickUp &&
                                     Game.GameMan.MatchBall.BounceCount >= 3)
                                 {
@@ -4367,7 +4367,7 @@ namespace Lacrosse
 
                                     GameManager.SafeNormalize(ref Dir);
                                     float NSpeed = Game.GameMan.MatchBall.mVel.Length() * 
-                                        (0.05f + StickWidth * 
+                                        (0.05f + 0.3f * 
                                         (float)Game.GameMan.SetPieceRand.NextDouble());
                                     Game.GameMan.MatchBall.mVel = Dir * NSpeed;
 
@@ -4447,7 +4447,7 @@ namespace Lacrosse
                                             if (Game.GameMan.SetPieceRand.NextDouble() <
                                                 mOurTeam.NumPassesInARowCompleted / 6.0)
                                             {
-                                                if (Game.GameMan.CanIPlayCommentary(StickWidth))
+                                                if (Game.GameMan.CanIPlayCommentary(0.3f))
                                                 {
                                                     mOurTeam.NumPassesInARowCompleted = 0;
                                                     Game.GameMan.CommentaryCue = Game.CommentarySoundBank.GetCue("GoodPassingOffence");
@@ -4469,7 +4469,7 @@ namespace Lacrosse
                                     
 
                                     mNoPassTimer = 1.0f; // 1s passing ban- intercepted
-                                    if (Game.GameMan.CanIPlayCommentary(Player.StickWidth))
+                                    if (Game.GameMan.CanIPlayCommentary(0.3f))
                                     {
                                         Game.GameMan.CommentaryCue = Game.CommentarySoundBank.GetCue("PassIntercepted");
                                         Game.GameMan.CommentaryCue.Play();
@@ -4806,7 +4806,7 @@ namespace Lacrosse
                     if (mAnimationPlayer.CurrentOverlay == null ||
                         ((int)mAnimationPlayer.CurrentOverlay.Flags & 8) > 0)
                     {
-                        if (mTimeToBall < StickWidth)
+                        if (mTimeToBall < 0.3f)
                         {
                             PlayAppropriateCatchAnim();
                         }
