@@ -477,8 +477,8 @@ namespace Lacrosse
                         }
 
                     stream = File.Create(filename);
-                    XmlSerializer corridorSerializer = new XmlSerializer(typeof(TeamDef));
-                    corridorSerializer.Serialize(stream, this);
+                    XmlSerializer serializer = new XmlSerializer(typeof(TeamDef));
+                    serializer.Serialize(stream, this);
                     stream.Close();
                     container.Dispose();
                     container = null;

@@ -1134,9 +1134,9 @@ namespace Lacrosse {
          Game.MenuMan.FEAwayBody = new Player( false );
 
          Matrix CombTrans = new Matrix();
-         Matrix MeshRot = Matrix.CreateScale( 8.0f, 8.0f, 8.0f );
+         Matrix MeshScale = Matrix.CreateScale( 8.0f, 8.0f, 8.0f );
          Matrix tmp = Game.MenuMan.FEHomeBody.GetLocation();
-         Matrix.Multiply( ref MeshRot, ref tmp, out CombTrans );
+         Matrix.Multiply( ref MeshScale, ref tmp, out CombTrans );
          Matrix RootBoneTransform = Matrix.CreateRotationZ( (float)Math.PI );
          Matrix.Multiply( ref RootBoneTransform, ref CombTrans, out CombTrans );
 
@@ -3110,14 +3110,14 @@ namespace Lacrosse {
       }
 
       public int NumPadsConnected() {
-         int Left = 0;
+         int NumConnected = 0;
          for (int i = 0; i < Game.CurrentPadState.Length; i++) {
             if (Game.CurrentPadState[ i ].IsConnected) {
-               Left++;
+               NumConnected++;
             }
          }
 
-         return Left;
+         return NumConnected;
       }
 
       public void StopRumble() {
@@ -3186,9 +3186,9 @@ namespace Lacrosse {
 
             Game.MenuMan.FontSpriteBatch.Begin( SpriteBlendMode.AlphaBlend,
                SpriteSortMode.Deferred, SaveStateMode.None );
-            Rectangle la = new Rectangle( 0, 0,
+            Rectangle ScreenRect = new Rectangle( 0, 0,
                (int)Game.MenuMan.GetRenderWidth(), (int)Game.MenuMan.GetRenderHeight() );
-            Game.MenuMan.FontSpriteBatch.Draw( Game.MenuMan.mWhite, la, null,
+            Game.MenuMan.FontSpriteBatch.Draw( Game.MenuMan.mWhite, ScreenRect, null,
                new Color( 64, 64, 64, (byte)(Alpha * 255.0f) ),
                0.0f, new Vector2( 0.0f, 0.0f ),
                SpriteEffects.FlipVertically, 0.0f );

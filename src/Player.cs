@@ -2723,8 +2723,8 @@ namespace Lacrosse
 
             if ((Actions & (int)ActionBits.eDiveShot) > 0)
             {
-                Vector3 Dooby = Vector3.Cross(Up, ShotDir);
-                if (Dooby.Z > 0.0f)
+                Vector3 Side = Vector3.Cross(Up, ShotDir);
+                if (Side.Z > 0.0f)
                     SAnim = 35;
                 else
                     SAnim = 36;
@@ -2738,15 +2738,15 @@ namespace Lacrosse
 
                 if (UAngle < 0.35f)
                 {
-                    Vector3 Dooby = Vector3.Cross(Up, ShotDir);
-                    if (Dooby.Z < 0.0f)
+                    Vector3 Side = Vector3.Cross(Up, ShotDir);
+                    if (Side.Z < 0.0f)
                         return 40;
                 }
 
                 if (mPlayerVel.LengthSquared() > 2 * 2 && UAngle > 0.3f && UAngle < 0.8f)
                 {
-                    Vector3 Dooby = Vector3.Cross(Up, ShotDir);
-                    if (Dooby.Z > 0.0f)
+                    Vector3 Side = Vector3.Cross(Up, ShotDir);
+                    if (Side.Z > 0.0f)
                         SAnim = 35;
                     else
                         SAnim = 36;
@@ -3125,8 +3125,8 @@ namespace Lacrosse
         /// </summary>
         Vector3 GetShotDir()
         {
-            Vector3 Up = Game.GameMan.MatchBall.mPos;
-            Vector3 ShotDir = mOurTeam.ShotTargetPos - Up;
+            Vector3 BallPos = Game.GameMan.MatchBall.mPos;
+            Vector3 ShotDir = mOurTeam.ShotTargetPos - BallPos;
             float XAdjust = mMoveVec.X;
             if (XAdjust > 1.0f) XAdjust = 1.0f;
             else
@@ -3161,8 +3161,8 @@ namespace Lacrosse
         /// </summary>
         private void TakeShot()
         {
-            Vector3 Up = Game.GameMan.MatchBall.mPos;
-            Up.Z = 0;
+            Vector3 BallPos = Game.GameMan.MatchBall.mPos;
+            BallPos.Z = 0;
             Vector3 BallVel = Game.GameMan.MatchBall.mVel;
             CheckForStateChange(false);
             Vector3 Dir = new Vector3(mKickVec.X, mKickVec.Y, 0.0f);
@@ -3170,7 +3170,7 @@ namespace Lacrosse
             mOpposition.LastPassTarget = null;
 
             Vector3 AddVector = mOurTeam.ShotTargetPos;
-            ShotDir = AddVector - Up;
+            ShotDir = AddVector - BallPos;
 
             float OGLength = ShotDir.Length();
 
@@ -3686,17 +3686,17 @@ namespace Lacrosse
                 }
 
                 // Face-off clock values are in milliseconds, converted here to seconds.
-                double DeltaMS = (Game.GameMan.GameClockMS -
+                double DeltaSecs = (Game.GameMan.GameClockMS -
                     Game.GameMan.mOfficials.FaceOffMS) * 0.001;
               
                 float TimeReq = 0.25f + 
                     Game.GameMan.NumFaceOffPressesReq * Game.GameMan.AITimeRandFac * 0.2f;
                 if (Game.GameMan.DifficultyLevel != Settings.Difficulty.eEasy)
-                    DeltaMS *= 1.5f;
+                    DeltaSecs *= 1.5f;
 
                 if (mPlayerControlled == -1 && mRole != Formation.ePlayerRoles.GoalKeeper)
                 {
-                    if (DeltaMS > TimeReq)
+                    if (DeltaSecs > TimeReq)
                         PlayFaceOff();
                 }
                 else
@@ -4090,15 +4090,15 @@ namespace Lacrosse
             else if (mSaveTimer > -(0.5f))
                 KeeperRadius -= 0.15f;
 
-            float Modct = Info.mShotAccuracy / 8.0f;
-            KeeperRadius += Modct;
+            float AccuracyBonus = Info.mShotAccuracy / 8.0f;
+            KeeperRadius += AccuracyBonus;
 
             if (Game.GameMan.MatchBall.LastThrowWasAShot)
             {
-                float Tomman = (Game.GameMan.MatchBall.LastShotPos - mOurTeam.mOurGoal).Length();
-                if (Tomman < 25.0f)
+                float ShotDistFromGoal = (Game.GameMan.MatchBall.LastShotPos - mOurTeam.mOurGoal).Length();
+                if (ShotDistFromGoal < 25.0f)
                 {
-                    KeeperRadius -= 0.2f * (25.0f - Tomman) / 25.0f;
+                    KeeperRadius -= 0.2f * (25.0f - ShotDistFromGoal) / 25.0f;
                 }
 
                 // A ball inside reach but beyond its inner third (Dist above reach/3) is parried
@@ -4237,9 +4237,9 @@ namespace Lacrosse
 
                     Vector3 Diff = Game.GameMan.MatchBall.mPos - GetPos();
                     if (Diff.Z < 3.0f) Diff.Z = 0;
-                    float LengthSquared = Diff.Length();
+                    float Dist = Diff.Length();
                     bool BounceOff = false;
-                    if ((LengthSquared < 1.3f && IsAShotWeShouldbeChecking() == false) ||
+                    if ((Dist < 1.3f && IsAShotWeShouldbeChecking() == false) ||
                         CheckForKeeperCatch(ref BounceOff) == true)
                     {
                         if (mSinBinTimer == 999.0)
@@ -4556,8 +4556,8 @@ namespace Lacrosse
             // the goal, 
             Vector3 GoalProp = Game.GameMan.MatchBall.mPos - mOurTeam.mOurGoal;
             Vector3 BallDist = Game.GameMan.MatchBall.mPos - GetPos();
-            Vector3 BallToPlayer = GetPos() - mOurTeam.mOurGoal;
-            float BallToPlayerLength = BallToPlayer.Length();
+            Vector3 GoalToPlayer = GetPos() - mOurTeam.mOurGoal;
+            float GoalToPlayerLength = GoalToPlayer.Length();
             float BallToGoalLength = GoalProp.Length();
             float DistFromBall = BallDist.Length();
 
@@ -4596,8 +4596,8 @@ namespace Lacrosse
                 Vector3 PosVectorDiff = mTargetPos - mOurTeam.NearestPlayer.mTargetPos;
                 if (PosVectorDiff.LengthSquared() < 3.5f * 3.5f)
                 {
-                    Vector3 OurToPmitDist = GetPos() - mOurTeam.NearestPlayer.GetPos();
-                    if (OurToPmitDist.LengthSquared() < 5.0f * 5.0f)
+                    Vector3 ToNearestPlayer = GetPos() - mOurTeam.NearestPlayer.GetPos();
+                    if (ToNearestPlayer.LengthSquared() < 5.0f * 5.0f)
                     {
 
                         // Continue with same basic plan
@@ -4613,12 +4613,12 @@ namespace Lacrosse
                         TestPoss[0] = mTargetPos + Up * 1.0f;
                         TestPoss[1] = mTargetPos - Up * 1.0f;
 
-                        Vector3 TossDiff = GetPos() - TestPoss[0];
-                        float Weight = TossDiff.LengthSquared() + 
+                        Vector3 DiffToPos0 = GetPos() - TestPoss[0];
+                        float Weight = DiffToPos0.LengthSquared() + 
                             (mOurTeam.NearestPlayer.GetPos() - TestPoss[1]).LengthSquared();
 
-                        Vector3 GossDiff = GetPos() - TestPoss[1];
-                        float Weight2 = GossDiff.LengthSquared() + 
+                        Vector3 DiffToPos1 = GetPos() - TestPoss[1];
+                        float Weight2 = DiffToPos1.LengthSquared() + 
                             (mOurTeam.NearestPlayer.GetPos() - TestPoss[0]).LengthSquared();
 
                         if (Weight < Weight2)

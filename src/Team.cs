@@ -1989,7 +1989,7 @@ namespace Lacrosse
             }
             else
             {
-                Player Pass = null;
+                Player MiddieToSwap = null;
                 float BestDist = 10000.0f;
                 foreach (Player P in mPlayers)
                 {
@@ -1997,13 +1997,13 @@ namespace Lacrosse
                     // X=0 touchline.
                     if (!P.LongStick && P.IsMiddie() && P != NearestPlayer && !P.mOnAMission && P.mPlayerControlled == -1 && P.GetPos().X < BestDist && !P.IHaveTheBall())
                     {
-                        Pass = P;
+                        MiddieToSwap = P;
                         BestDist = P.GetPos().X;
                     }
                 }
-                if (Pass != null)
+                if (MiddieToSwap != null)
                 {
-                    Pass.mSinBinTimer = 999;
+                    MiddieToSwap.mSinBinTimer = 999;
                 }
             }
         }
