@@ -163,8 +163,7 @@ namespace Lacrosse
             if (ElapsedTime > 4.0f)
                 ElapsedTime = 4.0f;
 
-            Vector3 Up = new Vector3(0, 0, 1);
-            mUp = Up;
+            mUp = new Vector3(0, 0, 1);
             GameManager.SafeNormalize(ref mUp);
             mTarget = BacTarg;
             Vector3 Pos = Game.PitchRend.CentreSpot;

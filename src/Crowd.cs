@@ -119,8 +119,6 @@ namespace Lacrosse
         /// </summary>
         public void ReSet()
         {
-            PitchRenderer.StandDefinition[] FD = Game.PitchRend.StandDef;
-
             for (int i = 0; i < 4; i++)
             {
                 this.mCrowdPoints[i].mLocation = Game.PitchRend.StandVals[i].LocMat.Translation;

@@ -1667,18 +1667,18 @@ namespace Lacrosse {
 
             if (AB.Y < 0) {
                Hit1.X = (b * AB.Y - AB.X * (float)Math.Sqrt( bb4ac )) / a;
-               Hit2.Y = (-b * AB.X - (float)Math.Abs( AB.Y ) * (float)Math.Sqrt( bb4ac )) / a;
+               Hit2.Y = (-b * AB.X - Math.Abs( AB.Y ) * (float)Math.Sqrt( bb4ac )) / a;
             } else {
                Hit1.X = (b * AB.Y + AB.X * (float)Math.Sqrt( bb4ac )) / a;
-               Hit2.Y = (-b * AB.X - (float)Math.Abs( AB.Y ) * (float)Math.Sqrt( bb4ac )) / a;
+               Hit2.Y = (-b * AB.X - Math.Abs( AB.Y ) * (float)Math.Sqrt( bb4ac )) / a;
             }
 
             if (AB.Y < 0) {
                Hit2.X = (b * AB.Y + AB.X * (float)Math.Sqrt( bb4ac )) / a;
-               Hit1.Y = (-b * AB.X + (float)Math.Abs( AB.Y ) * (float)Math.Sqrt( bb4ac )) / a;
+               Hit1.Y = (-b * AB.X + Math.Abs( AB.Y ) * (float)Math.Sqrt( bb4ac )) / a;
             } else {
                Hit2.X = (b * AB.Y - AB.X * (float)Math.Sqrt( bb4ac )) / a;
-               Hit1.Y = (-b * AB.X + (float)Math.Abs( AB.Y ) * (float)Math.Sqrt( bb4ac )) / a;
+               Hit1.Y = (-b * AB.X + Math.Abs( AB.Y ) * (float)Math.Sqrt( bb4ac )) / a;
             }
 
             Dif1 = Hit1 - SegA;
@@ -1758,7 +1758,7 @@ namespace Lacrosse {
                Vector3 Dif = MatchBall.mPos - MatchBall.mPrevPos;
                // t is the fraction of the step at which the plane is crossed. The crossing test
                // above guarantees that Dif.Y is non-zero.
-               float t = (float)Math.Abs((CheckPos - MatchBall.mPrevPos.Y) / Dif.Y);
+               float t = Math.Abs((CheckPos - MatchBall.mPrevPos.Y) / Dif.Y);
 
                Vector3 HitPos = MatchBall.mPrevPos + t * Dif;
 
@@ -1776,7 +1776,7 @@ namespace Lacrosse {
             if ( (MatchBall.mPrevPos.Y < CheckPos && MatchBall.mPos.Y>CheckPos) ||
                (MatchBall.mPrevPos.Y > CheckPos && MatchBall.mPos.Y < CheckPos) ) {
                Vector3 Dif = MatchBall.mPos - MatchBall.mPrevPos;
-               float t = (float)Math.Abs((CheckPos - MatchBall.mPrevPos.Y) / Dif.Y);
+               float t = Math.Abs((CheckPos - MatchBall.mPrevPos.Y) / Dif.Y);
 
                Vector3 HitPos = MatchBall.mPrevPos + t * Dif;
 
@@ -2308,7 +2308,7 @@ namespace Lacrosse {
          QuartersPlayed++;
          // The clock is pinned to quarters × length in ms. Example: 2 quarters of 300 s gives
          // 600000, so CheckForOutOfPlay sees no further quarter overrun this frame.
-         GameClockMS = (float)Game.GameMan.mQuarterLength * QuartersPlayed * 1000.0f;
+         GameClockMS = Game.GameMan.mQuarterLength * QuartersPlayed * 1000.0f;
          GameState = eGameState.FaceOff;
          PostFaceOffPickUp = false;
 
@@ -3269,16 +3269,16 @@ namespace Lacrosse {
                // Ticks are minutes on a 15 minute display quarter. TicksPerMillisecond scales real
                // quarter time to that. Example: a 300 s quarter gives 3, so 60000 ms of display
                // time is 20 s of real time.
-               float TicksPerMillisecond = ( 15 * 60 ) / (float)Game.GameMan.mQuarterLength;
+               float TicksPerMillisecond = ( 15 * 60 ) / Game.GameMan.mQuarterLength;
                // Mins is the display time remaining before this frame's advance and Mins2 after
                // it. A commentary line fires on the frame the whole-minute count changes.
                double Mins = ( Game.GameMan.mQuarterLength * 1000 - ( Game.GameMan.GameClockMS - Game.CurrentGameTime.ElapsedGameTime.TotalMilliseconds ) );
-               Mins += Game.GameMan.QuartersPlayed * (float)Game.GameMan.mQuarterLength * 1000.0f;
+               Mins += Game.GameMan.QuartersPlayed * Game.GameMan.mQuarterLength * 1000.0f;
                if (Mins < 0) {
                   Mins = 0;
                }
                double Mins2 = Game.GameMan.mQuarterLength * 1000 - Game.GameMan.GameClockMS;
-               Mins2 += Game.GameMan.QuartersPlayed * (float)Game.GameMan.mQuarterLength * 1000.0f;
+               Mins2 += Game.GameMan.QuartersPlayed * Game.GameMan.mQuarterLength * 1000.0f;
                if (Mins2 < 0) {
                   Mins2 = 0;
                }
@@ -3638,8 +3638,7 @@ namespace Lacrosse {
                               if (GameNet.NetSession.AllGamers[i].IsLocal) {
                                  foreach (LocalNetworkGamer Loc in GameNet.NetSession.LocalGamers) {
                                     if (Loc.Gamertag == GameNet.NetSession.AllGamers[i].Gamertag) {
-                                       int PlayerIndex = (int)Loc.SignedInGamer.PlayerIndex;
-                                       GamePad.SetVibration( (Microsoft.Xna.Framework.PlayerIndex)PlayerIndex, Math.Min( Controllers[i].RumbleLo, 1.0f ), Math.Min( Controllers[i].RumbleValue, 1.0f ) );
+                                       GamePad.SetVibration( Loc.SignedInGamer.PlayerIndex, Math.Min( Controllers[i].RumbleLo, 1.0f ), Math.Min( Controllers[i].RumbleValue, 1.0f ) );
                                     }
                                  }
                               }
@@ -3847,7 +3846,7 @@ namespace Lacrosse {
             if ( (MatchBall.mPrevPos.X < CheckPos && MatchBall.mPos.X>CheckPos) ||
                (MatchBall.mPrevPos.X > CheckPos && MatchBall.mPos.X < CheckPos) ) {
                Dif = MatchBall.mPos - MatchBall.mPrevPos;
-               t = (float)Math.Abs((CheckPos - MatchBall.mPrevPos.X) / Dif.X);
+               t = Math.Abs((CheckPos - MatchBall.mPrevPos.X) / Dif.X);
 
                HitPos = MatchBall.mPrevPos + t * Dif;
 
@@ -3871,7 +3870,7 @@ namespace Lacrosse {
             if ( (MatchBall.mPrevPos.X < CheckPos && MatchBall.mPos.X>CheckPos) ||
                (MatchBall.mPrevPos.X > CheckPos && MatchBall.mPos.X < CheckPos) ) {
                      Dif = MatchBall.mPos - MatchBall.mPrevPos;
-                     t = (float)Math.Abs((CheckPos - MatchBall.mPrevPos.X) / Dif.X);
+                     t = Math.Abs((CheckPos - MatchBall.mPrevPos.X) / Dif.X);
 
                      HitPos = MatchBall.mPrevPos + t * Dif;
 
@@ -3897,7 +3896,7 @@ namespace Lacrosse {
             if ( (MatchBall.mPrevPos.Y < CheckPos && MatchBall.mPos.Y>CheckPos) ||
                (MatchBall.mPrevPos.Y > CheckPos && MatchBall.mPos.Y < CheckPos) ) {
                Dif = MatchBall.mPos - MatchBall.mPrevPos;
-               t = (float)Math.Abs((CheckPos - MatchBall.mPrevPos.Y) / Dif.Y);
+               t = Math.Abs((CheckPos - MatchBall.mPrevPos.Y) / Dif.Y);
 
                HitPos = MatchBall.mPrevPos + t * Dif;
 
@@ -3919,7 +3918,7 @@ namespace Lacrosse {
             if ( (MatchBall.mPrevPos.Y < CheckPos && MatchBall.mPos.Y>CheckPos) ||
                (MatchBall.mPrevPos.Y > CheckPos && MatchBall.mPos.Y < CheckPos) ) {
                Dif = MatchBall.mPos - MatchBall.mPrevPos;
-               t = (float)Math.Abs((CheckPos - MatchBall.mPrevPos.Y) / Dif.Y);
+               t = Math.Abs((CheckPos - MatchBall.mPrevPos.Y) / Dif.Y);
 
                HitPos = MatchBall.mPrevPos + t * Dif;
 
@@ -3944,7 +3943,7 @@ namespace Lacrosse {
             if ( (MatchBall.mPrevPos.Z < CheckPos && MatchBall.mPos.Z>CheckPos) ||
                (MatchBall.mPrevPos.Z > CheckPos && MatchBall.mPos.Z < CheckPos) ) {
                   Dif = MatchBall.mPos - MatchBall.mPrevPos;
-                  t = (float)Math.Abs((CheckPos - MatchBall.mPrevPos.Z) / Dif.Z);
+                  t = Math.Abs((CheckPos - MatchBall.mPrevPos.Z) / Dif.Z);
 
                   HitPos = MatchBall.mPrevPos + t * Dif;
 

@@ -822,7 +822,7 @@ namespace Lacrosse
                 // The ball call returns milliseconds, hence the 0.001. If the player would arrive
                 // while the ball is still above 2.7 units, the intercept is moved to the moment it
                 // drops below that height.
-                float InAirTime = 0.001f * (float)Game.GameMan.MatchBall.GetTimeUntilBallIsBelowHeight(2.7f);
+                float InAirTime = 0.001f * Game.GameMan.MatchBall.GetTimeUntilBallIsBelowHeight(2.7f);
 
                 actualspeedreq = speed;
 
@@ -1852,8 +1852,7 @@ namespace Lacrosse
             // Actions is rebuilt from zero every AI frame, so a sprint requested by the keeper
             // logic lasts one frame only.
             Actions = 0;
-            Vector3 Location = mLocation.Translation;
-            Vector3 LocationCopy = Location;
+            Vector3 LocationCopy = mLocation.Translation;
 
             Vector3 OriginalPickDir = Game.GameMan.MatchBall.mPos - LocationCopy;
             mPlayerControlledTime = 0;
@@ -3169,8 +3168,7 @@ namespace Lacrosse
             Vector3 ShotDir = new Vector3();
             mOpposition.LastPassTarget = null;
 
-            Vector3 AddVector = mOurTeam.ShotTargetPos;
-            ShotDir = AddVector - BallPos;
+            ShotDir = mOurTeam.ShotTargetPos - BallPos;
 
             float OGLength = ShotDir.Length();
 
@@ -3185,7 +3183,6 @@ namespace Lacrosse
             QMod *= UpgradeFactor(Equipment.EquipmentType.eGloves);
 
             float RandBit = 8.0f * (float)Game.GameMan.SetPieceRand.NextDouble();
-            float DirFactor = elevFactor;
             // Indoors, a shot from under 5 units loses another 17 from the lift distance, keeping
             // close shots low.
             if (Game.GameMan.IndoorGame && OGLength < 5.0f)
@@ -3195,7 +3192,7 @@ namespace Lacrosse
                 UpgradeFactor(Equipment.EquipmentType.eShafts);
             Game.GameMan.MatchBall.mVel.Y = QMod * Dir.Y * 85.0f * Info.mPower * 
                 UpgradeFactor(Equipment.EquipmentType.eShafts);
-            Game.GameMan.MatchBall.mVel.Z = QMod * ((-14.0f + RandBit)* Info.mPower + OGLength*DirFactor);
+            Game.GameMan.MatchBall.mVel.Z = QMod * ((-14.0f + RandBit)* Info.mPower + OGLength*elevFactor);
 
             Game.GameMan.ReSetShotClock();
             Game.GameMan.MatchBall.LastThrowWasAShot = true;

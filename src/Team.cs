@@ -3981,8 +3981,6 @@ namespace Lacrosse
                     {
                         if ( ( Game.GameMan.MatchBall.mHeldBy != P || Game.GameMan.MatchBall.mState != Ball.BallStates.BallStateHeld ))
                         {
-                            string SB = P.Info.mName;
-                            int index = P.mPlayerControlled;
                             CheckForPlayerChange(true, P.mPlayerControlled, null);
                         }
                     }
