@@ -1519,7 +1519,7 @@ namespace Lacrosse {
             mPitchCorners[1] = new Body( mWorld, mIndoorPitchCorner, float.PositiveInfinity, new Vector2( Game.PitchRend.WorldDims.X, 0.0f ),
                (float)Math.PI / 2.0f, new Vector2( Game.PitchRend.IndoorCornerRadius, Game.PitchRend.IndoorCornerRadius ), false );
             mPitchCorners[3] = new Body( mWorld, mIndoorPitchCorner, float.PositiveInfinity, new Vector2( Game.PitchRend.WorldDims.X, Game.PitchRend.WorldDims.Y ),
-               3.1415927f, new Vector2( Game.PitchRend.IndoorCornerRadius, Game.PitchRend.IndoorCornerRadius ), false );
+               (float)Math.PI, new Vector2( Game.PitchRend.IndoorCornerRadius, Game.PitchRend.IndoorCornerRadius ), false );
             mPitchCorners[2] = new Body( mWorld, mIndoorPitchCorner, float.PositiveInfinity, new Vector2( 0.0f, Game.PitchRend.WorldDims.Y ),
                ( (float)Math.PI / 2.0f ) * 3.0f, new Vector2( Game.PitchRend.IndoorCornerRadius, Game.PitchRend.IndoorCornerRadius ), false );
          }
@@ -2288,13 +2288,13 @@ namespace Lacrosse {
          if (HomeTeam.SetPieceTaker != null) {
             if (HomeTeam.SetPieceTaker.mState == Player.PlayerState.eFacingOff) {
                HomeTeam.SetPieceTaker.mState = Player.PlayerState.eNormal;
-               HomeTeam.SetPieceTaker.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[0], true, false );
+               HomeTeam.SetPieceTaker.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eIdle], true, false );
             }
          }
          if (AwayTeam.SetPieceTaker != null) {
             if (AwayTeam.SetPieceTaker.mState == Player.PlayerState.eFacingOff) {
                AwayTeam.SetPieceTaker.mState = Player.PlayerState.eNormal;
-               AwayTeam.SetPieceTaker.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[0], true, false );
+               AwayTeam.SetPieceTaker.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eIdle], true, false );
             }
          }
 
@@ -3373,31 +3373,31 @@ namespace Lacrosse {
       private void UpdateClientFaceOffTakers() {
 
          foreach (Player i in HomeTeam.mPlayers) {
-            if (i.mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[37]) {
+            if (i.mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp]) {
                //The player is in a face off pose
                if (!Game.OSDRend.mDisplayFaceOffPrompt) {
                   if (i.mAnimationPlayer.BlendOutFactor <= 0.0f) {
-                     i.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[37], true, false );
+                     i.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp], true, false );
                   }
                } else {
                   if (i.mAnimationPlayer.current.TimeValue.TotalSeconds >
                      i.mAnimationPlayer.CurrentClip.Duration.TotalSeconds - 0.1f) {
-                     i.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[37], true, false );
+                     i.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp], true, false );
                   }
                }
             }
          }
          foreach (Player i in AwayTeam.mPlayers) {
-            if (i.mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[37]) {
+            if (i.mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp]) {
                //The player is in a face off pose
                if (!Game.OSDRend.mDisplayFaceOffPrompt) {
                   if (i.mAnimationPlayer.BlendOutFactor <= 0.0f) {
-                     i.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[37], true, false );
+                     i.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp], true, false );
                   }
                } else {
                   if (i.mAnimationPlayer.current.TimeValue.TotalSeconds >
                      i.mAnimationPlayer.CurrentClip.Duration.TotalSeconds - 0.1f) {
-                     i.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[37], true, false );
+                     i.mAnimationPlayer.StartClip( Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp], true, false );
                   }
                }
             }
@@ -3446,7 +3446,7 @@ namespace Lacrosse {
                }
 
                if (MatchBall.mHeldBy != null) {
-                  if ((MatchBall.mHeldBy.Actions & (1 << 13))>0) {
+                  if ((MatchBall.mHeldBy.Actions & (int)Player.ActionBits.eChargePass)>0) {
                      MatchBall.mHeldBy.LineUpPass();
                   }
                }
@@ -3493,7 +3493,7 @@ namespace Lacrosse {
             // Each substep gets a third of the frame time, capped at 0.01 s. A long frame
             // therefore advances physics at most 0.03 s, so the simulation slows down rather than
             // taking steps big enough to tunnel.
-            float Time = ( (float)ElapsedTime.TotalSeconds ) / (float)3;
+            float Time = ( (float)ElapsedTime.TotalSeconds ) / (float)NumPhysicsUpdatesPerFrame;
 
             if (Time > 0.01f) {
                Time = 0.01f;
@@ -3508,7 +3508,7 @@ namespace Lacrosse {
 
             // Three physics substeps a frame, which matches NumPhysicsUpdatesPerFrame. Player
             // forces are set again before each step because the world update consumes them.
-            for (int iter = 0; iter < 3; iter++) {
+            for (int iter = 0; iter < NumPhysicsUpdatesPerFrame; iter++) {
                foreach (Player i in HomeTeam.mPlayers) {
                   i.SetPhysForce();
                }

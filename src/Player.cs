@@ -317,7 +317,7 @@ namespace Lacrosse
             mPreviousNetworkUpdatePos = Vector3.Zero;
 
             mAnimationPlayer = new AnimationPlayer(Game.PlayerRend.AnimSD[0]);
-            mAnimationPlayer.StartClip(Game.PlayerRend.Anims[0], false, false);
+            mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eIdle], false, false);
         }
 
         /// <summary>
@@ -491,16 +491,16 @@ namespace Lacrosse
 
             float Dot = Vector3.Dot(PosDiff, mLocation.Up);
             if (Dot > 0.5f)
-                mAnimationPlayer.StartClip(Game.PlayerRend.Anims[28], true, false);
+                mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFallBack], true, false);
             else if (Dot < -0.5f)
-                mAnimationPlayer.StartClip(Game.PlayerRend.Anims[25], true, false);
+                mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFallFront], true, false);
             else
             {
                 Dot = Vector3.Dot(PosDiff, mLocation.Left);
                 if (Dot < 0.0f)
-                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[26], true, false);
+                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFallLeft], true, false);
                 else
-                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[27], true, false);
+                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFallRight], true, false);
             }
 
             mAnimationPlayer.FadeOverTime = 0.1f;
@@ -516,7 +516,7 @@ namespace Lacrosse
 
             if (mState == PlayerState.eSubComingOn)
             {
-                if (mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[42])
+                if (mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eClimbWall])
                 {
                     if (mAnimationPlayer.CurrentTime.TotalSeconds >
                         mAnimationPlayer.CurrentClip.Duration.TotalSeconds - 0.1f)
@@ -534,13 +534,13 @@ namespace Lacrosse
                     mState = PlayerState.eNormal;
                     Vector3 InDir = new Vector3(-1.0f, 0, 0);
                     TurnToFace(InDir, 0.2f);
-                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[42], true, false);
+                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eClimbWall], true, false);
                 }
                 else
                 {
-                    if (mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[1])
+                    if (mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eRun])
                     {
-                        mAnimationPlayer.StartClip(Game.PlayerRend.Anims[1], true, false);
+                        mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eRun], true, false);
                     }
                     if (PosDiff < 0.0f)
                     {
@@ -558,7 +558,7 @@ namespace Lacrosse
             }
             else
             {
-                if (mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[42])
+                if (mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eClimbWall])
                 {
                     if (mAnimationPlayer.CurrentTime.TotalSeconds >
                         mAnimationPlayer.CurrentClip.Duration.TotalSeconds - 0.1f)
@@ -566,7 +566,7 @@ namespace Lacrosse
                         Vector3 InDir = new Vector3(1.0f, 0, 0);
                         TurnToFace(InDir, 0.2f);
                         SetPos(mLineUpPos.X, mLineUpPos.Y);
-                        mAnimationPlayer.StartClip(Game.PlayerRend.Anims[33], false, false);
+                        mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eSitIdle], false, false);
                         mAnimationPlayer.StopOverlay();
                     }
                     else if (mAnimationPlayer.CurrentTime.TotalSeconds < 0.5f)
@@ -649,7 +649,7 @@ namespace Lacrosse
                 {
                     if (mAnimationPlayer.CurrentOverlay != null)
                     {
-                        if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[6])
+                        if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass])
                         {
                             MakePass();
                         }
@@ -661,7 +661,7 @@ namespace Lacrosse
                                 ThrowGilman();
                         }
                     }
-                    else if (mAnimationPlayer.current.ClipValue == Game.PlayerRend.Anims[6])
+                    else if (mAnimationPlayer.current.ClipValue == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass])
                     {
                         MakePass();
                     }
@@ -1132,7 +1132,7 @@ namespace Lacrosse
             // AI for AI->AI passes
             if (mOurTeam.NumAIPassesRequiredBeforeGoal > 0 && !AIThroughOnGoal)
             {
-                if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[6])
+                if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass])
                 {
                     Player PassTarget = GetBestTeamMateToPassTo();
                     if (PassTarget != null)
@@ -1165,9 +1165,9 @@ namespace Lacrosse
                         // check means a pass only while under 0.3 s of hold time is left.
                         if (mHoldBallTimer < 300.0f && Dot > 0.3f)
                         {
-                            if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[6])
+                            if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass])
                             {
-                                mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[6], CurrentlyMirrored());
+                                mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass], CurrentlyMirrored());
                                 mAnimationPlayer.Overlay.ProceedPastHold = true;
                             }
                             mThrowVec = new Vector2(PassTarget.mLocation.M41, 
@@ -1312,14 +1312,14 @@ namespace Lacrosse
 
             // While clip 38 plays, the keeper stands still. If it still has no ball after 1.2 s in
             // play, it switches to clip 7.
-            if (mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[38])
+            if (mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eKneedrop])
             {
                 if (Game.GameMan.GameState == GameManager.eGameState.InPlay)
                 {
                     if (IHaveTheBall() == false)
                     {
                         if (mAnimationPlayer.current.TimeValue.TotalSeconds > 1.2f)
-                            mAnimationPlayer.StartClip(Game.PlayerRend.Anims[7], true, false);
+                            mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eGoalieIdle], true, false);
                     }
                 }
                 mTargetPos = GetPos();
@@ -1332,9 +1332,9 @@ namespace Lacrosse
                 // per frame, so the keeper releases sooner.
                 if (mOurTeam.NumHumanPlayers == 0 || Game.GameMan.GameType == GameManager.eGameTypes.ShootingTraining)
                 {
-                    if (mHoldBallTimer > 0.0f && mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[38])
+                    if (mHoldBallTimer > 0.0f && mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eKneedrop])
                         mHoldBallTimer -= Game.CurrentGameTime.ElapsedGameTime.TotalMilliseconds;
-                    if (Game.GameMan.IsTrainingMatch() && mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[38])
+                    if (Game.GameMan.IsTrainingMatch() && mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eKneedrop])
                         mHoldBallTimer -= Game.CurrentGameTime.ElapsedGameTime.TotalMilliseconds;
                     if (mHoldBallTimer <= 0.0f)
                     {
@@ -1454,8 +1454,8 @@ namespace Lacrosse
             {
                 if (Game.GameMan.mOfficials.ReadyForFaceoff())
                 {
-                    if (mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[37])
-                        mAnimationPlayer.StartClip(Game.PlayerRend.Anims[37], true, false);
+                    if (mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp])
+                        mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp], true, false);
                     if (Game.GameMan.GameState != GameManager.eGameState.FaceOff)
                         mState = PlayerState.eNormal;
                     return;
@@ -1808,7 +1808,7 @@ namespace Lacrosse
         }
         private bool PlayingAPassingAnim()
         {
-           if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[6])
+           if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass])
             {
                 return (true);
             }
@@ -2057,9 +2057,9 @@ namespace Lacrosse
             {
                 if (mAnimationPlayer.CurrentOverlay == null ||
                     ((int)mAnimationPlayer.CurrentOverlay.Flags & 8) > 0 ||
-                    mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[12])
+                    mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickSwitch])
                 {
-                    if (mHoldBallTimer > 0.0f && mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[38])
+                    if (mHoldBallTimer > 0.0f && mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eKneedrop])
                         mHoldBallTimer -= Game.CurrentGameTime.ElapsedGameTime.TotalMilliseconds;
 
                     CheckForBlatantShot();
@@ -2594,9 +2594,9 @@ namespace Lacrosse
                 mOurTeam.LastPassTarget = PassTarget;
                 mOpposition.LastPassTarget = null;
             }
-            if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[6])
+            if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass])
             {
-                mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[6], CurrentlyMirrored());
+                mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass], CurrentlyMirrored());
                 mAnimationPlayer.Overlay.ProceedPastHold = true;            
             }
             mThrowVec = new Vector2(PassTarget.mLocation.M41, PassTarget.mLocation.M42) -
@@ -2694,9 +2694,9 @@ namespace Lacrosse
         private void AIChuck()
         {
             Vector3 Diff = mOpposition.mOurGoal - GetPos();
-            if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[6])
+            if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass])
             {
-                mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[6], CurrentlyMirrored());
+                mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass], CurrentlyMirrored());
                 mAnimationPlayer.Overlay.ProceedPastHold = true;
             }
             mThrowVec.X = Diff.X;
@@ -2711,7 +2711,7 @@ namespace Lacrosse
         /// </summary>
         private int GetShootAnim(ref bool PlayOverlaid)
         {
-            int SAnim = 2;
+            int SAnim = (int)PlayerRenderer.PlayerAnimations.eShoot;
 
             Vector3 ShotDir = mOurTeam.ShotTargetPos - GetPos();
             GameManager.SafeNormalize(ref ShotDir);
@@ -2724,9 +2724,9 @@ namespace Lacrosse
             {
                 Vector3 Side = Vector3.Cross(Up, ShotDir);
                 if (Side.Z > 0.0f)
-                    SAnim = 35;
+                    SAnim = (int)PlayerRenderer.PlayerAnimations.eDiveShot;
                 else
-                    SAnim = 36;
+                    SAnim = (int)PlayerRenderer.PlayerAnimations.eDiveShotL;
                 return SAnim;
             }
 
@@ -2739,25 +2739,25 @@ namespace Lacrosse
                 {
                     Vector3 Side = Vector3.Cross(Up, ShotDir);
                     if (Side.Z < 0.0f)
-                        return 40;
+                        return (int)PlayerRenderer.PlayerAnimations.eRoundTheBackShot;
                 }
 
                 if (mPlayerVel.LengthSquared() > 2 * 2 && UAngle > 0.3f && UAngle < 0.8f)
                 {
                     Vector3 Side = Vector3.Cross(Up, ShotDir);
                     if (Side.Z > 0.0f)
-                        SAnim = 35;
+                        SAnim = (int)PlayerRenderer.PlayerAnimations.eDiveShot;
                     else
-                        SAnim = 36;
+                        SAnim = (int)PlayerRenderer.PlayerAnimations.eDiveShotL;
                     return SAnim;
                 }
             }
 
             PlayOverlaid = true;
             if (Rval < 0.6f)
-                SAnim = 23;
+                SAnim = (int)PlayerRenderer.PlayerAnimations.eShoot_SideArm;
             else if (Rval < 0.8f)
-                SAnim = 22;
+                SAnim = (int)PlayerRenderer.PlayerAnimations.eShoot_UnderArm;
 
             return SAnim;
         }
@@ -3667,9 +3667,9 @@ namespace Lacrosse
         {
             if (Game.GameMan.mOfficials.CanITakeSetPiece(false))
             {
-                if (mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[37])
+                if (mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp])
                 {
-                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[37], 
+                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp], 
                         true, false);
                 }
                 else
@@ -3677,7 +3677,7 @@ namespace Lacrosse
                     if (mAnimationPlayer.current.TimeValue.TotalSeconds >
                         mAnimationPlayer.CurrentClip.Duration.TotalSeconds - 0.1f)
                     {
-                        mAnimationPlayer.StartClip(Game.PlayerRend.Anims[37], 
+                        mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp], 
                             true, false);
                     }
                 }
@@ -3711,9 +3711,9 @@ namespace Lacrosse
             else
             {
                 // moved over from update animation
-                if (mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[37] &&
+                if (mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp] &&
                     mAnimationPlayer.BlendOutFactor <= 0.0f)
-                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[37], true, false);
+                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eFaceOffClamp], true, false);
 
                 if (Game.GameMan.mOfficials.CanITakeSetPiece(true))
                 {
@@ -3960,7 +3960,7 @@ namespace Lacrosse
             Game.GameMan.MatchBall.LastTouchedBy = this;
             Game.GameMan.MatchBall.LastHeldBy = this;
             mKickVec = mLastKickVec = Vector2.Zero;
-            mAnimationPlayer.StartClip(Game.PlayerRend.Anims[18], true, false);
+            mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eGroundBall], true, false);
             mAnimationPlayer.StopOverlay();
             Game.GameMan.MatchBall.LastThrownByControllerIndex = mPlayerControlled;
             Game.GameMan.MatchBall.LastTouchedAtTime = Game.CurrentGameTime.TotalGameTime.TotalSeconds;
@@ -4151,18 +4151,18 @@ namespace Lacrosse
                 if (Game.GameMan.MatchBall.mPos.Z < 0.5f && 
                     Game.GameMan.MatchBall.mVel.LengthSquared() > 4.0f * 4.0f)
                 {
-                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[38], true, false);
+                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eKneedrop], true, false);
                     return;
                 }
                 if (MirrorCatchOverlay() == true)
                 {
-                    mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[31], 
+                    mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eGoalieBlockElbow], 
                         true);
                 }
                 else
                 {
                     mAnimationPlayer.StopOverlay();
-                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[31],
+                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eGoalieBlockElbow],
                         true, false);
                 }
             }
@@ -4182,21 +4182,21 @@ namespace Lacrosse
             {
                 mAnimationPlayer.StopOverlay();
                 if (Game.GameMan.MatchBall.mPos.Z > 1.8f) 
-                    return (30);
+                    return ((int)PlayerRenderer.PlayerAnimations.eGoalieBlockHi);
                 if (Game.GameMan.MatchBall.mPos.Z > 0.9f)
-                    return (19);
-                return(29);
+                    return ((int)PlayerRenderer.PlayerAnimations.eCatch);
+                return((int)PlayerRenderer.PlayerAnimations.eGoalieBlockLo);
             }
             else
             {
                 if (Game.GameMan.MatchBall.mPos.Z > 2.0f)
-                    return (20);
+                    return ((int)PlayerRenderer.PlayerAnimations.eCatchHi);
                 if (Game.GameMan.MatchBall.mPos.Z > 1.4f)
-                    return (19);
+                    return ((int)PlayerRenderer.PlayerAnimations.eCatch);
                 if (Game.GameMan.MatchBall.mPos.Z > 0.5f)
-                    return (17);
+                    return ((int)PlayerRenderer.PlayerAnimations.eCatchLow);
             }
-            return(24);
+            return((int)PlayerRenderer.PlayerAnimations.eGroundBallOneHanded);
         }
 
         /// <summary>
@@ -4511,7 +4511,7 @@ namespace Lacrosse
                         mKickVec = mLastKickVec = Vector2.Zero;
                         if (Game.GameMan.GameState != GameManager.eGameState.InPlay)
                         {
-                            mAnimationPlayer.StartClip(Game.PlayerRend.Anims[18], true, false);
+                            mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eGroundBall], true, false);
                             mAnimationPlayer.StopOverlay();
                         }
                         else
@@ -4645,49 +4645,49 @@ namespace Lacrosse
         {
             if (mStutterStepTimer > 0.0f)
             {
-                return (8);
+                return ((int)PlayerRenderer.PlayerAnimations.eStutterStep);
             }
             if (mSwimMoveTimer > 0.0f)
             {
-                return (21);
+                return ((int)PlayerRenderer.PlayerAnimations.eSwimDodge);
             }
             if (IHaveTheBall())
             {
                 if (IsDefenderOrGoalKeeper() == false && (Actions & (int)ActionBits.eSprint) > 0)
                 {
-                    return (9);
+                    return ((int)PlayerRenderer.PlayerAnimations.eSpeedBurst_Cradle);
                 }
 
                 float Speed = mPlayerVel.Length();
                 if (Speed > 5.5f)
                 {
                     if (UseCradle2())
-                        return (11);
-                    return (10);
+                        return ((int)PlayerRenderer.PlayerAnimations.eCradle2);
+                    return ((int)PlayerRenderer.PlayerAnimations.eCradle1);
                 }
                 if (Speed > 1.5f)
-                    return (5);
+                    return ((int)PlayerRenderer.PlayerAnimations.eWalk);
 
-                return (0);
+                return ((int)PlayerRenderer.PlayerAnimations.eIdle);
             }
             else
             {
                 if (IsDefenderOrGoalKeeper() == false && (Actions & (int)ActionBits.eSprint) > 0)
-                    return (3);
+                    return ((int)PlayerRenderer.PlayerAnimations.eSpeedBurst);
 
                 float Speed = mPlayerVel.Length();
                 if (Speed > 5.5f)
-                    return (1);
+                    return ((int)PlayerRenderer.PlayerAnimations.eRun);
                 if (Speed > 1.5f)
-                    return (5);
+                    return ((int)PlayerRenderer.PlayerAnimations.eWalk);
 
                 if (mRole == Formation.ePlayerRoles.GoalKeeper)
                 {
                     if (mOpposition.WeHaveOrHadTheBall())
-                        return (7);
-                    return (0);
+                        return ((int)PlayerRenderer.PlayerAnimations.eGoalieIdle);
+                    return ((int)PlayerRenderer.PlayerAnimations.eIdle);
                 }
-                return (0);
+                return ((int)PlayerRenderer.PlayerAnimations.eIdle);
             }
         }
         /// <summary>
@@ -4727,10 +4727,10 @@ namespace Lacrosse
             double Dval = Game.GameMan.SetPieceRand.NextDouble();
 
             if (Dval < 0.5)
-                return (14);
+                return ((int)PlayerRenderer.PlayerAnimations.eStickCheckSide);
             else if (Dval < 0.8)
-                return(15);
-            return(13);
+                return((int)PlayerRenderer.PlayerAnimations.eStickCheckOver);
+            return((int)PlayerRenderer.PlayerAnimations.eStickCheckUnder);
         }
         /// <summary>
         /// Stick overlays only run over clips with flag bit 8 and not while frozen. Mirrored and
@@ -4751,8 +4751,8 @@ namespace Lacrosse
                 {
                     if ((Actions & (int)ActionBits.eNumptyButton) > 0)
                     {
-                        if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[41])
-                            mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[41], MirrorOverlay());
+                        if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickFake])
+                            mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickFake], MirrorOverlay());
                         return;
                     }
                 }
@@ -4760,14 +4760,14 @@ namespace Lacrosse
                 {
                     if ((Actions & (int)ActionBits.eBodyCheck) > 0)
                     {
-                        if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[16])
-                            mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[16], MirrorOverlay());
+                        if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePush])
+                            mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePush], MirrorOverlay());
                         return;
                     }
                     else if ((Actions & (int)ActionBits.eOneHandedStickCheck) > 0)
                     {
-                        if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[39])
-                            mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[39], MirrorOverlay());
+                        if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eOneHandedStickCheck])
+                            mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eOneHandedStickCheck], MirrorOverlay());
                         return;
                     }
                     else if ((Actions & (int)ActionBits.eNumptyButton) > 0)
@@ -4775,7 +4775,7 @@ namespace Lacrosse
                         if (mAnimationPlayer.CurrentOverlay == null)
                         {
                             if (MirrorOverlay())
-                                mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[12], true);
+                                mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickSwitch], true);
                             else
                                 mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[GetStickCheckAnim()], false);
                         }
@@ -4784,9 +4784,9 @@ namespace Lacrosse
                             if (MirrorOverlay() == mAnimationPlayer.Overlay.Mirrored)
                                 mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[GetStickCheckAnim()], MirrorOverlay());
                             else
-                                mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[12], MirrorOverlay());
+                                mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickSwitch], MirrorOverlay());
                         }
-                        else if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[12] &&
+                        else if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickSwitch] &&
                             mAnimationPlayer.Overlay.IsBlendingIn() == false)
                         {
                             mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[GetStickCheckAnim()],
@@ -4816,8 +4816,8 @@ namespace Lacrosse
                         mAnimationPlayer.Overlay.Mirrored == false)
                     {
                         if (((int)mAnimationPlayer.CurrentOverlay.Flags & 8) > 0 ||
-                            mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[12])
-                            mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[12], true);
+                            mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickSwitch])
+                            mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickSwitch], true);
                     }
                     else if (mAnimationPlayer.CurrentOverlay == null ||
                         (((int)mAnimationPlayer.CurrentOverlay.Flags & 8) > 0 &&
@@ -4825,7 +4825,7 @@ namespace Lacrosse
                     {
                         mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[GetAnimForSpeed()], true);
                     }
-                    else if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[12] &&
+                    else if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickSwitch] &&
                         mAnimationPlayer.Overlay.IsBlendingIn() == false)
                     {
                         mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[GetAnimForSpeed()], true);
@@ -4844,10 +4844,10 @@ namespace Lacrosse
                         mAnimationPlayer.Overlay.Mirrored)
                     {
                         if (((int)mAnimationPlayer.CurrentOverlay.Flags & 8) > 0 ||
-                            mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[12])
-                            mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[12], false);
+                            mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickSwitch])
+                            mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickSwitch], false);
                     }
-                    else if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[12] &&
+                    else if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStickSwitch] &&
                         mAnimationPlayer.Overlay.IsBlendingIn() == false)
                     {
                         mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[GetAnimForSpeed()], false);
@@ -4863,9 +4863,9 @@ namespace Lacrosse
         }
         public bool PlayingAPushAnim()
         {
-            if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[16])
+            if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePush])
                 return (true);
-            if (mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[16])
+            if (mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePush])
                 return (true);
             return (false);
         }
@@ -4887,8 +4887,8 @@ namespace Lacrosse
                 ACurr = mAnimationPlayer.CurrentOverlay;
             }
 
-            if (ACurr == Game.PlayerRend.Anims[35] ||
-                mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[36])
+            if (ACurr == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eDiveShot] ||
+                mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eDiveShotL])
             {
                 if (mAnimationPlayer.current.TimeValue.TotalSeconds > 0.2f && mAnimationPlayer.current.TimeValue.TotalSeconds < mAnimationPlayer.CurrentClip.EventTime.TotalSeconds - 0.2f)
                 {
@@ -4898,13 +4898,13 @@ namespace Lacrosse
                     mMoveVec.Y = up.Y * 1.5f;
                 }
             }
-            else if (ACurr == Game.PlayerRend.Anims[16])
+            else if (ACurr == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePush])
             {
                 Vector3 Fwd = GetLocation().Up;
                 mMoveVec.X = Fwd.X * 1.5f;
                 mMoveVec.Y = Fwd.Y * 1.5f;
             }
-            else if (ACurr == Game.PlayerRend.Anims[8])
+            else if (ACurr == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eStutterStep])
             {
                 // Reduce from Orig until too high
                 if (mStutterStepTimer < 0.25f)
@@ -4921,7 +4921,7 @@ namespace Lacrosse
                     mMoveVec.X = SpecMoveDir.X; mMoveVec.Y = SpecMoveDir.Y;
                 }
             }
-            else if (ACurr == Game.PlayerRend.Anims[21])
+            else if (ACurr == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eSwimDodge])
             {
                 if (mSwimMoveTimer < 0.25f)
                 {
@@ -5046,7 +5046,7 @@ namespace Lacrosse
                 {
                     mSwimMoveTimer = 0.8f;
                     mAnimationPlayer.StopOverlay();
-                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[21], false, false);
+                    mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eSwimDodge], false, false);
                     Vector3 GoalDir = mOurTeam.mOpposition.mOurGoal - GetPos();
                     Vector3 Side = Vector3.Cross(mLocation.Up, GoalDir);
                     if (Side.Z < 0.0f)
@@ -5217,7 +5217,7 @@ namespace Lacrosse
                             GameManager.SafeNormalize(ref Diff4);
                             TurnToFace(Diff4, 0.1f);
                         }
-                        else if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[6])
+                        else if (mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass])
                         {
                             Vector3 Diff4 = new Vector3(mThrowVec.X, mThrowVec.Y, 0);
                             GameManager.SafeNormalize(ref Diff4);
@@ -5241,8 +5241,8 @@ namespace Lacrosse
                 if ((Actions & (int)ActionBits.eChargePass) > 0)
                 {
                     LineUpPass();
-                    if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[6])
-                        mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[6], CurrentlyMirrored());
+                    if (mAnimationPlayer.CurrentOverlay != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass])
+                        mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.ePass], CurrentlyMirrored());
                 }
                 else if ((Actions & (int)ActionBits.eMakePass) > 0)
                 {

@@ -791,8 +791,8 @@ namespace Lacrosse
             // is pending.
             foreach (Player ComingOn in mPlayersToComeOn)
             {
-                if (ComingOn.GetPos().X < 0.0f && ComingOn.mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[42])
-                    ComingOn.mAnimationPlayer.StartClip(Game.PlayerRend.Anims[42],true,false);
+                if (ComingOn.GetPos().X < 0.0f && ComingOn.mAnimationPlayer.CurrentClip != Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eClimbWall])
+                    ComingOn.mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eClimbWall],true,false);
             }
             SanityCheckSubs();
             for (int i = 0; i < mPlayersToComeOn.Count; i++)
@@ -1518,7 +1518,7 @@ namespace Lacrosse
                     // frame-lengths in, so the bench is not animating in step.
                     float BeenAroundFor = 500.0f * (float)Game.GameMan.SetPieceRand.NextDouble();
                     TimeSpan Ts = new TimeSpan((long)(Game.CurrentGameTime.ElapsedGameTime.Ticks * (double)BeenAroundFor));
-                    P.mAnimationPlayer.StartClip(Game.PlayerRend.Anims[33], false, false);
+                    P.mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eSitIdle], false, false);
                     P.mAnimationPlayer.UpdateTimers(Ts, Ts.TotalSeconds);
 
 
@@ -3825,7 +3825,7 @@ namespace Lacrosse
             {
                 if (Game.GameMan.SetPieceRand.NextDouble() < 0.6)
                 {
-                    P.mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[34], P.CurrentlyMirrored());
+                    P.mAnimationPlayer.StartOverlay(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eCeleb], P.CurrentlyMirrored());
                 }
             }
         }
