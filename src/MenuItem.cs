@@ -19,28 +19,28 @@ namespace Lacrosse
         public Boolean IsSelected;
         public bool Render;
 
-        public MenuItem(String Desc, UpdateMenuFunc UpdateFunc, String Value = null)
+        public MenuItem(String Desc, UpdateMenuFunc SelectFunc, String Info = null)
         {
-            SetDefaultValues(Desc, UpdateFunc, Value);
+            SetDefaultValues(Desc, SelectFunc, Info);
         }
 
-        public MenuItem(String Desc, UpdateMenuFunc UpdateFunc, String Value,bool aRender)
+        public MenuItem(String Desc, UpdateMenuFunc SelectFunc, String Info,bool aRender)
         {
-            SetDefaultValues(Desc, UpdateFunc, Value);
+            SetDefaultValues(Desc, SelectFunc, Info);
             // Overrides the true that SetDefaultValues just set, so this assignment must stay
             // after that call.
             Render = aRender;
         }
 
-        private void SetDefaultValues(String Desc, UpdateMenuFunc UpdateFunc, String Value)
+        private void SetDefaultValues(String Desc, UpdateMenuFunc SelectFunc, String Info)
         {
             Description = Desc;
 
-            // The constructor's UpdateFunc parameter becomes the chosen callback, not
+            // The constructor's SelectFunc parameter becomes the chosen callback, not
             // UpdateFunction.
-            SelectedFunction = UpdateFunc;
+            SelectedFunction = SelectFunc;
             IsSelected = false;
-            InfoMessage = Value;
+            InfoMessage = Info;
 
             // UpdateFunction always starts null; callers assign it after construction if needed.
             UpdateFunction = null;

@@ -308,10 +308,10 @@ namespace Lacrosse
 				ChangeToScreen(LobbyMenu);
 				Game.GameMan.NetworkGame = true;
 			}
-			catch (Exception value)
+			catch (Exception ex)
 			{
 				Game.MenuMan.PopInfoDialog("Error joining game");
-				Console.WriteLine(value);
+				Console.WriteLine(ex);
 				Game.GameMan.GameNet.InitializeClientConnection();
 				PopInfoDialog("Error joining session");
 				ChangeToScreen(ServerSelectMenu);
@@ -334,9 +334,9 @@ namespace Lacrosse
 				ChangeToScreen(LobbyMenu);
 				Game.GameMan.InitControllers();
 			}
-			catch (Exception value)
+			catch (Exception ex)
 			{
-				Console.WriteLine("JSRC " + value);
+				Console.WriteLine("JSRC " + ex);
 				Game.GameMan.GameNet.InitializeClientConnection();
 				PopInfoDialog("Error joining session");
 				ChangeToScreen(ServerSelectMenu);
@@ -351,22 +351,22 @@ namespace Lacrosse
 		{
 			if (Game.GameMan.GameNet.NetSession == null || Game.GameMan.GameNet.NetSession.IsDisposed)
 			{
-				// If no item is selected, num ends up equal to the item count, and the bound check
+				// If no item is selected, selectedIndex ends up equal to the item count, and the bound check
 				// below decides whether anything is joined.
-				int num = 0;
+				int selectedIndex = 0;
 				foreach (MenuItem item in Game.MenuMan.CurrentScreen.Items)
 				{
 					if (item.IsSelected)
 					{
 						break;
 					}
-					num++;
+					selectedIndex++;
 				}
 				// The session list may already be disposed by an earlier join attempt, so the
 				// disposed check must come before the index.
-				if (!Game.GameMan.GameNet.AvailableSessions.IsDisposed && num < Game.GameMan.GameNet.AvailableSessions.Count)
+				if (!Game.GameMan.GameNet.AvailableSessions.IsDisposed && selectedIndex < Game.GameMan.GameNet.AvailableSessions.Count)
 				{
-					AvailableNetworkSession netSess = Game.GameMan.GameNet.AvailableSessions[num];
+					AvailableNetworkSession netSess = Game.GameMan.GameNet.AvailableSessions[selectedIndex];
 					// The joining screen is shown before BeginJoin so the callback's own screen
 					// change comes after it.
 					ChangeToScreen(Game.MenuMan.JoiningServerScreen);
@@ -753,12 +753,12 @@ namespace Lacrosse
 
 		/// <summary>
 		/// Opens the Marketplace for the last menu pad if it can buy content. Otherwise it picks a
-		/// dialog: flag stays true when that pad has no signed-in gamer, and is false when it is
+		/// dialog: noGamerOnPad stays true when that pad has no signed-in gamer, and is false when it is
 		/// signed in but not allowed to buy.
 		/// </summary>
 		public void ShowMarket()
 		{
-			bool flag = true;
+			bool noGamerOnPad = true;
 			if (Gamer.SignedInGamers.Count > 0)
 			{
 				foreach (SignedInGamer signedInGamer in Gamer.SignedInGamers)
@@ -772,20 +772,20 @@ namespace Lacrosse
 						Guide.ShowMarketplace(signedInGamer.PlayerIndex);
 						return;
 					}
-					flag = false;
+					noGamerOnPad = false;
 				}
-				int num = -1;
-				foreach (SignedInGamer signedInGamer2 in Gamer.SignedInGamers)
+				int buyerPad = -1;
+				foreach (SignedInGamer gamer in Gamer.SignedInGamers)
 				{
-					if (signedInGamer2.Privileges.AllowPurchaseContent)
+					if (gamer.Privileges.AllowPurchaseContent)
 					{
-						num = (int)signedInGamer2.PlayerIndex;
+						buyerPad = (int)gamer.PlayerIndex;
 						break;
 					}
 				}
 				// No signed-in gamer can buy content, so the online-only sign-in is shown instead
 				// of a dialog.
-				if (num == -1)
+				if (buyerPad == -1)
 				{
 					Guide.ShowSignIn(1, true);
 					return;
@@ -794,7 +794,7 @@ namespace Lacrosse
 				mHideDialog = false;
 				mDialogText.Clear();
 				mDialogContinueString = " Show Sign In Dialog ";
-				if (flag)
+				if (noGamerOnPad)
 				{
 					mDialogText.Add(NotThisPad);
 				}
@@ -852,18 +852,18 @@ namespace Lacrosse
 		/// </summary>
 		public void SetSlidersFromColor(Color SrcCol)
 		{
-			float fineMin;
-			float fineMax;
-			float num2;
-			Vector3 vector3 = SrcCol.ToVector3();
-			fineMin = Math.Min(vector3.X, Math.Min(vector3.Y, vector3.Z));
-			fineMax = Math.Max(vector3.X, Math.Max(vector3.Y, vector3.Z));
-			Game.MenuMan.FinePointerYFrac = 1.0f - fineMax;
+			float minChannel;
+			float maxChannel;
+			float chroma;
+			Vector3 rgb = SrcCol.ToVector3();
+			minChannel = Math.Min(rgb.X, Math.Min(rgb.Y, rgb.Z));
+			maxChannel = Math.Max(rgb.X, Math.Max(rgb.Y, rgb.Z));
+			Game.MenuMan.FinePointerYFrac = 1.0f - maxChannel;
 			// For black, max is 0, so saturation is zeroed and the method returns early.
 			// PointerXFrac then keeps its previous value.
-			if (fineMax != 0f)
+			if (maxChannel != 0f)
 			{
-				Game.MenuMan.FinePointerXFrac = (fineMax - fineMin) / fineMax;
+				Game.MenuMan.FinePointerXFrac = (maxChannel - minChannel) / maxChannel;
 			}
 			else
 			{
@@ -871,27 +871,27 @@ namespace Lacrosse
 				Game.MenuMan.FinePointerXFrac = 0f;
 				return;
 			}
-			num2 = fineMax - fineMin;
+			chroma = maxChannel - minChannel;
 			// For greys min equals max, so hue is undefined and is set to 0. This also avoids
 			// dividing by zero below.
-			if (num2 == 0f)
+			if (chroma == 0f)
 			{
 				Game.MenuMan.PointerXFrac = 0f;
 				return;
 			}
-			if (vector3.X == fineMax)
+			if (rgb.X == maxChannel)
 			{
 				// When red is the largest channel and blue is above green, this is negative. For
 				// example (1,0,0.5) gives −0.5/6 ≈ −0.083, so PointerXFrac can fall below 0.
-				Game.MenuMan.PointerXFrac = (vector3.Y - vector3.Z) / num2;
+				Game.MenuMan.PointerXFrac = (rgb.Y - rgb.Z) / chroma;
 			}
-			else if (vector3.Y == fineMax)
+			else if (rgb.Y == maxChannel)
 			{
-				Game.MenuMan.PointerXFrac = 2f + (vector3.Z - vector3.X) / num2;
+				Game.MenuMan.PointerXFrac = 2f + (rgb.Z - rgb.X) / chroma;
 			}
 			else
 			{
-				Game.MenuMan.PointerXFrac = 4f + (vector3.X - vector3.Y) / num2;
+				Game.MenuMan.PointerXFrac = 4f + (rgb.X - rgb.Y) / chroma;
 			}
 			Game.MenuMan.PointerXFrac /= 6f;
 		}

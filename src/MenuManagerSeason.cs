@@ -27,7 +27,7 @@ namespace Lacrosse
 
             // Round number into TeamsInCompPlayoffs. Round 0 is the seeded bracket and each later
             // round holds that round's winners in bracket order.
-            int WeekNo = (Game.MenuMan.CurrLeagueCompInfo.WeekNo - Game.MenuMan.CurrLeagueCompInfo.NumRegularSeasonGames);
+            int Round = (Game.MenuMan.CurrLeagueCompInfo.WeekNo - Game.MenuMan.CurrLeagueCompInfo.NumRegularSeasonGames);
             for (int i = 0; i < NumGames; i++)
             {
                 CompetitionResultsInfo Curr = new CompetitionResultsInfo();
@@ -37,8 +37,8 @@ namespace Lacrosse
                 Curr.AwayTeamIndex = (i * 2) + 1; //pairing them 1,2 3,4 5,6, etc
                 Curr.HomeTeamIndex = (i * 2);
 
-                TeamDef Team1 = TeamsInCompPlayoffs[WeekNo][Curr.AwayTeamIndex];
-                TeamDef Team2 = TeamsInCompPlayoffs[WeekNo][Curr.HomeTeamIndex];
+                TeamDef Team1 = TeamsInCompPlayoffs[Round][Curr.AwayTeamIndex];
+                TeamDef Team2 = TeamsInCompPlayoffs[Round][Curr.HomeTeamIndex];
 
                 // Fixtures store positions in TeamsInComp, not bracket positions, so both teams
                 // are looked up there by reference. If a team is not found, the bracket position
@@ -871,11 +871,11 @@ namespace Lacrosse
                 }
 
                 int NumGames = CurrLeagueCompInfo.NumTeamsInBracket;
-                int Index = 0;
+                int Round = 0;
                 for (int i = 0; i < CurrLeagueCompInfo.WeekNo - CurrLeagueCompInfo.NumRegularSeasonGames; i++)
                 {
                     NumGames /= 2;
-                    Index++;
+                    Round++;
 
                     for (int q = 0; q < NumGames; q++)
                     {
@@ -886,11 +886,11 @@ namespace Lacrosse
                         {
                             // Only the first NumTeamsInBracket sorted standings are searched for
                             // the two teams of each pair.
-                            if (Game.MenuMan.CurrLeagueStandings[r].TeamDefinition == Game.MenuMan.TeamsInCompPlayoffs[Index - 1][q*2])
+                            if (Game.MenuMan.CurrLeagueStandings[r].TeamDefinition == Game.MenuMan.TeamsInCompPlayoffs[Round - 1][q*2])
                             {
                                 HomeTeam = Game.MenuMan.CurrLeagueStandings[r];
                             }
-                            else if (Game.MenuMan.CurrLeagueStandings[r].TeamDefinition == Game.MenuMan.TeamsInCompPlayoffs[Index - 1][q*2 + 1])
+                            else if (Game.MenuMan.CurrLeagueStandings[r].TeamDefinition == Game.MenuMan.TeamsInCompPlayoffs[Round - 1][q*2 + 1])
                             {
                                 AwayTeam = Game.MenuMan.CurrLeagueStandings[r];
                             }
@@ -900,37 +900,37 @@ namespace Lacrosse
                         // the away team through.
                         if (HomeTeam.HomeScores[Game.MenuMan.CurrLeagueCompInfo.NumRegularSeasonGames + i] > AwayTeam.AwayScores[Game.MenuMan.CurrLeagueCompInfo.NumRegularSeasonGames + i])
                         {
-                            Game.MenuMan.TeamsInCompPlayoffs[Index].Add(HomeTeam.TeamDefinition);
+                            Game.MenuMan.TeamsInCompPlayoffs[Round].Add(HomeTeam.TeamDefinition);
                         }
                         else
                         {
-                            Game.MenuMan.TeamsInCompPlayoffs[Index].Add(AwayTeam.TeamDefinition);
+                            Game.MenuMan.TeamsInCompPlayoffs[Round].Add(AwayTeam.TeamDefinition);
                         }
                     }
                 }
 
                 FillFixturesForPlayOffs();
 
-                int Index2 = Game.MenuMan.CurrLeagueCompInfo.WeekNo - Game.MenuMan.CurrLeagueCompInfo.NumRegularSeasonGames;
+                int CurrentRound = Game.MenuMan.CurrLeagueCompInfo.WeekNo - Game.MenuMan.CurrLeagueCompInfo.NumRegularSeasonGames;
 
-                for (int i = 0; i < TeamsInCompPlayoffs[Index2].Count; i++)
+                for (int i = 0; i < TeamsInCompPlayoffs[CurrentRound].Count; i++)
                 {
-                    if (TeamsInCompPlayoffs[Index2][i] == TeamsInComp[0])
+                    if (TeamsInCompPlayoffs[CurrentRound][i] == TeamsInComp[0])
                     {
                         // An even bracket position makes the player's team the home side, and its
                         // opponent is the next entry. An odd position makes it the away side, and
                         // its opponent is the previous entry.
                         if ((i % 2) == 0)
                         {
-                            Game.GameMan.HomeTeam.UpdateFromDef(TeamsInCompPlayoffs[Index2][i], false);
-                            Game.GameMan.AwayTeam.UpdateFromDef(TeamsInCompPlayoffs[Index2][i + 1], false);
+                            Game.GameMan.HomeTeam.UpdateFromDef(TeamsInCompPlayoffs[CurrentRound][i], false);
+                            Game.GameMan.AwayTeam.UpdateFromDef(TeamsInCompPlayoffs[CurrentRound][i + 1], false);
                             TeamSelectAllowHomeTeamChoice = true;
                             TeamSelectAllowAwayTeamChoice = false;
                         }
                         else
                         {
-                            Game.GameMan.HomeTeam.UpdateFromDef(TeamsInCompPlayoffs[Index2][i - 1], false);
-                            Game.GameMan.AwayTeam.UpdateFromDef(TeamsInCompPlayoffs[Index2][i], false);
+                            Game.GameMan.HomeTeam.UpdateFromDef(TeamsInCompPlayoffs[CurrentRound][i - 1], false);
+                            Game.GameMan.AwayTeam.UpdateFromDef(TeamsInCompPlayoffs[CurrentRound][i], false);
                             TeamSelectAllowAwayTeamChoice = true;
                             TeamSelectAllowHomeTeamChoice = false;
                         }

@@ -225,11 +225,11 @@ namespace Lacrosse
                         Game.MenuMan.mLastMenuController = (PlayerIndex)i;
                         // A triggers SelectedFunction on every selected item. Normally one item is
                         // selected, but nothing here enforces it.
-                        foreach (MenuItem i1 in Items)
+                        foreach (MenuItem item in Items)
                         {
-                            if (i1.IsSelected)
+                            if (item.IsSelected)
                             {
-                                i1.SelectedFunction();
+                                item.SelectedFunction();
                             }
                         }
                     }

@@ -371,8 +371,8 @@ namespace Lacrosse
 				Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.DirtyEgo, "Ht: "+txt, Pos, col, 0, origin, 1.0f*LineTextPosScale, SpriteEffects.None, 0);	          
 				Pos.Y+=(float)Game.MenuMan.DirtyEgo.LineSpacing*LineTextPosScale;				
 
-				string der = sel.mPds.ToString();
-				Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.DirtyEgo, "Wt: "+der, Pos, col, 0, origin, 1.0f*LineTextPosScale, SpriteEffects.None, 0);	          
+				string weightText = sel.mPds.ToString();
+				Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.DirtyEgo, "Wt: "+weightText, Pos, col, 0, origin, 1.0f*LineTextPosScale, SpriteEffects.None, 0);	          
 				Pos.Y+=(float)Game.MenuMan.DirtyEgo.LineSpacing*LineTextPosScale;			
 
 				// Goals and assists are shown only in league games with stats loaded.

@@ -443,24 +443,24 @@ namespace Lacrosse
                 //Render loading
                 Vector2 InfoPos = new Vector2(GetRenderWidth() * 0.5f - 100, GetRenderHeight() * 0.85f);
 
-                string Lded = "Loading.";
+                string loadingText = "Loading.";
 
                 // Only the fractional part of the total game time is kept, so it runs 0 to just
                 // under 1 each second. Times 3 and truncated, that adds 0, 1 or 2 dots. At 12.7 s:
                 // 0.7 * 3 = 2.1, so 2 dots are added and "Loading..." is shown. The text cycles
                 // once per second.
-                float SoFar = (float)Game.CurrentGameTime.TotalGameTime.TotalSeconds - (int)Game.CurrentGameTime.TotalGameTime.TotalSeconds;
-                // Because SoFar stays below 1, DotC never exceeds 2, so the string is at most
+                float secondFraction = (float)Game.CurrentGameTime.TotalGameTime.TotalSeconds - (int)Game.CurrentGameTime.TotalGameTime.TotalSeconds;
+                // Because secondFraction stays below 1, dotCount never exceeds 2, so the string is at most
                 // three dots long.
-                int DotC = (int)(SoFar * 3);
+                int dotCount = (int)(secondFraction * 3);
 
-                for (int i = 0; i < DotC; ++i)
+                for (int i = 0; i < dotCount; ++i)
                 {
-                    Lded += ".";
+                    loadingText += ".";
                 }
 
                 //Draw
-                Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.MenuText, Lded, InfoPos, Game.MenuMan.DeSelColour);
+                Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.MenuText, loadingText, InfoPos, Game.MenuMan.DeSelColour);
             }
 
             Game.MenuMan.FontSpriteBatch.End();

@@ -649,11 +649,11 @@ namespace Lacrosse
                 }
                 else
                 {
-                    SignedInGamer[] psg = { e.Gamer };
+                    SignedInGamer[] invitedGamers = { e.Gamer };
                     Game.MenuMan.ChangeToScreen(Game.MenuMan.JoiningServerScreen);
                     try
                     {
-                        NetworkSession.BeginJoinInvited(psg, new AsyncCallback(Game.MenuMan.JoinInvitedCallback), null);
+                        NetworkSession.BeginJoinInvited(invitedGamers, new AsyncCallback(Game.MenuMan.JoinInvitedCallback), null);
                     }
                     catch (Exception ex)
                     {
@@ -1610,20 +1610,20 @@ namespace Lacrosse
             ClientMsgToSend.Writer.Write((byte)Command.PartGameState);
             ClientMsgToSend.Writer.Write(time);
             ClientMsgToSend.Writer.Write((byte)Game.GameMan.GameState);
-            byte humint = 63;
+            byte ballHolderByte = 63;
             if (Game.GameMan.MatchBall.mHeldBy != null)
             {
-                humint =GetIndexFromPlayer(Game.GameMan.MatchBall.mHeldBy);
+                ballHolderByte =GetIndexFromPlayer(Game.GameMan.MatchBall.mHeldBy);
                 if ((Game.GameMan.MatchBall.mHeldBy.Actions & (int)Player.ActionBits.eMakePass) > 0)
                 {
-                    humint += 64;
+                    ballHolderByte += 64;
                 }
             }
             if (Game.GameMan.MatchBall.mState == Ball.BallStates.BallStateHeld)
             {
-                humint += 128;
+                ballHolderByte += 128;
             }
-            ClientMsgToSend.Writer.Write(humint);
+            ClientMsgToSend.Writer.Write(ballHolderByte);
 
 
             if (Game.GameMan.MatchBall.mState != Ball.BallStates.BallStateHeld)
@@ -1723,32 +1723,32 @@ namespace Lacrosse
             hf = new HalfVector2((float)Game.GameMan.HomeTeam.mPlayers[0].mSaveTimer, (float)Game.GameMan.AwayTeam.mPlayers[0].mSaveTimer);
             ClientMsgToSend.Writer.Write(hf.PackedValue);
 
-            byte homesquad = (byte)Game.GameMan.GameState;
+            byte stateFlags = (byte)Game.GameMan.GameState;
 
             if (Game.GameMan.HomeTeam.DoubleTeamCalled)
-                homesquad |= 128;
+                stateFlags |= 128;
             if (Game.GameMan.AwayTeam.DoubleTeamCalled)
-                homesquad |= 64;
+                stateFlags |= 64;
             if (SendFullPositionChangeMessage)
             {
-                homesquad |= 32;
+                stateFlags |= 32;
             }
-            ClientMsgToSend.Writer.Write(homesquad);
+            ClientMsgToSend.Writer.Write(stateFlags);
             
-            byte humint = 63;
+            byte ballHolderByte = 63;
             if (Game.GameMan.MatchBall.mHeldBy != null)
             {
-                humint = GetIndexFromPlayer(Game.GameMan.MatchBall.mHeldBy);
+                ballHolderByte = GetIndexFromPlayer(Game.GameMan.MatchBall.mHeldBy);
                 if ((Game.GameMan.MatchBall.mHeldBy.Actions & (int)Player.ActionBits.eMakePass) > 0)
                 {
-                    humint+=64;
+                    ballHolderByte+=64;
                 }
             }
             if (Game.GameMan.MatchBall.mState == Ball.BallStates.BallStateHeld)
             {
-                humint += 128;
+                ballHolderByte += 128;
             }
-            ClientMsgToSend.Writer.Write(humint);
+            ClientMsgToSend.Writer.Write(ballHolderByte);
 
             if (Game.GameMan.MatchBall.mState != Ball.BallStates.BallStateHeld)
             {
@@ -2261,21 +2261,21 @@ namespace Lacrosse
                                     //game state
                                     GameManager.eGameState OldState = Game.GameMan.GameState;
 
-                                    byte humint = msgNetRec.Reader.ReadByte();
+                                    byte stateFlags = msgNetRec.Reader.ReadByte();
                                     bool DoAllPlayerOverlays = false;
-                                    if ((humint & 64) > 0)
+                                    if ((stateFlags & 64) > 0)
                                     {
                                         Game.GameMan.AwayTeam.DoubleTeamCalled = true;
                                     }
                                     else
                                         Game.GameMan.AwayTeam.DoubleTeamCalled = false;
-                                    if ((humint & 128) > 0)
+                                    if ((stateFlags & 128) > 0)
                                     {
                                         Game.GameMan.HomeTeam.DoubleTeamCalled = true;
                                     }
                                     else
                                         Game.GameMan.HomeTeam.DoubleTeamCalled = false;
-                                    if ((humint & 32) > 0)
+                                    if ((stateFlags & 32) > 0)
                                     {
                                         DoAllPlayerOverlays = true;
                                     
@@ -2283,30 +2283,30 @@ namespace Lacrosse
                                     }
                                     
                                     
-                                    Game.GameMan.GameState = (GameManager.eGameState)(humint & 15);
+                                    Game.GameMan.GameState = (GameManager.eGameState)(stateFlags & 15);
                 
 
                                     //ball
                                     Ball.BallStates OldBallState = Game.GameMan.MatchBall.mState;
 
-                                    byte humanint = msgNetRec.Reader.ReadByte();
-                                    byte TempHumanIndInt = humanint;
-                                    if (humanint > 127)
+                                    byte ballHolder = msgNetRec.Reader.ReadByte();
+                                    byte rawBallHolder = ballHolder;
+                                    if (ballHolder > 127)
                                     {
                                         Game.GameMan.MatchBall.mState = Ball.BallStates.BallStateHeld;
                                     }
                                     else
                                         Game.GameMan.MatchBall.mState = Ball.BallStates.BallStateNormal;
                                     Game.GameMan.MatchBall.mHeldBy = null;
-                                    humanint &= 63;
-                                    if (humanint != 63)
+                                    ballHolder &= 63;
+                                    if (ballHolder != 63)
                                     {
-                                        Player P = GetPlayerFromIndex(humanint);
+                                        Player P = GetPlayerFromIndex(ballHolder);
                                         if (P != null)
                                         {
                                             Game.GameMan.MatchBall.mHeldBy = P;
                                             
-                                            if ((TempHumanIndInt & 64) > 0)
+                                            if ((rawBallHolder & 64) > 0)
                                             {
                                                 P.Actions |= (int)Player.ActionBits.eMakePass;        
                                             }
@@ -2382,23 +2382,23 @@ namespace Lacrosse
                                         latency = TimeSpan.FromMilliseconds(0);
                                     GameManager.eGameState OldState = Game.GameMan.GameState;
                                     Game.GameMan.GameState = (GameManager.eGameState)msgNetRec.Reader.ReadByte();
-                                    byte humanint = msgNetRec.Reader.ReadByte();
-                                    byte TempHumanIndInt = humanint;
-                                    if (humanint > 127)
+                                    byte ballHolder = msgNetRec.Reader.ReadByte();
+                                    byte rawBallHolder = ballHolder;
+                                    if (ballHolder > 127)
                                     {
                                         Game.GameMan.MatchBall.mState = Ball.BallStates.BallStateHeld;
                                     }
                                     else
                                         Game.GameMan.MatchBall.mState = Ball.BallStates.BallStateNormal;
                                     Game.GameMan.MatchBall.mHeldBy = null;
-                                    humanint &= 63;
-                                    if (humanint != 63)
+                                    ballHolder &= 63;
+                                    if (ballHolder != 63)
                                     {
-                                        Player P = GetPlayerFromIndex(humanint);
+                                        Player P = GetPlayerFromIndex(ballHolder);
                                         if (P != null)
                                         {
                                             Game.GameMan.MatchBall.mHeldBy = P;
-                                            if ((TempHumanIndInt & 64) > 0)
+                                            if ((rawBallHolder & 64) > 0)
                                             {
                                                 P.Actions |= (int)Player.ActionBits.eMakePass;
                                             }
@@ -2484,12 +2484,12 @@ namespace Lacrosse
                             if (FirstLocalGamer)
                             {
                                 Game.OSDRend.ClearFaceOffAlphaLevel();
-                                byte idx = (byte)msgNetRec.Reader.ReadByte();
-                                Game.GameMan.MatchBall.AssistPlayer = GetPlayerFromIndex(idx);
-                                byte idx2 = (byte)msgNetRec.Reader.ReadByte();
-                                Player victim = GetPlayerFromIndex(idx2);
-                                if (victim!=null)
-                                   Game.GameMan.GoalScored(victim);
+                                byte assistIndex = (byte)msgNetRec.Reader.ReadByte();
+                                Game.GameMan.MatchBall.AssistPlayer = GetPlayerFromIndex(assistIndex);
+                                byte scorerIndex = (byte)msgNetRec.Reader.ReadByte();
+                                Player scorer = GetPlayerFromIndex(scorerIndex);
+                                if (scorer!=null)
+                                   Game.GameMan.GoalScored(scorer);
                             }
                         }
                     }
