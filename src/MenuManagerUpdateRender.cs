@@ -27,10 +27,8 @@ namespace Lacrosse
                 (int)GetRenderWidth(), (int)GetRenderHeight(), 1, Game.graphics.GraphicsDevice.PresentationParameters.BackBufferFormat,
                 Game.graphics.GraphicsDevice.PresentationParameters.MultiSampleType, Game.graphics.GraphicsDevice.PresentationParameters.MultiSampleQuality, RenderTargetUsage.PreserveContents);
 
-            DepthFormat            DepthStencilForamtHandle = DepthFormat.Depth24Stencil8; 
-
             // The depth buffer has to match the render target's size to be used with it.
-            MenuZBuffer             = new DepthStencilBuffer(Game.graphics.GraphicsDevice, (int)GetRenderWidth(), (int)GetRenderHeight(), DepthStencilForamtHandle);
+            MenuZBuffer             = new DepthStencilBuffer(Game.graphics.GraphicsDevice, (int)GetRenderWidth(), (int)GetRenderHeight(), DepthFormat.Depth24Stencil8);
         }
 
         public string GetContainerName()

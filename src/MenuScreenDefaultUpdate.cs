@@ -405,7 +405,6 @@ namespace Lacrosse
         {
             DefaultRender(false);
 
-            int height = Game.MenuMan.TeamsInComp.Count;
             // Rows are placed relative to screen centre. For example, on a 1280-wide target the
             // names start at x = 340 and the records at x = 965 (640 + 350 - 25).
             Vector2 TextPos = new Vector2(GetRenderWidth() * 0.5f - 300, 200);
@@ -420,7 +419,6 @@ namespace Lacrosse
             Box = new Rectangle();
             Box.Width = Box.Height = (int)boxsize;
 
-            Color mycol = Game.MenuMan.DeSelColour;
             Color deSelectColour = Game.MenuMan.DeSelColour;
             Color selectColour = Game.MenuMan.HeadColour;
             Vector2 stringpos;
@@ -453,7 +451,7 @@ namespace Lacrosse
                         stringpos = Game.MenuMan.DirtyEgo.MeasureString(Game.MenuMan.GetSafeString(Game.MenuMan.DirtyEgo, StandingsToUse[i].TeamDefinition.TeamName));
                         Box.X = (int)(TextPos.X + stringpos.X);
                         Box.Y = (int)TextPos.Y;
-                        Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.mPadTex, Box, mycol);
+                        Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.mPadTex, Box, deSelectColour);
                     }
 
                     stringpos = Game.MenuMan.DirtyEgo.MeasureString((i + 1).ToString());
@@ -473,7 +471,7 @@ namespace Lacrosse
                     // Home and away results are added up, so a team with 3+2 wins and 1+4 losses
                     // shows "5 - 5".
                     string wlDrawValue = (StandingsToUse[i].HomeWins + StandingsToUse[i].AwayWins) + " - " + (StandingsToUse[i].HomeLosses + StandingsToUse[i].AwayLosses);
-                    Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.DirtyEgo, wlDrawValue, new Vector2(TextPos2.X, TextPos2.Y), colToUse);
+                    Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.DirtyEgo, wlDrawValue, TextPos2, colToUse);
                     TextPos.Y += (Game.MenuMan.DirtyEgo.LineSpacing + 5);
                 }
                 // A half-line gap separates the two conference tables.

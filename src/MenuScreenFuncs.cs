@@ -73,7 +73,6 @@ namespace Lacrosse
                 if (GamesPerSeason > NumDisplayedLines)
                 {
                     // draw scroll bar
-                    Color White = Color.White;
                     Color Grey = new Color((byte)181, (byte)178, (byte)150, (byte)150);
                     Rectangle ScrollBarRect = new Rectangle();
                     ScrollBarRect.Width = Game.MenuMan.DirtyEgo.LineSpacing;
@@ -90,7 +89,7 @@ namespace Lacrosse
                     // it moves in step with the list.
                     float yDrawRatio = NumLinesScrolled / (float)GamesPerSeason;
                     ScrollBarRect.Y += (int)((yDrawRatio) * (Game.MenuMan.DirtyEgo.LineSpacing + 10) * NumDisplayedLines);
-                    Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.ScrollBar, ScrollBarRect, White);
+                    Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.ScrollBar, ScrollBarRect, Color.White);
                 }
 
 
@@ -387,7 +386,6 @@ namespace Lacrosse
             if (NumHomeGames > NumDisplayedLines)
             {
                 // draw scroll bar
-                Color White = Color.White;
                 Color Grey = new Color((byte)181, (byte)178, (byte)150, (byte)150);
                 Rectangle ScrollBarRect = new Rectangle();
                 ScrollBarRect.Width = Game.MenuMan.DirtyEgo.LineSpacing;
@@ -402,7 +400,7 @@ namespace Lacrosse
                 ScrollBarRect.X += (int)(ScrollBarRect.Width / 8.0f);
                 float yDrawRatio = NumLinesScrolled / (float)NumHomeGames;
                 ScrollBarRect.Y += (int)((yDrawRatio) * Game.MenuMan.DirtyEgo.LineSpacing * NumDisplayedLines);
-                Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.ScrollBar, ScrollBarRect, White);
+                Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.ScrollBar, ScrollBarRect, Color.White);
             }
 
             for (int counter = 0; counter < NumHomeGames; counter++)

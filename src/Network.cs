@@ -658,7 +658,6 @@ namespace Lacrosse
                     catch (Exception ex)
                     {
                         Game.MenuMan.PopInfoDialog("Error joining game");
-                        string error = ex.Message;
                         Game.GameMan.GameNet.InitializeClientConnection();
                         Game.MenuMan.ChangeToScreen(Game.MenuMan.ServerSelectMenu);
 
@@ -876,8 +875,7 @@ namespace Lacrosse
                 else
                     y = (ushort)((65535f * (Pos.Y + 5) / (Game.PitchRend.WorldDims.Y + 10f)));
             }
-            uint ret = (((uint)x << 16) | y);
-            return ret;
+            return (((uint)x << 16) | y);
         }
 
         private void GetPosFromInt(uint PosValue, ref Vector3 Pos)
@@ -1113,9 +1111,7 @@ namespace Lacrosse
             {
                 ClientMsgToSend.Writer.Write((byte)Command.EndOfQuarter);
                 ClientMsgToSend.Writer.Write((uint)Game.CurrentGameTime.TotalGameTime.TotalMilliseconds);
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
             }
         }
@@ -1128,9 +1124,7 @@ namespace Lacrosse
                 return;
             {
                 ClientMsgToSend.Writer.Write((byte)Command.RestartGame);
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
             }
         }  
@@ -1160,9 +1154,7 @@ namespace Lacrosse
                 return;
             {
                 ClientMsgToSend.Writer.Write((byte)Command.SkipReplay);
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
             }
         }
@@ -1175,9 +1167,7 @@ namespace Lacrosse
                 ClientMsgToSend.Writer.Write((byte)Command.Substitution);
                 ClientMsgToSend.Writer.Write(GetIndexFromPlayer(GoingOff));
                 ClientMsgToSend.Writer.Write(GetIndexFromPlayer(ComingOn));                
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
             }
         }
@@ -1193,9 +1183,7 @@ namespace Lacrosse
                 ClientMsgToSend.Writer.Write(Game.GameMan.ProGame);
                 ClientMsgToSend.Writer.Write((float)Game.GameSettings.QuarterLength);
                 
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
             }
         }
@@ -1231,9 +1219,7 @@ namespace Lacrosse
                     WritePlayerInfoToMsg(ClientMsgToSend, info);
                 }
 
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
             }
         }
@@ -1263,9 +1249,7 @@ namespace Lacrosse
 
                 ClientMsgToSend.Writer.Write(IndexFromDef(Def));
 
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
             }
         }
@@ -1289,9 +1273,7 @@ namespace Lacrosse
                 ClientMsgToSend.Writer.Write(Game.GameMan.mOfficials.HomeTeamWonFaceOff);
 
 
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
 
             }
@@ -1305,9 +1287,7 @@ namespace Lacrosse
                 ClientMsgToSend.Writer.Write((byte)Command.FaceOffTiming);
                 ClientMsgToSend.Writer.Write(TimeForWhistle);
                
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
             }
         }
@@ -1481,9 +1461,7 @@ namespace Lacrosse
                 }
             }
             {
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), GeneralSendOptions);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), GeneralSendOptions);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
             }
             
@@ -1592,9 +1570,7 @@ namespace Lacrosse
                 ClientMsgToSend.Writer.Write((byte)Command.GoalScored);
                 ClientMsgToSend.Writer.Write(GetIndexFromPlayer(Game.GameMan.MatchBall.AssistPlayer));
                 ClientMsgToSend.Writer.Write(GetIndexFromPlayer(P));
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), SendDataOptions.Reliable);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
             }
         }
@@ -1699,9 +1675,7 @@ namespace Lacrosse
             }
 
             //send this packet to all gamers
-            LocalNetworkGamer TheGamer;
-            TheGamer = NetSession.LocalGamers[0];
-            TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), GeneralSendOptions);
+            NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), GeneralSendOptions);
             if (!PartSizeReported)
             {
                 PartSizeReported = true;
@@ -1770,9 +1744,7 @@ namespace Lacrosse
             }
 
             //send this packet to all gamers
-            LocalNetworkGamer TheGamer;
-            TheGamer = NetSession.LocalGamers[0];
-            TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), GeneralSendOptions);
+            NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), GeneralSendOptions);
             if (!FullSizeReported)
             {
                 FullSizeReported = true;
@@ -2156,9 +2128,7 @@ namespace Lacrosse
                 return;
             {
                 ClientMsgToSend.Writer.Write((byte)Command.TooMuchLag);
-                LocalNetworkGamer TheGamer;
-                TheGamer = NetSession.LocalGamers[0];
-                TheGamer.SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), GeneralSendOptions);
+                NetSession.LocalGamers[0].SendData(ClientMsgToSend.RawData(), 0, ClientMsgToSend.DataLength(), GeneralSendOptions);
                 ClientMsgToSend.Writer.Seek(0, System.IO.SeekOrigin.Begin);
             }
         }
@@ -2771,8 +2741,7 @@ namespace Lacrosse
                     valueSum = 0;
                     foreach (float f in sampleValues)
                     {
-                        float f2 = (float)f;
-                        valueSum += f2;
+                        valueSum += f;
                     }
                 }
             }

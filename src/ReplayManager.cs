@@ -92,10 +92,9 @@ namespace Lacrosse
             float PreviousSpeed = 0.0f;
             foreach (float speed in PlaybackSpeeds)
             {
-                float thisspeed = (float)speed;
-                if (thisspeed < PlaybackSpeed)
+                if (speed < PlaybackSpeed)
                 {
-                    PreviousSpeed = thisspeed;                    
+                    PreviousSpeed = speed;                    
                 }
             }
             PlaybackSpeed = PreviousSpeed;
@@ -107,10 +106,9 @@ namespace Lacrosse
         {     
             foreach (float speed in PlaybackSpeeds)
             {
-                float thisspeed = (float)speed;
-                if (thisspeed > PlaybackSpeed)
+                if (speed > PlaybackSpeed)
                 {
-                    PlaybackSpeed = thisspeed;                    
+                    PlaybackSpeed = speed;                    
                     break;
                 }
             }   
