@@ -731,13 +731,13 @@ namespace Lacrosse
             Target.Height = Game.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight;
 
             float BBAspect = (float)Game.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth / (float)Game.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight;
-            float RaAspect = (float)Game.MenuMan.GetRenderWidth() / (float)Game.MenuMan.GetRenderHeight();
+            float RaAspect = Game.MenuMan.GetRenderWidth() / Game.MenuMan.GetRenderHeight();
 
             if (BBAspect > RaAspect)
             {
                 //Stretch to fit height, then center the width
-                float Ratio = (float)(Game.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight) / (float)(Game.MenuMan.GetRenderHeight());
-                float NewWidth = (float)(Game.MenuMan.GetRenderWidth()) * Ratio;
+                float Ratio = (float)(Game.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight) / Game.MenuMan.GetRenderHeight();
+                float NewWidth = Game.MenuMan.GetRenderWidth() * Ratio;
                 float Delta = Game.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth - NewWidth;
                 Target.X = (int)(Delta * 0.5f);
 
@@ -746,8 +746,8 @@ namespace Lacrosse
             else
                 if (BBAspect < RaAspect)                //Stretch to fit Width, then center the height
                 {
-                    float Ratio = (float)(Game.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth) / (float)(Game.MenuMan.GetRenderWidth());
-                    float NewHeight = (float)(Game.MenuMan.GetRenderHeight()) * Ratio;
+                    float Ratio = (float)(Game.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth) / Game.MenuMan.GetRenderWidth();
+                    float NewHeight = Game.MenuMan.GetRenderHeight() * Ratio;
                     float Delta = Game.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight - NewHeight;
                     Target.Y = (int)(Delta * 0.5f);
 

@@ -59,7 +59,7 @@ namespace Lacrosse
             // window.
             if( numTeamsInDivision > numToDraw )
             {
-                scrollDest.Width = (int)Game.MenuMan.DirtyEgo.LineSpacing;
+                scrollDest.Width = Game.MenuMan.DirtyEgo.LineSpacing;
                 scrollDest.Height = (int)(Game.MenuMan.DirtyEgo.LineSpacing*numToDraw);
                 scrollDest.X = (int)(iconSelGrab+iconSize*5 + 16);
                 scrollDest.Y = (int)entryPos.Y;
@@ -178,7 +178,7 @@ namespace Lacrosse
                     padIconDest.Y = (int)entryPos.Y + 10;
 
                     // render this team's icon
-                    Rectangle teamIconDest = new Rectangle( (int)entryPos.X-100, (int)entryPos.Y, 80, (int)Game.MenuMan.DirtyEgo.LineSpacing );
+                    Rectangle teamIconDest = new Rectangle( (int)entryPos.X-100, (int)entryPos.Y, 80, Game.MenuMan.DirtyEgo.LineSpacing );
 
                     Game.MenuMan.FontSpriteBatch.Draw(Game.GameMan.TeamDefinitions[i].IconTex, teamIconDest, Color.White);
                     Game.MenuMan.FontSpriteBatch.DrawString( Game.MenuMan.DirtyEgo, Game.MenuMan.GetSafeString( Game.MenuMan.DirtyEgo, Game.GameMan.TeamDefinitions[i].TeamName ), entryPos, entryColour, 0, vOrigin, 1.0f, SpriteEffects.None, 0 );

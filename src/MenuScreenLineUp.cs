@@ -46,8 +46,8 @@ namespace Lacrosse
 			// 240 = 900 wide.
 			r.X = (int)(pos.X-120 - headSize);
 			r.Y = (int)(pos.Y-10);
-			r.Width = (int)(500 + 2*headSize + 240);
-			r.Height = (int)(160);
+			r.Width = 500 + 2*headSize + 240;
+			r.Height = 160;
 			// Rows are 200 apart, matching the pos.Y += 200 steps below, so TeamLineIndex 0, 1 and
 			// 2 band the attack, defence and goalie rows.
 			r.Y += Game.MenuMan.TeamLineIndex*200;
@@ -115,7 +115,7 @@ namespace Lacrosse
 				}
 				else
 				{
-					dimBack.Width = dim.Width = (int)headSize;
+					dimBack.Width = dim.Width = headSize;
 					dimBack.Height = dim.Height = (int)(((float)Game.MenuMan.TestHeadShot.Height) * headShotScale);
 					dimBack.Width += 2; dimBack.Height += 2;
 					Game.MenuMan.FontSpriteBatch.Draw( Game.MenuMan.mWhite, dimBack, Color.Black );
@@ -152,7 +152,7 @@ namespace Lacrosse
 				}
 				else
 				{
-					dimBack.Width = dim.Width = (int)headSize;
+					dimBack.Width = dim.Width = headSize;
 					dimBack.Height = dim.Height = (int)(((float)Game.MenuMan.TestHeadShot.Height) * headShotScale);
 					dimBack.Width += 2; dimBack.Height += 2;
 					Game.MenuMan.FontSpriteBatch.Draw( Game.MenuMan.mWhite, dimBack, Color.Black );
@@ -187,12 +187,12 @@ namespace Lacrosse
 			Color HeadColour = Game.MenuMan.HeadColour;
 			Color col = Game.MenuMan.DeSelColour;
 
-			Vector2 pos = new Vector2( (float)GetRenderWidth()/2+300, 200 );
+			Vector2 pos = new Vector2( GetRenderWidth()/2+300, 200 );
 			Vector2 origin = new Vector2(0, 0);
 
 			Game.MenuMan.FontSpriteBatch.Begin();
 
-			pos.X = (float)GetRenderWidth()/2-300;
+			pos.X = GetRenderWidth()/2-300;
 			pos.Y = 200;
 			float LineTextPosScale = 0.66f;
 			int playerCnt = 0;

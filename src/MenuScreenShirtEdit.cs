@@ -473,16 +473,16 @@ namespace Lacrosse
                soScorePos.Y = tPos.Y;
 
                //start with Home Team
-               parsedTemp = Game.MenuMan.DirtyEgo.MeasureString( Game.MenuMan.TeamsInComp[(int)Game.MenuMan.CompResults[i].HomeTeamIndex].TeamName );
+               parsedTemp = Game.MenuMan.DirtyEgo.MeasureString( Game.MenuMan.TeamsInComp[Game.MenuMan.CompResults[i].HomeTeamIndex].TeamName );
                tPos.X = tHomeInnerX - parsedTemp.X;
 
                //Draw HomeTeam
-               Game.MenuMan.FontSpriteBatch.DrawString( Game.MenuMan.DirtyEgo, Game.MenuMan.GetSafeString( Game.MenuMan.DirtyEgo, Game.MenuMan.TeamsInComp[(int)Game.MenuMan.CompResults[i].HomeTeamIndex].TeamName )
+               Game.MenuMan.FontSpriteBatch.DrawString( Game.MenuMan.DirtyEgo, Game.MenuMan.GetSafeString( Game.MenuMan.DirtyEgo, Game.MenuMan.TeamsInComp[Game.MenuMan.CompResults[i].HomeTeamIndex].TeamName )
                                                                , tPos, tColor );
                //draw its icon
                tIconPos.X = (int)tHomeInnerX + 10;
                tIconPos.Y = (int)tPos.Y;
-               Game.MenuMan.FontSpriteBatch.Draw( Game.MenuMan.TeamsInComp[(int)Game.MenuMan.CompResults[i].HomeTeamIndex].IconTex, tIconPos, Color.White );
+               Game.MenuMan.FontSpriteBatch.Draw( Game.MenuMan.TeamsInComp[Game.MenuMan.CompResults[i].HomeTeamIndex].IconTex, tIconPos, Color.White );
 
 
                //draw Away team
@@ -506,12 +506,12 @@ namespace Lacrosse
                   //draw its icon
                   tIconPos.X = (int)tAwayInnerX - 90;
                   tIconPos.Y = (int)tPos.Y;
-                  Game.MenuMan.FontSpriteBatch.Draw( Game.MenuMan.TeamsInComp[(int)Game.MenuMan.CompResults[i].AwayTeamIndex].IconTex, tIconPos, Color.White );
+                  Game.MenuMan.FontSpriteBatch.Draw( Game.MenuMan.TeamsInComp[Game.MenuMan.CompResults[i].AwayTeamIndex].IconTex, tIconPos, Color.White );
 
 
                   //Draw AwayTeam
                   soScorePos.X = tAwayInnerX;
-                  Game.MenuMan.FontSpriteBatch.DrawString( Game.MenuMan.DirtyEgo, Game.MenuMan.GetSafeString( Game.MenuMan.DirtyEgo, Game.MenuMan.TeamsInComp[(int)Game.MenuMan.CompResults[i].AwayTeamIndex].TeamName )
+                  Game.MenuMan.FontSpriteBatch.DrawString( Game.MenuMan.DirtyEgo, Game.MenuMan.GetSafeString( Game.MenuMan.DirtyEgo, Game.MenuMan.TeamsInComp[Game.MenuMan.CompResults[i].AwayTeamIndex].TeamName )
                                                                   , soScorePos, tColor );
                }
 

@@ -58,7 +58,7 @@ namespace Lacrosse
             Rectangle bracketRect = new Rectangle();
             bracketRect.Y = (int)tableDrawPos.Y;
             bracketRect.Width = 2;
-            bracketRect.Height = (int)Game.MenuMan.DirtyEgo.LineSpacing;
+            bracketRect.Height = Game.MenuMan.DirtyEgo.LineSpacing;
             bracketRect.X = (int)tableDrawPos.X;
             Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.mWhite, bracketRect,Color.Black);
 
@@ -86,10 +86,10 @@ namespace Lacrosse
             tableDrawPos.X -= colSpace;
             bracketRect.Width = (int)tableDrawPos.X - 132;
             bracketRect.Height = 2;
-            bracketRect.X = (int)132;
+            bracketRect.X = 132;
 
             Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.mWhite, bracketRect, Color.Black);
-            bracketRect.Y += (int)Game.MenuMan.DirtyEgo.LineSpacing;
+            bracketRect.Y += Game.MenuMan.DirtyEgo.LineSpacing;
             Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.mWhite, bracketRect, Color.Black);
 
             drawRect.X = 132;
@@ -530,12 +530,12 @@ namespace Lacrosse
                 // Both are 80 pixels wide and one unscaled line tall.
                 leftDrawPos.X += playerSpace;
                 Rectangle drawPic = new Rectangle((int)leftDrawPos.X, (int)leftDrawPos.Y,
-                    80, (int)Game.MenuMan.DirtyEgo.LineSpacing);
+                    80, Game.MenuMan.DirtyEgo.LineSpacing);
                 Game.MenuMan.FontSpriteBatch.Draw(Game.GameMan.LastHomeTeamDef.IconTex, drawPic, Color.White);
 
                 leftDrawPos.X += playerSpace;
                 drawPic = new Rectangle((int)leftDrawPos.X, (int)leftDrawPos.Y,
-                    80, (int)Game.MenuMan.DirtyEgo.LineSpacing);
+                    80, Game.MenuMan.DirtyEgo.LineSpacing);
                 Game.MenuMan.FontSpriteBatch.Draw(Game.GameMan.LastAwayTeamDef.IconTex, drawPic, Color.White);
 
                 leftDrawPos.X = 100;

@@ -1034,14 +1034,14 @@ namespace Lacrosse
         private void DecodePlayerInfoFromMsg(Data msg, sPlayerInfo S)
         {
             S.mHeading = msg.Reader.ReadSingle();
-            S.mSkinToneIndex = (int)msg.Reader.ReadInt32();
+            S.mSkinToneIndex = msg.Reader.ReadInt32();
             S.mHeight = msg.Reader.ReadSingle();
             S.mName = msg.Reader.ReadString();
             S.mPassAccuracy = msg.Reader.ReadSingle();
             S.mPower = msg.Reader.ReadSingle();
             S.mShotAccuracy = msg.Reader.ReadSingle();
             S.mSpeed = msg.Reader.ReadSingle();
-            S.mSquadNo = (int)msg.Reader.ReadInt32();
+            S.mSquadNo = msg.Reader.ReadInt32();
             S.mStarRating = msg.Reader.ReadSingle();
             S.mWeight = msg.Reader.ReadSingle();
         }
@@ -1050,48 +1050,48 @@ namespace Lacrosse
             S.adheight = msg.Reader.ReadSingle();
             S._adoffset = msg.Reader.ReadSingle();
             S.adpitch = msg.Reader.ReadSingle();
-            S.NumAdSections = (int)msg.Reader.ReadInt32();
-            S.NumStandSection = (int)msg.Reader.ReadInt32();
+            S.NumAdSections = msg.Reader.ReadInt32();
+            S.NumStandSection = msg.Reader.ReadInt32();
         }
         private void DecodeKitFromMsg(Data msg, ref Strip Kit)
         {
-            Kit.BaseShirtColor.PackedValue = (uint)msg.Reader.ReadUInt32();
-            Kit.BaseShortColor.PackedValue = (uint)msg.Reader.ReadUInt32();
-            Kit.NumberColor.PackedValue = (uint)msg.Reader.ReadUInt32();
-            Kit.SecondShortColor.PackedValue = (uint)msg.Reader.ReadUInt32();
-            Kit.ShirtColor.PackedValue = (uint)msg.Reader.ReadUInt32();
-            Kit.HeadColor.PackedValue = (uint)msg.Reader.ReadUInt32();
-            Kit.ShaftColor.PackedValue = (uint)msg.Reader.ReadUInt32();
-            Kit.HelmetColor.PackedValue = (uint)msg.Reader.ReadUInt32();
-            Kit.HelmetSecondColor.PackedValue = (uint)msg.Reader.ReadUInt32();
+            Kit.BaseShirtColor.PackedValue = msg.Reader.ReadUInt32();
+            Kit.BaseShortColor.PackedValue = msg.Reader.ReadUInt32();
+            Kit.NumberColor.PackedValue = msg.Reader.ReadUInt32();
+            Kit.SecondShortColor.PackedValue = msg.Reader.ReadUInt32();
+            Kit.ShirtColor.PackedValue = msg.Reader.ReadUInt32();
+            Kit.HeadColor.PackedValue = msg.Reader.ReadUInt32();
+            Kit.ShaftColor.PackedValue = msg.Reader.ReadUInt32();
+            Kit.HelmetColor.PackedValue = msg.Reader.ReadUInt32();
+            Kit.HelmetSecondColor.PackedValue = msg.Reader.ReadUInt32();
             Kit.ShirtStyle = (TeamDef.eHelmetStyle)(int)msg.Reader.ReadUInt32();
             Kit.ShortStyle = (TeamDef.eShortStyle)(int)msg.Reader.ReadUInt32();
         }
         private void WriteKitToMsg(Data msgToSend, ref Strip Kit)
         {
-            msgToSend.Writer.Write((uint)Kit.BaseShirtColor.PackedValue);
-            msgToSend.Writer.Write((uint)Kit.BaseShortColor.PackedValue);
-            msgToSend.Writer.Write((uint)Kit.NumberColor.PackedValue);
-            msgToSend.Writer.Write((uint)Kit.SecondShortColor.PackedValue);
-            msgToSend.Writer.Write((uint)Kit.ShirtColor.PackedValue);
-            msgToSend.Writer.Write((uint)Kit.HeadColor.PackedValue);
-            msgToSend.Writer.Write((uint)Kit.ShaftColor.PackedValue);
-            msgToSend.Writer.Write((uint)Kit.HelmetColor.PackedValue);
-            msgToSend.Writer.Write((uint)Kit.HelmetSecondColor.PackedValue);
+            msgToSend.Writer.Write(Kit.BaseShirtColor.PackedValue);
+            msgToSend.Writer.Write(Kit.BaseShortColor.PackedValue);
+            msgToSend.Writer.Write(Kit.NumberColor.PackedValue);
+            msgToSend.Writer.Write(Kit.SecondShortColor.PackedValue);
+            msgToSend.Writer.Write(Kit.ShirtColor.PackedValue);
+            msgToSend.Writer.Write(Kit.HeadColor.PackedValue);
+            msgToSend.Writer.Write(Kit.ShaftColor.PackedValue);
+            msgToSend.Writer.Write(Kit.HelmetColor.PackedValue);
+            msgToSend.Writer.Write(Kit.HelmetSecondColor.PackedValue);
             msgToSend.Writer.Write((uint)Kit.ShirtStyle);
             msgToSend.Writer.Write((uint)Kit.ShortStyle);
         }
         private void WritePlayerInfoToMsg(Data msgToSend, sPlayerInfo I)
         {
             msgToSend.Writer.Write(I.mHeading);
-            msgToSend.Writer.Write((int)I.mSkinToneIndex);
+            msgToSend.Writer.Write(I.mSkinToneIndex);
             msgToSend.Writer.Write(I.mHeight);
             msgToSend.Writer.Write(I.mName);
             msgToSend.Writer.Write(I.mPassAccuracy);
             msgToSend.Writer.Write(I.mPower);
             msgToSend.Writer.Write(I.mShotAccuracy);
             msgToSend.Writer.Write(I.mSpeed);
-            msgToSend.Writer.Write((int)I.mSquadNo);
+            msgToSend.Writer.Write(I.mSquadNo);
             msgToSend.Writer.Write(I.mStarRating);
             msgToSend.Writer.Write(I.mWeight);
         }
@@ -1100,8 +1100,8 @@ namespace Lacrosse
             msgToSend.Writer.Write(S.adheight);
             msgToSend.Writer.Write(S._adoffset);
             msgToSend.Writer.Write(S.adpitch);
-            msgToSend.Writer.Write((int)S.NumAdSections);
-            msgToSend.Writer.Write((int)S.NumStandSection);
+            msgToSend.Writer.Write(S.NumAdSections);
+            msgToSend.Writer.Write(S.NumStandSection);
         }
 
         public void SendEndOfQuarter()
@@ -1135,8 +1135,8 @@ namespace Lacrosse
         /// <param name="ComingOnIndex">Index of the player coming on.</param>
         private void DoClientSub(byte GoingOffIndex, byte ComingOnIndex)
         {
-            Player GoingOff = GetPlayerFromIndex((byte)GoingOffIndex);
-            Player ComingOn = GetPlayerFromIndex((byte)ComingOnIndex);
+            Player GoingOff = GetPlayerFromIndex(GoingOffIndex);
+            Player ComingOn = GetPlayerFromIndex(ComingOnIndex);
             Team CurrentTeam = Game.GameMan.HomeTeam;
             if (!GoingOff.mHome)
                 CurrentTeam = Game.GameMan.AwayTeam;
@@ -2191,7 +2191,7 @@ namespace Lacrosse
                         {
                             if (ReadyForGameUpdate())
                             {
-                                uint timeStamp = (uint)msgNetRec.Reader.ReadUInt32();
+                                uint timeStamp = msgNetRec.Reader.ReadUInt32();
                                 if (timeStamp > lastfullstatereceivetimestamp)
                                 {
                                     float delta = (float)Game.CurrentGameTime.TotalGameTime.TotalMilliseconds - (float)timeStamp;
@@ -2339,7 +2339,7 @@ namespace Lacrosse
                         {
                             if (ReadyForGameUpdate())
                             {
-                                uint timeStamp = (uint)msgNetRec.Reader.ReadUInt32();
+                                uint timeStamp = msgNetRec.Reader.ReadUInt32();
                                 if (timeStamp > lastpartstatereceivetimestamp)
                                 {
                                     float delta = (float)Game.CurrentGameTime.TotalGameTime.TotalMilliseconds - (float)timeStamp;
@@ -2406,7 +2406,7 @@ namespace Lacrosse
 
                                     for (int i = 0; i < squadsize; i++)
                                     {
-                                        byte idx = (byte)msgNetRec.Reader.ReadByte();
+                                        byte idx = msgNetRec.Reader.ReadByte();
                                         Player P = GetPlayerFromIndex(idx);
                                         if (P != null)
                                         {
@@ -2454,9 +2454,9 @@ namespace Lacrosse
                             if (FirstLocalGamer)
                             {
                                 Game.OSDRend.ClearFaceOffAlphaLevel();
-                                byte assistIndex = (byte)msgNetRec.Reader.ReadByte();
+                                byte assistIndex = msgNetRec.Reader.ReadByte();
                                 Game.GameMan.MatchBall.AssistPlayer = GetPlayerFromIndex(assistIndex);
-                                byte scorerIndex = (byte)msgNetRec.Reader.ReadByte();
+                                byte scorerIndex = msgNetRec.Reader.ReadByte();
                                 Player scorer = GetPlayerFromIndex(scorerIndex);
                                 if (scorer!=null)
                                    Game.GameMan.GoalScored(scorer);
@@ -2510,7 +2510,7 @@ namespace Lacrosse
                             else
                                 Game.GameMan.AwayTeamKit = msgNetRec.Reader.ReadByte();
 
-                            int ind = (int)msgNetRec.Reader.ReadInt32();
+                            int ind = msgNetRec.Reader.ReadInt32();
                             if (ind < Game.GameMan.TeamDefinitions.Count && ind >= 0)//should be valid range but...
                             {
                                 if (Home)
@@ -2550,11 +2550,11 @@ namespace Lacrosse
                                 {
                                     byte max = msgNetRec.Reader.ReadByte();
 
-                                    Game.GameMan.HomeTeam.TeamStats.NumPassesAttempted = (int)msgNetRec.Reader.ReadInt32();
+                                    Game.GameMan.HomeTeam.TeamStats.NumPassesAttempted = msgNetRec.Reader.ReadInt32();
                                     Game.GameMan.HomeTeam.TeamStats.NumPassesCompleted = msgNetRec.Reader.ReadInt32();
                                     Game.GameMan.HomeTeam.TeamStats.NumShots = msgNetRec.Reader.ReadInt32();
-                                    Game.GameMan.HomeTeam.TeamStats.NumShotsOnTarget = (int)msgNetRec.Reader.ReadInt32();
-                                    Game.GameMan.HomeTeam.TeamStats.NumGroundBallsPickedUp = (int)msgNetRec.Reader.ReadInt32();
+                                    Game.GameMan.HomeTeam.TeamStats.NumShotsOnTarget = msgNetRec.Reader.ReadInt32();
+                                    Game.GameMan.HomeTeam.TeamStats.NumGroundBallsPickedUp = msgNetRec.Reader.ReadInt32();
                                     Game.GameMan.HomeTeam.TeamStats.NumForcedTurnovers = msgNetRec.Reader.ReadInt32();
                                     Game.GameMan.HomeTeam.TeamStats.NumFaceOffsWon =  msgNetRec.Reader.ReadInt32();
                                     Game.GameMan.HomeTeam.TeamStats.NumFaceOffsLost =  msgNetRec.Reader.ReadInt32();
@@ -2568,7 +2568,7 @@ namespace Lacrosse
                                     Game.GameMan.HomeTeam.TeamStats.Money =  msgNetRec.Reader.ReadInt32();
                                     Game.GameMan.HomeTeam.TeamStats.CareerEarnings =  msgNetRec.Reader.ReadInt32();
                    
-                                    Game.GameMan.AwayTeam.TeamStats.NumPassesAttempted = (int)msgNetRec.Reader.ReadInt32();
+                                    Game.GameMan.AwayTeam.TeamStats.NumPassesAttempted = msgNetRec.Reader.ReadInt32();
                                     Game.GameMan.AwayTeam.TeamStats.NumPassesCompleted = msgNetRec.Reader.ReadInt32();
                                     Game.GameMan.AwayTeam.TeamStats.NumShots = msgNetRec.Reader.ReadInt32();
                                     Game.GameMan.AwayTeam.TeamStats.NumShotsOnTarget =  msgNetRec.Reader.ReadInt32();
@@ -2677,15 +2677,15 @@ namespace Lacrosse
                             i2++;
                         }                    
                         NetGetControlledPlayer(ID);
-                            hf.PackedValue = (uint)msgNetRec.Reader.ReadUInt32();
+                            hf.PackedValue = msgNetRec.Reader.ReadUInt32();
                             Game.GameMan.Controllers[ID].PadState.ThrowVec.X = hf.ToVector2().X;
                             Game.GameMan.Controllers[ID].PadState.ThrowVec.Y = hf.ToVector2().Y;                        
-                            hf.PackedValue = (uint)msgNetRec.Reader.ReadUInt32();
+                            hf.PackedValue = msgNetRec.Reader.ReadUInt32();
                             Game.GameMan.Controllers[ID].PadState.MoveVec.X = hf.ToVector2().X;
                             Game.GameMan.Controllers[ID].PadState.MoveVec.Y = hf.ToVector2().Y;
 
                             
-                            Game.GameMan.Controllers[ID].PadState.ButState = (ushort)msgNetRec.Reader.ReadUInt16();                        
+                            Game.GameMan.Controllers[ID].PadState.ButState = msgNetRec.Reader.ReadUInt16();                        
                        
                     }                    
                 }
