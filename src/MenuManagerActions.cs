@@ -64,16 +64,16 @@ namespace Lacrosse
       EditStrip.NumberColor = RandomColor();
 
       //Set the Shirt Style 
-      EditStrip.ShirtStyle = (TeamDef.eHelmetStyle)(int)(11.0 * CupRand.NextDouble());
+      EditStrip.ShirtStyle = (TeamDef.eHelmetStyle)(int)((int)TeamDef.eHelmetStyle.eNumShirtStyles * CupRand.NextDouble());
       // NextDouble is below 1.0, so the cast normally yields 0 to 10. The clamp keeps any
       // out-of-range result on a valid style.
-      if ((int)EditStrip.ShirtStyle >= 11)
+      if ((int)EditStrip.ShirtStyle >= (int)TeamDef.eHelmetStyle.eNumShirtStyles)
         EditStrip.ShirtStyle = TeamDef.eHelmetStyle.eShirtPlain;
 
       //Set the Short style
-      EditStrip.ShortStyle = (TeamDef.eShortStyle)(int)(2.0 * CupRand.NextDouble());
+      EditStrip.ShortStyle = (TeamDef.eShortStyle)(int)((int)TeamDef.eShortStyle.eNumShortStyles * CupRand.NextDouble());
       // Same guard as for the shirt style: the two short styles are 0 and 1.
-      if ((int)EditStrip.ShortStyle >= 2)
+      if ((int)EditStrip.ShortStyle >= (int)TeamDef.eShortStyle.eNumShortStyles)
         EditStrip.ShortStyle = TeamDef.eShortStyle.eShortPlain;
 
       // The shirt texture is only redrawn while the player renderer is in editing mode.

@@ -43,13 +43,13 @@ namespace Lacrosse
         public void LoadExtraGraphicsContent(bool loadAllContent, ContentManager ContentMan)
         {
 
-            mEquipmentIcons[3] = Game.content.Load<Texture2D>("Gfx/FE/ElbowPads");
-            mEquipmentIcons[2] = Game.content.Load<Texture2D>("Gfx/FE/Gloves");
-            mEquipmentIcons[0] = Game.content.Load<Texture2D>("Gfx/FE/Helmet");
-            mEquipmentIcons[6] = Game.content.Load<Texture2D>("Gfx/FE/Shaft");
-            mEquipmentIcons[4] = Game.content.Load<Texture2D>("Gfx/FE/Shoes");
-            mEquipmentIcons[1] = Game.content.Load<Texture2D>("Gfx/FE/ShoulderPads");
-            mEquipmentIcons[5] = Game.content.Load<Texture2D>("Gfx/FE/Head");
+            mEquipmentIcons[(int)Equipment.EquipmentType.eArmPads] = Game.content.Load<Texture2D>("Gfx/FE/ElbowPads");
+            mEquipmentIcons[(int)Equipment.EquipmentType.eGloves] = Game.content.Load<Texture2D>("Gfx/FE/Gloves");
+            mEquipmentIcons[(int)Equipment.EquipmentType.eRibPads] = Game.content.Load<Texture2D>("Gfx/FE/Helmet");
+            mEquipmentIcons[(int)Equipment.EquipmentType.eShafts] = Game.content.Load<Texture2D>("Gfx/FE/Shaft");
+            mEquipmentIcons[(int)Equipment.EquipmentType.eShoes] = Game.content.Load<Texture2D>("Gfx/FE/Shoes");
+            mEquipmentIcons[(int)Equipment.EquipmentType.eShoulderPads] = Game.content.Load<Texture2D>("Gfx/FE/ShoulderPads");
+            mEquipmentIcons[(int)Equipment.EquipmentType.eHead] = Game.content.Load<Texture2D>("Gfx/FE/Head");
          
 
             Game.GameMan.mEquipment.InitialiseEquipmentTextures();

@@ -197,7 +197,7 @@ namespace Lacrosse
             {
                 // Button prompts are drawn only on the competition screen, not on the team edit
                 // screen.
-                RenderPrompts( 32769, false, Game.MenuMan.FontSpriteBatch, 0 );
+                RenderPrompts( (int)(ePromptFlags.eSelectFlags | ePromptFlags.eBackFlags), false, Game.MenuMan.FontSpriteBatch, 0 );
             }
             Game.MenuMan.FontSpriteBatch.End();
         }

@@ -477,7 +477,7 @@ namespace Lacrosse
                 // A half-line gap separates the two conference tables.
                 TextPos.Y += Game.MenuMan.DirtyEgo.LineSpacing / 2;
             }
-            RenderPrompts(32770, false, Game.MenuMan.FontSpriteBatch, 0f);
+            RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eBackFlags), false, Game.MenuMan.FontSpriteBatch, 0f);
             Game.MenuMan.FontSpriteBatch.End();
         }
     }

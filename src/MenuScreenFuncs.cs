@@ -199,7 +199,7 @@ namespace Lacrosse
                     }
                 }
 
-                RenderPrompts(0x2028002, false, Game.MenuMan.FontSpriteBatch, 0);
+                RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eBackFlags | ePromptFlags.eShowStandings | ePromptFlags.eShowPostSeason), false, Game.MenuMan.FontSpriteBatch, 0);
                 Game.MenuMan.FontSpriteBatch.End();
             }
             else
@@ -330,7 +330,7 @@ namespace Lacrosse
 
                 }
 
-                RenderPrompts(0x4008002, false, Game.MenuMan.FontSpriteBatch, 0);
+                RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eBackFlags | ePromptFlags.eShowRegularSeason), false, Game.MenuMan.FontSpriteBatch, 0);
                 Game.MenuMan.FontSpriteBatch.End();
             }
         }

@@ -399,7 +399,7 @@ namespace Lacrosse
 				RenderStars( Pos, sel.mStarRating, 20, col );
 			}
 
-			RenderPrompts( 8192, false, Game.MenuMan.FontSpriteBatch, 0);			          
+			RenderPrompts( (int)ePromptFlags.eReturn, false, Game.MenuMan.FontSpriteBatch, 0);			          
 
 			Game.MenuMan.FontSpriteBatch.End();
 		}
@@ -417,7 +417,7 @@ namespace Lacrosse
 			DefaultRender(ignored);	
 			Game.MenuMan.FontSpriteBatch.Begin();
 
-			RenderPrompts( 134250497, false, Game.MenuMan.FontSpriteBatch, 0);			          
+			RenderPrompts( (int)(ePromptFlags.eSelectFlags | ePromptFlags.eBackFlags | ePromptFlags.eDeleteSave), false, Game.MenuMan.FontSpriteBatch, 0);			          
 			
 
 			Game.MenuMan.FontSpriteBatch.End();

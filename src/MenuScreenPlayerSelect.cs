@@ -85,7 +85,7 @@ namespace Lacrosse
                         // frames per second the 5000 ms threshold is reached after about 300
                         // updates.
                         Game.MenuMan.GameStartCountUpCounter += (float)(Game.CurrentGameTime.ElapsedGameTime.TotalMilliseconds);
-                        if (Game.MenuMan.GameStartCountUpCounter > 5000)
+                        if (Game.MenuMan.GameStartCountUpCounter > MenuManager.GameStartCountLength)
                         {
                             Game.MenuMan.SGFunc();
                             Game.GameMan.GameNet.StartNetworkGame();

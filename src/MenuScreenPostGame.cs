@@ -235,7 +235,7 @@ namespace Lacrosse
             // -------------------
             // -------------------
 
-            RenderPrompts(66, false, Game.MenuMan.FontSpriteBatch, 0);
+            RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eRenderBackGround), false, Game.MenuMan.FontSpriteBatch, 0);
 
             // End closes the Begin above; every return path must reach it.
             Game.MenuMan.FontSpriteBatch.End();
@@ -359,7 +359,7 @@ namespace Lacrosse
             // -------------------
             // -------------------
 
-            RenderPrompts(32834, false, Game.MenuMan.FontSpriteBatch, 0);
+            RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eRenderBackGround | ePromptFlags.eBackFlags), false, Game.MenuMan.FontSpriteBatch, 0);
             Game.MenuMan.FontSpriteBatch.End();
         }
 

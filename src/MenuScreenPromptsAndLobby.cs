@@ -37,7 +37,7 @@ namespace Lacrosse
             RenderTeamTitles();
 
             RenderPrompts(
-                32770,
+                (int)(ePromptFlags.eProceedFlags | ePromptFlags.eBackFlags),
                 false,
                 Game.MenuMan.FontSpriteBatch, 0f);
 
@@ -52,7 +52,7 @@ namespace Lacrosse
             DrawRec.Height = DrawRec.Width * 2 / 3;
 
             int num_rect = 0;
-            for (int i = 0; i < 7; ++i)
+            for (int i = 0; i < (int)Equipment.EquipmentType.eNumEquipmentTypes; ++i)
             {
                 if (Game.GameMan.HomeTeam.OurUpgrades.UsedEquipment[i] != null)
                 {
@@ -80,7 +80,7 @@ namespace Lacrosse
             DrawRec.Height = DrawRec.Width * 2 / 3;
 
             num_rect = 0;
-            for (int i = 0; i < 7; ++i)
+            for (int i = 0; i < (int)Equipment.EquipmentType.eNumEquipmentTypes; ++i)
             {
                 if (Game.GameMan.AwayTeam.OurUpgrades.UsedEquipment[i] != null)
                 {
@@ -330,7 +330,7 @@ namespace Lacrosse
         {
             DefaultRender(false);
 
-            RenderPrompts(32773, true, Game.MenuMan.FontSpriteBatch, 0f);
+            RenderPrompts((int)(ePromptFlags.eSelectFlags | ePromptFlags.eRefreshFlags | ePromptFlags.eBackFlags), true, Game.MenuMan.FontSpriteBatch, 0f);
 
             Game.MenuMan.FontSpriteBatch.Begin();
 
@@ -378,7 +378,7 @@ namespace Lacrosse
             {
                 // Shows the countdown while the count-up is running. For example, a counter of 1
                 // gives 4999 ms left, shown as 5, and a counter of 4001 gives 999 ms, shown as 1.
-                float timeleft = 5000f - Game.MenuMan.GameStartCountUpCounter;
+                float timeleft = MenuManager.GameStartCountLength - Game.MenuMan.GameStartCountUpCounter;
                 int seconds_left = (int)Math.Ceiling(timeleft * 0.001f);
 
                 Game.MenuMan.RealRenderBack(ref Game.MenuMan.FontSpriteBatch, expandedrec, 1f);

@@ -531,7 +531,7 @@ namespace Lacrosse
             }
          }
 
-         RenderPrompts( 2, false, Game.MenuMan.FontSpriteBatch, 0.0f );
+         RenderPrompts( (int)ePromptFlags.eProceedFlags, false, Game.MenuMan.FontSpriteBatch, 0.0f );
 
          Game.MenuMan.FontSpriteBatch.End();
       }

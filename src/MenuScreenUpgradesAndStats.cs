@@ -63,7 +63,7 @@ namespace Lacrosse
             Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.mWhite, bracketRect,Color.Black);
 
             tableDrawPos.X += colSpace;
-            for(int i=0;i<7;i++)
+            for(int i=0;i<(int)Equipment.EquipmentType.eNumEquipmentTypes;i++)
             {
                 if(i == (int)Game.MenuMan.EquipTypeSel)
                 {
@@ -100,10 +100,10 @@ namespace Lacrosse
 
             // With one column per row, boxCol is always 0 and boxRow equals UpgradeTableSelection,
             // so the selection index is also the row index.
-            int boxCol = UpgradeTableSelection % (int)Math.Floor((decimal)1);
+            int boxCol = UpgradeTableSelection % UpgradeTableWidth;
             int boxRow = UpgradeTableSelection - boxCol;
 
-            int loopMax = Game.GameMan.mEquipment.NumUpgrades(Game.MenuMan.EquipTypeSel) / 1;
+            int loopMax = Game.GameMan.mEquipment.NumUpgrades(Game.MenuMan.EquipTypeSel) / UpgradeTableWidth;
             int loopStart = 0;
             int row = 0;
             int iMaxLoop = 5;
@@ -132,7 +132,7 @@ namespace Lacrosse
                 {
                     if (row < iMaxLoop)
                     {
-                        for (int j = 0; j < 1; ++j)
+                        for (int j = 0; j < UpgradeTableWidth; ++j)
                         {
                             // This stops a partial last row from reading past the number of
                             // upgrades in the selected category.
@@ -351,13 +351,13 @@ namespace Lacrosse
                 this.UpgradeTableSelection += Game.GameMan.mEquipment.NumUpgrades(Game.MenuMan.EquipTypeSel);
             }
 
-            // Stepping left past the first category wraps to eShafts, and stepping right to 7 or
-            // beyond wraps to eRibPads, keeping the value inside the 7 category names drawn in the
-            // header.
+            // Stepping left past the first category wraps to eShafts, and stepping right to
+            // eNumEquipmentTypes or beyond wraps to eRibPads, keeping the value inside the category
+            // names drawn in the header.
             if (Game.MenuMan.EquipTypeSel < 0)
                 Game.MenuMan.EquipTypeSel = Equipment.EquipmentType.eShafts;
 
-            else if ((int)Game.MenuMan.EquipTypeSel >= 7)
+            else if ((int)Game.MenuMan.EquipTypeSel >= (int)Equipment.EquipmentType.eNumEquipmentTypes)
                 Game.MenuMan.EquipTypeSel = Equipment.EquipmentType.eRibPads;
             
             

@@ -566,7 +566,7 @@ Title = Game.GameMan.HomeTeam.TeamDefinition.TeamName;
             {
                 RenderStars(starpos, Game.GameMan.HomeTeam.TeamDefinition.PlayerInfo[Game.MenuMan.PlayerSelectIndex].mStarRating, Game.MenuMan.MenuText.LineSpacing * 0.8f, Game.MenuMan.DeSelColour);
             }
-            RenderPrompts(0x2040, false, Game.MenuMan.FontSpriteBatch, 0.0f);
+            RenderPrompts((int)(ePromptFlags.eRenderBackGround | ePromptFlags.eReturn), false, Game.MenuMan.FontSpriteBatch, 0.0f);
 
             Game.MenuMan.FontSpriteBatch.End();
 

@@ -472,30 +472,30 @@ namespace Lacrosse
                             // is shown alone only when set.
                             if (CanIGrab())
                             {
-                                XScrollFlag = 512;
+                                XScrollFlag = (int)ePromptFlags.eGrabFlags;
                             }
 
                             if (!CanIInvite())
                             {
                                 if (XScrollFlag != 0)
                                 {
-                                    RenderPrompts(576, true, Game.MenuMan.FontSpriteBatch, -75);
+                                    RenderPrompts((int)(ePromptFlags.eRenderBackGround | ePromptFlags.eGrabFlags), true, Game.MenuMan.FontSpriteBatch, -75);
                                 }
                             }
                             else
                             {
-                                RenderPrompts(64 | XScrollFlag | 4096, true, Game.MenuMan.FontSpriteBatch, -75);
+                                RenderPrompts((int)ePromptFlags.eRenderBackGround | XScrollFlag | (int)ePromptFlags.eInviteFlags, true, Game.MenuMan.FontSpriteBatch, -75);
                             }
-                            RenderPrompts(1073743976, true, Game.MenuMan.FontSpriteBatch, 0);
+                            RenderPrompts((int)(ePromptFlags.eProceedOrJoinFlags | ePromptFlags.eChangeTeamFlags | ePromptFlags.eRenderBackGround | ePromptFlags.eChangeStrip | ePromptFlags.eShowRoster), true, Game.MenuMan.FontSpriteBatch, 0);
                         }
                         else
                         {
-                            RenderPrompts(1073743970, true, Game.MenuMan.FontSpriteBatch, 0);
+                            RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eChangeTeamFlags | ePromptFlags.eRenderBackGround | ePromptFlags.eChangeStrip | ePromptFlags.eShowRoster), true, Game.MenuMan.FontSpriteBatch, 0);
                         }
                     }
                     else
                     {
-                        RenderPrompts(1073776706, true, Game.MenuMan.FontSpriteBatch, 0);
+                        RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eRenderBackGround | ePromptFlags.eChangeStrip | ePromptFlags.eBackFlags | ePromptFlags.eShowRoster), true, Game.MenuMan.FontSpriteBatch, 0);
                     }
                 }
                 else
@@ -504,13 +504,13 @@ namespace Lacrosse
                     {
                         if (CanIInvite())
                         {
-                            RenderPrompts(4160, true, Game.MenuMan.FontSpriteBatch, -75);
+                            RenderPrompts((int)(ePromptFlags.eRenderBackGround | ePromptFlags.eInviteFlags), true, Game.MenuMan.FontSpriteBatch, -75);
                         }
-                        RenderPrompts(32840, true, Game.MenuMan.FontSpriteBatch, 0);
+                        RenderPrompts((int)(ePromptFlags.eProceedOrJoinFlags | ePromptFlags.eRenderBackGround | ePromptFlags.eBackFlags), true, Game.MenuMan.FontSpriteBatch, 0);
                     }
                     else
                     {
-                        RenderPrompts(32834, true, Game.MenuMan.FontSpriteBatch, 0);
+                        RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eRenderBackGround | ePromptFlags.eBackFlags), true, Game.MenuMan.FontSpriteBatch, 0);
                     }
                 }
             }

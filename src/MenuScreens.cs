@@ -357,7 +357,7 @@ namespace Lacrosse
                 Game.MenuMan.FontSpriteBatch.DrawString(Game.MenuMan.MenuText, ((int)(Game.GameSettings.CommentaryVolume * 50)).ToString(), InfoPos, Game.MenuMan.DeSelColour);
 
             // The prompts are drawn inside the same batch, before End.
-            RenderPrompts(8256, false, Game.MenuMan.FontSpriteBatch, 0f);
+            RenderPrompts((int)(ePromptFlags.eRenderBackGround | ePromptFlags.eReturn), false, Game.MenuMan.FontSpriteBatch, 0f);
 
             Game.MenuMan.FontSpriteBatch.End();
         }
@@ -434,9 +434,9 @@ namespace Lacrosse
             {
                 // Which prompt set is shown follows the layout currently on screen.
                 if (Game.MenuMan.ControllerScreenTex == Game.MenuMan.ControllerLayout)
-                    RenderPrompts(4194306, false, Game.MenuMan.FontSpriteBatch, 0.0f);
+                    RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eShowWithougBall), false, Game.MenuMan.FontSpriteBatch, 0.0f);
                 else
-                    RenderPrompts(2097154, false, Game.MenuMan.FontSpriteBatch, 0.0f);
+                    RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eShowWithBall), false, Game.MenuMan.FontSpriteBatch, 0.0f);
             }
             else
             {
@@ -486,9 +486,9 @@ namespace Lacrosse
             Game.MenuMan.FontSpriteBatch.Draw(Game.MenuMan.ControllerScreenTex, DrawArea, Color.White);
 
             if (Game.MenuMan.ControllerScreenTex == Game.MenuMan.ControllerLayout)
-                RenderPrompts(4194306, false, Game.MenuMan.FontSpriteBatch, 0.0f);
+                RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eShowWithougBall), false, Game.MenuMan.FontSpriteBatch, 0.0f);
             else
-                RenderPrompts(2097154, false, Game.MenuMan.FontSpriteBatch, 0.0f);
+                RenderPrompts((int)(ePromptFlags.eProceedFlags | ePromptFlags.eShowWithBall), false, Game.MenuMan.FontSpriteBatch, 0.0f);
 
             Game.MenuMan.FontSpriteBatch.End();
         }

@@ -924,12 +924,12 @@ namespace Lacrosse
                 y--;
             byte heading = (byte)(255 * y);
             msgToSend.Writer.Write(heading);
-            byte b1 = 43, b2 = 43, b;
+            byte b1 = (int)PlayerRenderer.PlayerAnimations.eNumAnims, b2 = (int)PlayerRenderer.PlayerAnimations.eNumAnims, b;
 
             //overlay 2 bytes
             if (P.mAnimationPlayer.CurrentOverlay != null)
             {
-                for (b = 0; b < 43; b++)
+                for (b = 0; b < (int)PlayerRenderer.PlayerAnimations.eNumAnims; b++)
                 {
                     if (P.mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[b])
                     {
@@ -944,7 +944,7 @@ namespace Lacrosse
                     }
                 }
             }
-            for (b = 0; b < 43; b++)
+            for (b = 0; b < (int)PlayerRenderer.PlayerAnimations.eNumAnims; b++)
             {
                 if (P.mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[b])
                 {
@@ -1453,7 +1453,7 @@ namespace Lacrosse
                     ClientMsgToSend.Writer.Write(Game.GameMan.Controllers[i].ContStats.Money);
                     ClientMsgToSend.Writer.Write(Game.GameMan.Controllers[i].ContStats.CareerEarnings);
          
-                    for (int j = 0; j < 64; j++) 
+                    for (int j = 0; j < Team.Stats.MaxNumEquipmentBits; j++) 
                     {
                         ClientMsgToSend.Writer.Write(Game.GameMan.Controllers[i].ContStats.EquipmentOwned[j]);
                     
@@ -1518,7 +1518,7 @@ namespace Lacrosse
                         ClientMsgToSend.Writer.Write(Game.GameMan.Controllers[index].LifeStats.Money);
                         ClientMsgToSend.Writer.Write(Game.GameMan.Controllers[index].LifeStats.CareerEarnings);
                         
-                        for (int j = 0; j < 64; j++)
+                        for (int j = 0; j < Team.Stats.MaxNumEquipmentBits; j++)
                         {
                             ClientMsgToSend.Writer.Write(Game.GameMan.Controllers[index].LifeStats.EquipmentOwned[j]);
 
@@ -1546,7 +1546,7 @@ namespace Lacrosse
                 {
                     ClientMsgToSend.Writer.Write((byte)Command.TeamChoiceUpdate);
                     ClientMsgToSend.Writer.Write((sbyte)Game.GameMan.Controllers[i].Team);
-                    for (int equipindex = 0; equipindex < 64; equipindex++)
+                    for (int equipindex = 0; equipindex < Team.Stats.MaxNumEquipmentBits; equipindex++)
                     {
                         ClientMsgToSend.Writer.Write(Game.GameMan.Controllers[i].LifeStats.EquipmentOwned[equipindex]);
                     }
@@ -1906,7 +1906,7 @@ namespace Lacrosse
 
 
             byte overlay = msgRec.Reader.ReadByte();
-            if (overlay == 43)
+            if (overlay == (int)PlayerRenderer.PlayerAnimations.eNumAnims)
             {
                 P.mAnimationPlayer.StopOverlay();
             }
@@ -1926,7 +1926,7 @@ namespace Lacrosse
                     overlay -= 128;
                 }
                 //only change once so we don't hold anything up
-                if (overlay >= 43)
+                if (overlay >= (int)PlayerRenderer.PlayerAnimations.eNumAnims)
                 {
                     P.mAnimationPlayer.StopOverlay();
                 }
@@ -1938,7 +1938,7 @@ namespace Lacrosse
                 else
                 {
                     int currentoverlay = -1;
-                    for (sbyte j = 0; j < 43; j++)
+                    for (sbyte j = 0; j < (int)PlayerRenderer.PlayerAnimations.eNumAnims; j++)
                     {
                         if (P.mAnimationPlayer.CurrentOverlay == Game.PlayerRend.Anims[j])
                         {
@@ -1960,10 +1960,10 @@ namespace Lacrosse
             }
 
             byte action = msgRec.Reader.ReadByte();
-            if (action < 43)
+            if (action < (int)PlayerRenderer.PlayerAnimations.eNumAnims)
             {
                 int CurrentClip = -1;
-                for (sbyte j = 0; j < 43; j++)
+                for (sbyte j = 0; j < (int)PlayerRenderer.PlayerAnimations.eNumAnims; j++)
                 {
                     if (P.mAnimationPlayer.CurrentClip == Game.PlayerRend.Anims[j])
                     {
@@ -2535,7 +2535,7 @@ namespace Lacrosse
                                 sbyte team = msgNetRec.Reader.ReadSByte();
 
                                 Game.GameMan.Controllers[index].Team = team;
-                                for (int equipindex = 0; equipindex < 64; equipindex++)
+                                for (int equipindex = 0; equipindex < Team.Stats.MaxNumEquipmentBits; equipindex++)
                                 {
                                     Game.GameMan.Controllers[index].LifeStats.EquipmentOwned[equipindex] = msgNetRec.Reader.ReadBoolean();
                                 }
@@ -2619,7 +2619,7 @@ namespace Lacrosse
                                         Game.GameMan.Controllers[controllerindex].ContStats.Money =  msgNetRec.Reader.ReadInt32();
                                         Game.GameMan.Controllers[controllerindex].ContStats.CareerEarnings =  msgNetRec.Reader.ReadInt32();
 
-                                        for (int j = 0; j < 64; j++)
+                                        for (int j = 0; j < Team.Stats.MaxNumEquipmentBits; j++)
                                         {
                                             Game.GameMan.Controllers[controllerindex].ContStats.EquipmentOwned[j]=msgNetRec.Reader.ReadBoolean();
                                         }
@@ -2653,7 +2653,7 @@ namespace Lacrosse
                                     Game.GameMan.Controllers[controllerindex].LifeStats.Money = msgNetRec.Reader.ReadInt32();
                                     Game.GameMan.Controllers[controllerindex].LifeStats.CareerEarnings = msgNetRec.Reader.ReadInt32();
 
-                                    for (int j = 0; j < 64; j++)
+                                    for (int j = 0; j < Team.Stats.MaxNumEquipmentBits; j++)
                                     {
                                        Game.GameMan.Controllers[controllerindex].LifeStats.EquipmentOwned[j] = msgNetRec.Reader.ReadBoolean();
                                     }
