@@ -242,14 +242,14 @@ namespace Lacrosse
 					
 					// Takes the fractional part of twice the elapsed seconds, giving a 0 to 1
 					// phase that repeats every half second.
-					double Mutliplier;
-					Mutliplier = Game.CurrentGameTime.TotalGameTime.TotalSeconds*2;
-					Mutliplier -= (int)(Game.CurrentGameTime.TotalGameTime.TotalSeconds*2);
+					double BlinkPhase;
+					BlinkPhase = Game.CurrentGameTime.TotalGameTime.TotalSeconds*2;
+					BlinkPhase -= (int)(Game.CurrentGameTime.TotalGameTime.TotalSeconds*2);
 					
 					// The sine plus 0.5 runs from -0.5 to 1.5, and the clamp turns that into a
 					// blink: fully on for part of each cycle and fully off for part. For example,
 					// at phase 0.25 it gives 1.5, clamped to 1.
-					float PressButtonScale = (float)Math.Sin(Mutliplier*Math.PI*2);
+					float PressButtonScale = (float)Math.Sin(BlinkPhase*Math.PI*2);
 					
 					PressButtonScale += 0.5f;
 					if(PressButtonScale < 0)
@@ -776,12 +776,12 @@ namespace Lacrosse
 			FontSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 			
 			Rectangle Rect = new Rectangle();
-			int Margins = 25;
+			int Padding = 25;
 			
-			Rect.X = (int)this.Margins.X+Margins;
-			Rect.Y = (int)this.Margins.Y+Margins;
-			Rect.Width = Game.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth - (Margins*2+2*(int)this.Margins.X);
-			Rect.Height = Game.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight - (Margins*2+2*(int)this.Margins.Y);
+			Rect.X = (int)this.Margins.X+Padding;
+			Rect.Y = (int)this.Margins.Y+Padding;
+			Rect.Width = Game.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth - (Padding*2+2*(int)this.Margins.X);
+			Rect.Height = Game.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight - (Padding*2+2*(int)this.Margins.Y);
 			
 			Game.MenuMan.RealRenderBack(ref FontSpriteBatch, Rect, 0.5f);
 			
@@ -877,12 +877,12 @@ namespace Lacrosse
 			FontSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 			
 			Rectangle Rect = new Rectangle();
-			int Margins = 25;
+			int Padding = 25;
 			
-			Rect.X = (int)this.Margins.X+Margins;
-			Rect.Y = (int)this.Margins.Y+Margins;
-			Rect.Width = Game.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth - (Margins*2+2*(int)this.Margins.X);
-			Rect.Height = Game.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight - (Margins*2+2*(int)this.Margins.Y);
+			Rect.X = (int)this.Margins.X+Padding;
+			Rect.Y = (int)this.Margins.Y+Padding;
+			Rect.Width = Game.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth - (Padding*2+2*(int)this.Margins.X);
+			Rect.Height = Game.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight - (Padding*2+2*(int)this.Margins.Y);
 			
 			Game.MenuMan.RealRenderBack(ref FontSpriteBatch, Rect, 0.5f);
 			
@@ -982,7 +982,7 @@ namespace Lacrosse
 			FontSpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 			
 			Color WhiteColour = Color.White;
-			Color Yellow = Color.White;
+			Color DebugTextColour = Color.White;
 			
 			
 			Rectangle Dest = new Rectangle();
@@ -1212,14 +1212,14 @@ namespace Lacrosse
 				{
 					Loc.X = 50 + Margins.X;
 					Loc.Y = 232 + Margins.Y;
-					FontSpriteBatch.DrawString(Game.MenuMan.DirtyEgo, "Cam:" + Game.GameCamera.mCameraOffset.ToString(), Loc, Yellow);
+					FontSpriteBatch.DrawString(Game.MenuMan.DirtyEgo, "Cam:" + Game.GameCamera.mCameraOffset.ToString(), Loc, DebugTextColour);
 				}
 				
 				if(mDisplayFPS)
 				{
 					Loc.X = 50 + Margins.X;
 					Loc.Y = 132 + Margins.Y;
-					FontSpriteBatch.DrawString(Game.MenuMan.DirtyEgo, "FPS:" + Game.m_fps, Loc, Yellow);
+					FontSpriteBatch.DrawString(Game.MenuMan.DirtyEgo, "FPS:" + Game.m_fps, Loc, DebugTextColour);
 				}
 				
 			}

@@ -773,10 +773,10 @@ namespace Lacrosse
             Texture2D Tex = mLineTex;
             Color White = new Color(255, 255, 255, 160);
 
-            Matrix ViewMatrix = new Matrix();
+            Matrix QuarterTurn = new Matrix();
             Matrix LocMatrix = Matrix.Identity;
             Matrix ScaleMatrix = Matrix.Identity;
-            ViewMatrix = Matrix.CreateRotationZ(MathHelper.PiOver2);
+            QuarterTurn = Matrix.CreateRotationZ(MathHelper.PiOver2);
 
             Matrix Rot = Matrix.CreateRotationZ(MathHelper.Pi);
 
@@ -788,7 +788,7 @@ namespace Lacrosse
             Rot.M42 = WorldDims.Y * 0.5f;
 
 
-            Game.GameRenderer.SetForFastSprite(Tex, ref ViewMatrix, Game.GameRenderer.BasicNoZVFetch, 4);
+            Game.GameRenderer.SetForFastSprite(Tex, ref QuarterTurn, Game.GameRenderer.BasicNoZVFetch, 4);
             Game.GameRenderer.FastRenderSprite(ref Rot, Game.GameRenderer.BasicNoZVFetch);
             Game.GameRenderer.KickFastSprites(Game.GameRenderer.BasicNoZVFetch);
             Game.GameRenderer.BasicNoZVFetch.End();
@@ -872,10 +872,10 @@ namespace Lacrosse
             Texture2D Tex = mLineTex;
             Color White = new Color(255, 255, 255, 160);
 
-            Matrix ViewMatrix = new Matrix();
+            Matrix QuarterTurn = new Matrix();
             Matrix LocMatrix = Matrix.Identity;
             Matrix ScaleMatrix = Matrix.Identity;
-            ViewMatrix = Matrix.CreateRotationZ(MathHelper.PiOver2);
+            QuarterTurn = Matrix.CreateRotationZ(MathHelper.PiOver2);
 
             // End Boundary Lines
             Game.GameRenderer.SetForFastSprite(Tex, ref LocMatrix, Game.GameRenderer.BasicNoZVFetch, 4);
@@ -917,7 +917,7 @@ namespace Lacrosse
             Game.GameRenderer.BasicNoZVFetch.End();
 
             // Mid Way Line
-            Game.GameRenderer.SetForFastSprite(Tex, ref ViewMatrix, Game.GameRenderer.BasicNoZVFetch, 4);
+            Game.GameRenderer.SetForFastSprite(Tex, ref QuarterTurn, Game.GameRenderer.BasicNoZVFetch, 4);
 
             ScaleMatrix = Matrix.Identity;
             ScaleMatrix.M22 = WorldDims.Y * 0.5f;

@@ -1357,16 +1357,16 @@ namespace Lacrosse
             {
                 // Pass aids appear while the holder's kick vector exceeds length 0.5 (squared
                 // 0.25) or the pass action bit is set.
-                bool kickinew = false;
+                bool ShowPassAids = false;
                 if (Game.GameMan.MatchBall.mRenderHeldBy != null && Game.GameMan.Highlight)
                 {
                     if (Game.GameMan.MatchBall.mRenderHeldBy.mKickVec.LengthSquared() > 0.25f)
                     {
-                        kickinew = true;
+                        ShowPassAids = true;
                     }
                     else if ((Game.GameMan.MatchBall.mRenderHeldBy.Actions & (int)Player.ActionBits.eChargePass) > 0)
                     {
-                        kickinew = true;
+                        ShowPassAids = true;
                     }
                 }
 
@@ -1387,7 +1387,7 @@ namespace Lacrosse
                     }
                 }
 
-				if (kickinew)
+				if (ShowPassAids)
 				{
 					// Only one team's pass target is shown, and home is checked first.
 					if (Game.GameMan.HomeTeam.CurrPassTarget != null)
