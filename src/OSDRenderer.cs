@@ -1148,7 +1148,7 @@ namespace Lacrosse
 						// Scales any quarter length to a 15 minute display clock. With a 300 s
 						// quarter the multiplier is 3, so real time runs three times faster on
 						// screen.
-						double GSMultiplier = 900 / (float)Game.GameMan.mQuarterLength;
+						double GSMultiplier = 900 / Game.GameMan.mQuarterLength;
 						
 						double TimeRemaining = (Game.GameMan.mQuarterLength*1000.0f - Game.GameMan.GameClockMS);
 						// GameClockMS runs across the whole match, so the time for quarters

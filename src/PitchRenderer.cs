@@ -706,8 +706,8 @@ namespace Lacrosse
             // The team logo is fitted so its longer side is 6 units. For example, a 256×128
             // texture is scaled by 6 by 3.
             float Size = (float)Math.Max(Tex.Width, Tex.Height);
-            Scale.M11 = (float)(6.0f) * Tex.Width / Size;
-            Scale.M22 = (float)(6.0f) * Tex.Height / Size;
+            Scale.M11 = 6.0f * Tex.Width / Size;
+            Scale.M22 = 6.0f * Tex.Height / Size;
             Scale.M33 = 1.0f;
 
             FlipMat.M41 = WorldDims.X * 0.5f;
@@ -1341,7 +1341,7 @@ namespace Lacrosse
                     else
                     {
                         Vector3 temp = Game.GameRenderer.ViewFrustumCorners[i + 4] - Game.GameRenderer.ViewFrustumCorners[i];
-                        temp *= (float)ZIntersect.Value;
+                        temp *= ZIntersect.Value;
                         ips[i] = Game.GameRenderer.ViewFrustumCorners[i] + temp;
                     }
                 }

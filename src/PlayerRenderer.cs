@@ -1142,16 +1142,13 @@ namespace Lacrosse
         /// </summary>
         public void RenderCharShadow(ref Matrix Loc, Player P)
         {
-            Matrix World = new Matrix();
-            World = Loc;
-
             Matrix[] bindings = P.PI.SkinTransforms;
 
             Effect R = Game.GameRenderer.SkinnedModelLit;
 
             R.Parameters["Bones"].SetValue(bindings);
 
-            R.Parameters["World"].SetValue(World);
+            R.Parameters["World"].SetValue(Loc);
 
             R.Begin(); 
 
