@@ -592,7 +592,7 @@ namespace Lacrosse
 				// The quarter-turn rotation is anticlockwise about the top-left corner, so the
 				// origin is first moved down by the height to keep the image inside the box.
 				Dest.Y += Dest.Height;
-                FontSpriteBatch.Draw(mMiniMapPitch, Dest, null, new Color((byte)255, (byte)255,(byte)255,(byte)255),-1.57079632679f,Vector2.Zero, SpriteEffects.None,0.0f);
+                FontSpriteBatch.Draw(mMiniMapPitch, Dest, null, Color.White,-MathHelper.PiOver2,Vector2.Zero, SpriteEffects.None,0.0f);
 				Marker.Width = Dest.Height/15;
 				Marker.Height = Marker.Width;
 				
@@ -629,7 +629,7 @@ namespace Lacrosse
 				Dest.Width = (int)(Game.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth*0.1f);
 				Dest.Height = (int)(Game.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight*0.15f);
 				
-                FontSpriteBatch.Draw(mMiniMapPitch, Dest, new Color((byte)255, (byte)255,(byte)255,(byte)255));
+                FontSpriteBatch.Draw(mMiniMapPitch, Dest, Color.White);
 				
 				Rectangle Dest1 = new Rectangle();
 				Dest1.Width = Dest.Width/15;

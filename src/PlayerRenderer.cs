@@ -16,7 +16,7 @@ namespace Lacrosse
 
         public Texture2D[] mPlayerTextures = new Texture2D[(int)PlayerTextures.eNumPlayerTextures];
         public Texture2D[] HairTex = new Texture2D[2];
-        static public Texture2D[] mHelmetTex = new Texture2D[11];
+        static public Texture2D[] mHelmetTex = new Texture2D[(int)TeamDef.eHelmetStyle.eNumShirtStyles];
 
         
         public Texture2D HighTex, PassTargetTex, BallHighTex;

@@ -70,7 +70,7 @@ namespace Lacrosse.Tests
                 b.LastTouchedBy = c;
                 b.LastHeldBy = c;
                 c.mKickVec = c.mLastKickVec = Vector2.Zero;
-                c.mAnimationPlayer.StartClip(Game.PlayerRend.Anims[18], true, false);
+                c.mAnimationPlayer.StartClip(Game.PlayerRend.Anims[(int)PlayerRenderer.PlayerAnimations.eGroundBall], true, false);
                 c.mAnimationPlayer.StopOverlay();
                 b.LastThrownByControllerIndex = 0;
                 b.LastTouchedAtTime = Game.CurrentGameTime.TotalGameTime.TotalSeconds;

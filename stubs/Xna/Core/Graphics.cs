@@ -247,7 +247,7 @@ namespace Microsoft.Xna.Framework.Graphics
             AlphaDestinationBlend = Blend.Zero;
             AlphaBlendOperation = BlendFunction.Add;
             BlendFunction = BlendFunction.Add;
-            BlendFactor = new Color(255, 255, 255, 255);
+            BlendFactor = Color.White;
             AlphaFunction = CompareFunction.Always;
             CullMode = CullMode.CullCounterClockwiseFace;
             DepthBufferEnable = true;

@@ -183,7 +183,7 @@ namespace Microsoft.Xna.Framework.Net
             {
                 int port;
                 string text = Environment.GetEnvironmentVariable("LACROSSE_NET_PORT");
-                if (text != null && int.TryParse(text, out port) && port > 0 && port + PortCount <= 65535)
+                if (text != null && int.TryParse(text, out port) && port > 0 && port + PortCount <= IPEndPoint.MaxPort)
                     return port;
                 return 31000;
             }
