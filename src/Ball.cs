@@ -162,7 +162,7 @@ namespace Lacrosse
             {
                 if (mPredictedPositions[i].Z < height)
                 {
-                    return i * mPredictedPositionTimeStep;
+                    return (i + 1) * mPredictedPositionTimeStep;
                 }
             }
             // If the ball never drops below the height within the window, the full window of 3200
@@ -176,10 +176,10 @@ namespace Lacrosse
             // Times past the window are clamped to the last predicted slot, and false is returned.
             if (timeinms < mPredictedPositionTimeStep * mPredictedPositions.Length)
             {
-                // The index is floor(time / 50). For example, 120 ms gives slot 2. Times under 25
-                // ms use the current position instead of slot 0.
-                int PredictedBallIndex = (int)(timeinms * mInvPredictedPositionTimeStep);
-                if (PredictedBallIndex == 0 && timeinms < mPredictedPositionTimeStep * 0.5f)
+                // The index is round(time / 50) - 1, as slot i is the position after (i + 1) x 50
+                // ms. For example, 120 ms gives slot 1. Times under 25 ms use the current position.
+                int PredictedBallIndex = (int)(timeinms * mInvPredictedPositionTimeStep + 0.5f) - 1;
+                if (PredictedBallIndex < 0)
                 {
                     BallPos = mPos;
                 }

@@ -247,6 +247,23 @@ namespace Lacrosse.Tests
                 Assert.NotEqual(passer, (int)s[0]);
                 Assert.InRange(last, 0.3f - 0.034f, 0.3f);
                 Assert.True(s[1 + passer] > 0.3f);
+                // The loose ball dropped from rest 5 up: the time until it is below 2.7 is that of
+                // the first predicted spot below it (slot i is the spot after (i + 1) x 50 ms), and
+                // the spot the intercept takes for that time is that slot.
+                float[] drop = run.Get(() =>
+                {
+                    Ball b = Game.GameMan.MatchBall;
+                    b.mPos.Z = 5.0f;
+                    b.mVel = Vector3.Zero;
+                    b.UpdatePredictedPositions();
+                    float t = b.GetTimeUntilBallIsBelowHeight(2.7f);
+                    Vector3 at = Vector3.Zero;
+                    b.GetBallPosnAtTime(t, ref at);
+                    int slot = System.Array.FindIndex(b.mPredictedPositions, p => p.Z < 2.7f);
+                    return new[] { t, slot, at.Z, b.mPredictedPositions[slot].Z };
+                });
+                Assert.Equal((drop[1] + 1) * 50.0f, drop[0]);
+                Assert.Equal(drop[3], drop[2]);
             }
         }
 
