@@ -194,6 +194,22 @@ namespace Lacrosse
             {
                 GameMan.LoadThreadUpdate();
             }
+
+            // A device recreated after the update thread started comes here after UnloadContent,
+            // which aborted that thread: a new one takes over, and the end of the step it broke
+            // off is signalled so that EndDraw does not wait for it. A second load that was cut
+            // off the same way starts again, as the match start waits for it.
+            if (UpdateThread != null)
+            {
+                UpdateThread = new Thread(StartThread);
+                UpdateThread.Start();
+                UpdateThreadEnd.Set();
+            }
+            if (GameMan.SecondLoadingStarted && !GameMan.SecondLoadingCompleted)
+            {
+                GameMan.SecondLoadingThread = new Thread(GameMan.SecondLoadThreadUpdate);
+                GameMan.SecondLoadingThread.Start();
+            }
         }
         protected override void UnloadContent()
         {
@@ -209,7 +225,8 @@ namespace Lacrosse
         
         /// <summary>
         /// Body of the update thread. It is pinned to one hardware thread and loops forever; it
-        /// only ends through Abort in UnloadContent or on quit.
+        /// only ends through Abort in UnloadContent (LoadContent starts another when the device
+        /// comes back) or on quit.
         /// </summary>
         private void StartThread()
         {
